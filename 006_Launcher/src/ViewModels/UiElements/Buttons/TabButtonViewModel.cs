@@ -1,0 +1,9 @@
+using Norbezo.ViewModels;
+
+namespace Launcher.ViewModels.UiElements.Buttons
+{
+    public class TabButtonViewModel : BaseButtonViewModel
+    {
+
+    }
+}

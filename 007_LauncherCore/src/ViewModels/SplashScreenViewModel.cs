@@ -1,0 +1,284 @@
+using Norbezo.Archive;
+using Norbezo.Models;
+using Norbezo.Utils;
+using Bellabex.LicenseCheck;
+using Bellabex.LicenseCheck.Rights;
+using Bellabex.Modules.SplashScreen.Models;
+using Launcher.Core.DataManagers;
+using Launcher.Core.Resources;
+using System;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.ComponentModel;
+using System.IO;
+using System.Net;
+using System.Threading.Tasks;
+using System.Windows;
+
+namespace Launcher.Core.ViewModels
+{
+    public class SplashScreenViewModel : AbstractSplashScreenViewModel
+    {
+        public static string PackageId = "Launcher";
+        public static string DefaultDirectory = (new FileInfo(Environment.GetFolderPath(Environment.SpecialFolder.ProgramFiles)) + "\\Bellabex\\");
+        public SplashScreenViewModel() : base()
+        {
+            _welcomeText = "Bonjour";
+
+            ButtonCollection = new ObservableCollection<Bellabex.Modules.SplashScreen.ViewModels.ButtonViewModel>();
+            IconSource = "/Launcher.Core;component/Resources/Images/icon.ico";
+            BackgroundSource = "/Launcher.Core;component/Resources/Images/SplashScreenLauncher.png";
+        }
+
+        public override void Initialize()
+        {
+            LicenseKey = Bellabex.LicenseCheck.Utils.DecryptAndGetLauncherV2Key(); 
+            Connected = Common.CheckForInternetConnection();
+            KeyNeeded = false;
+            DownloadPossible = false;
+            IsLoading = false;
+            TimerVisible = false;
+            ButtonCollection.Clear();
+            WelcomeText = "Launcher";
+            LicenseStatus = "Nous lançons votre application";
+            Task.Run(ProcessDecisionTree)
+                .ContinueWith((_) =>
+                              {
+                                  WelcomeText = (WelcomeText);
+                                  Task.Delay(500).ContinueWith((__) =>
+                                  {
+                                      return;
+                                  });
+                              });
+                
+        }
+
+        private void DownloadSpecialEffectIfNeeded()
+        {
+            if (!Directory.Exists(DefaultDirectory + "SpecialEffects"))
+            {
+                string tempFolder = Path.Combine(Path.GetTempPath(), PackageId);
+                Tuple<Uri, string> item = new Tuple<Uri, string>(new Uri("http://downloads.vendor.example/specialeffects.dym"), tempFolder + "\\specialeffects.dym");
+
+                using (WebClient client = new WebClient())
+                {
+                    client.DownloadFileCompleted += (sender, args) =>
+                                                    {
+                                                        if (File.Exists(tempFolder + "\\specialeffects.dym"))
+                                                        {
+                                                            Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), PackageId) + "\\specialeffects");
+                                                            GzipManager.ExtractZipFile(tempFolder + "\\specialeffects.dym", tempFolder + "\\specialeffects\\");
+
+                                                            Directory.Move(tempFolder + "\\specialeffects\\data\\", Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) + "\\Bellabex\\LauncherV2\\SpecialEffects");
+                                                            Directory.Move(tempFolder + "\\specialeffects\\app\\", DefaultDirectory + "\\SpecialEffects");
+                                                        }
+                                                    };
+
+                    if (!Directory.Exists(tempFolder))
+                    {
+                        Directory.CreateDirectory(tempFolder);
+                    }
+                    client.DownloadFileAsync(item.Item1, item.Item2);
+                }
+            }
+        }
+        private void ProcessDecisionTree()
+        {
+            if (Connected)
+            {
+                CheckLicense();
+
+                int needed;
+                if (!LicenseActive && DataNeeded(out needed))
+                {
+                    GetData(needed);
+                    return;
+                }
+            }
+
+            OnLaunchRequested();
+        }
+
+        private bool DataNeeded(out int needed)
+        {
+            needed = 0;
+            if (!Directory.Exists(DefaultDirectory + "Weather"))
+                needed++;
+
+            if (!Directory.Exists(DefaultDirectory + "BookReader"))
+                needed++;
+
+            if (!Directory.Exists(DefaultDirectory + "ImageViewer"))
+                needed++;
+
+            return needed > 0;
+        }
+
+        public void GetData(int needed)
+        {
+            Queue<Tuple<Uri, string>> itemToDownload = new Queue<Tuple<Uri, string>>();
+            if (!Directory.Exists(DefaultDirectory + "Weather"))
+            {
+                itemToDownload.Enqueue(new Tuple<Uri, string>(new Uri("http://downloads.vendor.example/weather.dym"), Path.Combine(Path.GetTempPath(), PackageId) + "\\weather.dym"));
+
+            }
+
+            if (!Directory.Exists(DefaultDirectory + "BookReader"))
+            {
+                itemToDownload.Enqueue(new Tuple<Uri, string>(new Uri("http://downloads.vendor.example/bookreader.dym"), Path.Combine(Path.GetTempPath(), PackageId) + "\\bookreader.dym"));
+
+            }
+
+            if (!Directory.Exists(DefaultDirectory + "ImageViewer"))
+            {
+                itemToDownload.Enqueue(new Tuple<Uri, string>(new Uri("http://downloads.vendor.example/imageviewer.dym"), Path.Combine(Path.GetTempPath(), PackageId) + "\\imageviewer.dym"));
+            }
+
+            using (WebClient client = new WebClient())
+            {
+                client.DownloadProgressChanged += (sender, args) =>
+                                                  {
+                                                      DownloadProgress = ((100 * (needed - itemToDownload.Count - 1)) + args.ProgressPercentage) / needed;
+                                                  };
+
+                client.DownloadFileCompleted += (sender, args) =>
+                                                {
+                                                    if (itemToDownload.Count > 0)
+                                                    {
+                                                        Tuple<Uri, string> tempItem = itemToDownload.Dequeue();
+                                                        client.DownloadFileAsync(tempItem.Item1, tempItem.Item2);
+                                                    }
+                                                    else
+                                                    {
+                                                        DownloadProgress = 99;
+                                                        Task.Run(ExtractData)
+                                                            .ContinueWith((task) => Task.Run(OnLaunchRequested));
+                                                    }
+                                                };
+
+                if (!Directory.Exists(Path.Combine(Path.GetTempPath(), PackageId)))
+                {
+                    Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), PackageId));
+                }
+
+                DownloadProgress = 0;
+                DownloadPossible = true;
+                IsLoading = true;
+
+                Application.Current.Dispatcher.Invoke(() =>
+                {
+                    ButtonCollection.Clear();
+                    LicenseStatus = SplashScreenMessage.Update_Download;
+                });
+
+                Tuple<Uri, string> item = itemToDownload.Dequeue();
+                client.DownloadFileAsync(item.Item1, item.Item2);
+            }
+        }
+
+        private void ExtractData()
+        {
+            string tempFolder = Path.Combine(Path.GetTempPath(), PackageId);
+
+            if (File.Exists(tempFolder + "\\weather.dym"))
+            {
+                Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), PackageId) + "\\weather");
+                GzipManager.ExtractZipFile(tempFolder + "\\weather.dym", tempFolder + "\\weather\\");
+
+                Directory.Move(tempFolder + "\\weather\\data\\", Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) + "\\Bellabex\\LauncherV2\\Weather");
+                Directory.Move(tempFolder + "\\weather\\app\\", DefaultDirectory + "\\Weather");
+            }
+
+            if (File.Exists(tempFolder + "\\bookreader.dym"))
+            {
+                Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), PackageId) + "\\bookreader");
+                GzipManager.ExtractZipFile(tempFolder + "\\bookreader.dym", tempFolder + "\\bookreader\\");
+
+                Directory.Move(tempFolder + "\\bookreader\\data\\", Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) + "\\Bellabex\\LauncherV2\\BookReader");
+                Directory.Move(tempFolder + "\\bookreader\\app\\", DefaultDirectory + "\\BookReader");
+            }
+
+            if (File.Exists(tempFolder + "\\imageviewer.dym"))
+            {
+                Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), PackageId) + "\\imageviewer");
+                GzipManager.ExtractZipFile(tempFolder + "\\imageviewer.dym", tempFolder + "\\imageviewer\\");
+
+                Directory.Move(tempFolder + "\\imageviewer\\data\\", Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) + "\\Bellabex\\LauncherV2\\ImageViewer");
+                Directory.Move(tempFolder + "\\imageviewer\\app\\", DefaultDirectory + "\\ImageViewer");
+            }
+
+            DownloadProgress = 0; ;
+            DownloadPossible = false;
+            IsLoading = false;
+        }
+
+        /// <inheritdoc />
+
+        public override void OnLaunchCompleted()
+        {
+            Task.Run(DownloadSpecialEffectIfNeeded);
+        }
+
+		/// <inheritdoc />
+
+		public override void SubscribeLicense(string licenseKey)
+        {
+            LauncherV2Rights rights = LicenseManager.SubscribeTo<LauncherV2Rights>(licenseKey);
+            if (rights is null == false)
+            {
+                LicenseActive = rights.Success;
+                if (rights.Success)
+                {
+                    if (!Bellabex.LicenseCheck.Utils.SaveAndEncryptLauncherV2Key(licenseKey, rights.RightDetail.ProgramLimit,rights.RightDetail.CategoryLimit))
+                    {
+                        LicenseStatus = LocalizableStrings.Licence_ErrorEcriture;
+                    }
+                }
+                else
+                {
+                    LicenseKey = string.Empty;
+                }
+            }
+
+            DataWrapper.LauncherRights = rights;
+        }
+
+		/// <inheritdoc />
+
+		public override void UnSubscribeLicense()
+        {            
+            LauncherV2Rights rights = LicenseManager.UnSubscribeTo<LauncherV2Rights>();
+            if (rights is null == false)
+            {
+                if (rights.Success)
+                {
+                    Bellabex.LicenseCheck.Utils.CheckAndDeleteLauncherV2Key();
+                }
+                else if (rights.ErrorNumber == 5)
+                {
+                    Bellabex.LicenseCheck.Utils.CheckAndDeleteLauncherV2Key();
+                }
+                LicenseKey = string.Empty;
+                LicenseActive = false;
+                
+                DataWrapper.LauncherRights = rights;
+            }            
+        } 
+        
+        /// <inheritdoc />
+
+        public override void CheckLicense()
+        {
+            LauncherV2Rights rights = LicenseManager.CheckRights<LauncherV2Rights>();
+
+            LicenseActive = rights.Success;
+            if (!rights.Success)
+            {
+                Bellabex.LicenseCheck.Utils.CheckAndDeleteLauncherV2Key();
+                LicenseKey = string.Empty;
+            }
+
+            DataWrapper.LauncherRights = rights;
+        }
+    }
+}
