@@ -1,0 +1,9 @@
+namespace Norbezo.Database
+{
+    /// <summary>
+    /// Base of the answers of the back office's first API.
+    /// </summary>
+    public class BaseResponse
+    {
+    }
+}

@@ -1,0 +1,9 @@
+namespace Bellabex.Modules
+{
+    /// <summary>
+    /// What a module needs to install its update.
+    /// </summary>
+    public interface IUpdateParameters
+    {
+    }
+}
