@@ -90,21 +90,12 @@ namespace Selrolio.Data.Configuration.Services
         }
 
         /// <summary>
-        /// Gives the depth a child of parentId should get: parent depth plus one while that depth
-        /// is 0 or 1.
+        /// Gives the depth a child of parentId should get: parent depth plus one.
         /// </summary>
         public static int GetDepth(SelrolioContext context, int parentId)
         {
             var current = context.Categories.First(c => c.Id == parentId);
-            if (current.Depth > 1)
-            {
-                GetDepth(context, current.Id);
-                return current.Depth;
-            }
-            else
-            {
-                return current.Depth + 1;
-            }
+            return current.Depth + 1;
         }
     }
 }

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Diagnostics.Contracts;
 using System.Linq;
 
 namespace Selrolio.Data.Navigation.Models
@@ -32,7 +31,7 @@ namespace Selrolio.Data.Navigation.Models
         /// <param name="page"></param>
         public void AddPage(Route page)
         {
-            Contract.Requires<ArgumentNullException>(page != null, "Page must be non null");
+            if (page == null) throw new ArgumentNullException(nameof(page), "Page must be non null");
 
             History.Push(page);
         }
@@ -44,7 +43,7 @@ namespace Selrolio.Data.Navigation.Models
         public Route GetPreviousPage()
         {
             // Pop removes the returned page, so calling this twice goes back two pages.
-            Contract.Requires<InvalidOperationException>(CanGoBack(), "Cannot get a previous page, history is empty");
+            if (!CanGoBack()) throw new InvalidOperationException("Cannot get a previous page, history is empty");
 
             var poppedPage = History.Pop();
             return poppedPage;
@@ -55,7 +54,7 @@ namespace Selrolio.Data.Navigation.Models
         /// </summary>
         public Route PeekPreviousPage()
         {
-            Contract.Requires<InvalidOperationException>(CanGoBack(), "Cannot get a previous page, history is empty");
+            if (!CanGoBack()) throw new InvalidOperationException("Cannot get a previous page, history is empty");
 
             var poppedPage = History.Peek();
             return poppedPage;

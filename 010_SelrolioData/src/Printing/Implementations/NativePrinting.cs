@@ -1,6 +1,5 @@
 using System;
 using System.ComponentModel.Composition;
-using System.Diagnostics.Contracts;
 using System.Linq;
 using System.Printing;
 using System.Windows;
@@ -47,7 +46,7 @@ namespace Selrolio.Data.Printing.Implementations
         /// </summary>
         public bool PrintReceipt(PrintingArgs info)
         {
-            Contract.Requires<ArgumentNullException>(info != null, "Cannot print empty informations");
+            if (info == null) throw new ArgumentNullException(nameof(info), "Cannot print empty informations");
 
             var printerQueue = FindPrinter();
 
