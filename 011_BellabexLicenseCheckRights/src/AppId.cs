@@ -7,6 +7,7 @@ namespace Bellabex.LicenseCheck
     {
         Hotely,
         RestoMenu,
-        LauncherV2
+        LauncherV2,
+        Dysplay
     }
 }

@@ -1,5 +1,6 @@
 using RestSharp;
 using System;
+using System.Configuration;
 using System.IO;
 using System.Net;
 using System.Net.NetworkInformation;
@@ -36,7 +37,7 @@ namespace Norbezo.Utils
 
         public static bool CheckInternetConnection(int timeout = 10)
         {
-            var client = new RestClient("http://licences.bellabex.example/api");
+            var client = new RestClient(ConfigurationManager.AppSettings["InternetCheckUrl"] ?? "http://licences.bellabex.example/api");
             var request = new RestRequest()
             {
                 Resource ="test"
