@@ -1,0 +1,58 @@
+// Stand-in for Awesomium 1.7 (Awesomium.Core), the browser engine: sessions and views that keep
+// their address and data folder, and render nothing.
+using System;
+using System.IO;
+
+namespace Awesomium.Core
+{
+    public class WebConfig
+    {
+        public string PluginsPath { get; set; }
+    }
+
+    public class WebPreferences
+    {
+        public static WebPreferences Default => new WebPreferences();
+    }
+
+    public class WebSession
+    {
+        public string DataPath { get; internal set; }
+        public WebPreferences Preferences { get; internal set; }
+    }
+
+    public class WebView : IDisposable
+    {
+        public WebSession Session { get; internal set; }
+        public int Width { get; internal set; }
+        public int Height { get; internal set; }
+        public Uri Source { get; set; }
+        public bool IsDisposed { get; private set; }
+
+        public void Dispose() => IsDisposed = true;
+    }
+
+    public static class WebCore
+    {
+        public static WebConfig Configuration { get; private set; }
+        public static bool IsInitialized => Configuration != null;
+
+        public static void Initialize(WebConfig config) => Configuration = config;
+
+        public static WebSession CreateWebSession(string dataPath, WebPreferences preferences)
+        {
+            Directory.CreateDirectory(dataPath);
+            return new WebSession { DataPath = dataPath, Preferences = preferences };
+        }
+
+        public static WebView CreateWebView(int width, int height, WebSession session)
+            => new WebView { Width = width, Height = height, Session = session };
+    }
+
+    public static class Utilities
+    {
+        // An address typed without a scheme is taken as a web address.
+        public static Uri ToUri(string url)
+            => Uri.TryCreate(url, UriKind.Absolute, out Uri uri) ? uri : new Uri("http://" + url);
+    }
+}
