@@ -7,5 +7,10 @@ namespace Selrolio.Data.Navigation.Contracts
    {
        Validate,
             Abort,
+       Ok,
+       Cancel,
+       Done,
+       Validated,
+       Internal,
    }
 }
