@@ -63,11 +63,12 @@ namespace Data.Tests
                 var medium = new OptionValue { Names = Names("A point"), Option = cooking };
                 c.Options.Add(cooking);
                 c.OptionValues.AddRange(new[] { rare, medium });
+                c.SaveChanges();
 
                 var burger = new Product { Id = 10, Price = 9.5, Names = Names("Burger"), Category = burgers, ProductOptionDetails = new List<ProductOptionDetail>() };
                 var detail = new ProductOptionDetail { IsMandatory = true, Product = burger };
-                detail.OptionCombinations.Add(new OptionCombination { OptionValue = rare, ProductOptionDetail = detail });
-                detail.OptionCombinations.Add(new OptionCombination { OptionValue = medium, ProductOptionDetail = detail });
+                detail.OptionCombinations.Add(new OptionCombination { OptionValue = rare, OptionValueId = rare.Id, ProductOptionDetail = detail });
+                detail.OptionCombinations.Add(new OptionCombination { OptionValue = medium, OptionValueId = medium.Id, ProductOptionDetail = detail });
                 burger.ProductOptionDetails.Add(detail);
                 var salad = new Product { Id = 11, Price = 5, Names = Names("Salade"), Category = starters, ProductOptionDetails = new List<ProductOptionDetail>() };
                 c.Products.AddRange(new[] { burger, salad });

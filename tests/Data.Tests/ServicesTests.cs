@@ -1,5 +1,6 @@
 using System.Linq;
 using Selrolio.Data.Configuration.Context;
+using Selrolio.Data.Configuration.Models;
 using Selrolio.Data.Configuration.Services;
 using Xunit;
 

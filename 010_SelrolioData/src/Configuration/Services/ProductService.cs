@@ -20,14 +20,14 @@ namespace Selrolio.Data.Configuration.Services
         {
             using (var c = new SelrolioContext())
             {
-                // Includes pull option names and texts in the same query, because the context is
-                // disposed before the mapping finishes.
+                // Option names and texts are loaded before the products, because the context is
+                // disposed before the mapping finishes; one Include path through them would need
+                // APPLY joins, which SQL Server Compact lacks.
+                c.Options.Include(o => o.Names).Include(o => o.TextsToShow).Load();
+                c.OptionValues.Include(v => v.Names).Load();
                 var prods = c.Products
                     .Include(p => p.ProductOptionDetails)
                     .Include(p => p.ProductOptionDetails.Select(pod => pod.OptionCombinations))
-                    .Include(p => p.ProductOptionDetails.Select(pod => pod.OptionCombinations.Select(oc => oc.OptionValue.Option.Names)))
-                    .Include(p => p.ProductOptionDetails.Select(pod => pod.OptionCombinations.Select(oc => oc.OptionValue.Names)))
-                    .Include(p => p.ProductOptionDetails.Select(pod => pod.OptionCombinations.Select(oc => oc.OptionValue.Option.TextsToShow)))
                     .ToList();
 
                 var productModels = Mapper.Map<IEnumerable<ProductModel>>(prods);
