@@ -1,8 +1,8 @@
 using System.ComponentModel.Composition;
 using System.Windows;
-using Microsoft.Practices.Prism.MefExtensions.Modularity;
-using Microsoft.Practices.Prism.Modularity;
-using Microsoft.Practices.Prism.Regions;
+using Prism.Mef.Modularity;
+using Prism.Modularity;
+using Prism.Regions;
 using System.ComponentModel.Composition.Hosting;
 
 namespace Bellabex.Tools.VirtualKeyboard

@@ -15,6 +15,8 @@ namespace Norbezo.VirtualKeyboard.Event
         Numbers,
         Backspace,
         Left,
-        Right
+        Right,
+        Space,
+        CapsLock
     }
 }

@@ -6,6 +6,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
+using Bellabex.Tools.VirtualKeyboard.View;
 using Norbezo.VirtualKeyboard.Event;
 using Norbezo.VirtualKeyboard.ViewModel;
 
@@ -65,7 +66,7 @@ namespace Norbezo.VirtualKeyboard.View
 
             // The search is depth-first over the whole visual tree under Content, so keys nested
             // inside other keys are found too.
-            foreach (KeyView keyView in FindVisualChildren<KeyView>(Content))
+            foreach (KeyView keyView in FindVisualChildren<KeyView>(Content as DependencyObject))
             {
                 keyView.DataContext = new KeyViewModel();
                 var keyViewViewModel = (KeyViewModel)keyView.DataContext;
@@ -81,7 +82,7 @@ namespace Norbezo.VirtualKeyboard.View
                 virtualKeyBoardViewModel.PropertyChanged += keyViewViewModel.OnKeyboardChanged;
             }
 
-            foreach (ShiftKeyView keyView in FindVisualChildren<ShiftKeyView>(Content))
+            foreach (ShiftKeyView keyView in FindVisualChildren<ShiftKeyView>(Content as DependencyObject))
             {
                 var shiftKeyViewViewModel = new ShiftKeyViewModel();
                 shiftKeyViewViewModel.OnVirtualKeyboardEvent +=
@@ -90,7 +91,7 @@ namespace Norbezo.VirtualKeyboard.View
                 keyView.DataContext = shiftKeyViewViewModel;
             }
 
-            foreach (NumberKeyView keyView in FindVisualChildren<NumberKeyView>(Content))
+            foreach (NumberKeyView keyView in FindVisualChildren<NumberKeyView>(Content as DependencyObject))
             {
                 var numberKeyViewViewModel = new NumberKeyViewModel();
                 numberKeyViewViewModel.OnVirtualKeyboardEvent +=
@@ -98,14 +99,14 @@ namespace Norbezo.VirtualKeyboard.View
                 virtualKeyBoardViewModel.PropertyChanged += numberKeyViewViewModel.OnKeyboardChanged;
                 keyView.DataContext = numberKeyViewViewModel;
             }
-            foreach (EnterKeyView enterKeyView in FindVisualChildren<EnterKeyView>(Content))
+            foreach (EnterKeyView enterKeyView in FindVisualChildren<EnterKeyView>(Content as DependencyObject))
             {
                 var numberKeyViewViewModel = new SpecialKeyViewModel (ESpecialKey.Enter);
                 numberKeyViewViewModel.OnVirtualKeyboardEvent +=
                   virtualKeyBoardViewModel.OnVirtualKeyBoardEvent;
                 enterKeyView.DataContext = numberKeyViewViewModel;
             }
-            foreach (EscapeKeyView keyView in FindVisualChildren<EscapeKeyView>(Content))
+            foreach (EscapeKeyView keyView in FindVisualChildren<EscapeKeyView>(Content as DependencyObject))
             {
                 var escapeKeyViewModel = new EscapeKeyViewModel();
                 escapeKeyViewModel.OnVirtualKeyboardEvent += virtualKeyBoardViewModel.OnVirtualKeyBoardEvent;
@@ -113,7 +114,7 @@ namespace Norbezo.VirtualKeyboard.View
                 keyView.DataContext = escapeKeyViewModel;
             }
 
-            foreach (var graphicKeyView in FindVisualChildren<GraphicKeyView>(Content))
+            foreach (var graphicKeyView in FindVisualChildren<GraphicKeyView>(Content as DependencyObject))
             {
                 BaseKeyViewModel graphicKeyViewViewModel;
                 if (graphicKeyView.IsSpecialKey)

@@ -209,7 +209,7 @@ namespace Norbezo.VirtualKeyboard.ViewModel
                     case ESpecialKey.Numbers:
                         // Each press toggles between the letters layout and the numbers layout.
                         NumberState = NumberState == ENumberState.Disabled
-                            ? ENumberState.Enabled
+                            ? ENumberState.Activated
                             : ENumberState.Disabled;
                         break;
                     case ESpecialKey.Backspace:

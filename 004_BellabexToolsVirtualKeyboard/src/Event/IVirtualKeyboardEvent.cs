@@ -11,7 +11,11 @@ namespace Bellabex.Tools.VirtualKeyboard.Event
         Numbers,
         Backspace,
         Left,
-        Right
+        Right,
+        Clear,
+        CommandBar,
+        Close,
+        Delete
     }
 
     public interface IVirtualKeyboardEvent

@@ -3,7 +3,6 @@ using System.ComponentModel.Composition;
 using System.Diagnostics;
 using Bellabex.Tools.VirtualKeyboard.Event;
 using Bellabex.Tools.VirtualKeyboard.Model;
-using Microsoft.Practices.Prism.Mvvm;
 
 namespace Bellabex.Tools.VirtualKeyboard.ViewModel
 {
@@ -164,7 +163,7 @@ namespace Bellabex.Tools.VirtualKeyboard.ViewModel
 
                     case ESpecialKey.Numbers:
                         // This is a toggle. Any state other than Disabled goes back to Disabled.
-                        NumberState = NumberState == ENumberState.Disabled ? ENumberState.Enabled1 : ENumberState.Disabled;
+                        NumberState = NumberState == ENumberState.Disabled ? ENumberState.Activated : ENumberState.Disabled;
                         break;
 
                     case ESpecialKey.Enter:
