@@ -9,7 +9,6 @@ using Selrolio.Data;
 using Norbezo.VirtualKeyboard;
 using Norbezo.VirtualKeyboard.Event;
 using Bellabex.Modules.LockedMenu.Events;
-using Bellabex.Modules.LockedMenu.View.ScreenMenu;
 using Bellabex.Modules.LockedMenu.ViewModel;
 using Prism.Events;
 
@@ -70,7 +69,7 @@ namespace Selrolio.Core
                         // Shift publishes a focus-lost keyboard event, detaches this handler and
                         // returns without raising text input.
                         ScreenMenuViewModel.EventAggregator.GetEvent<KeyboardEvent>().Publish(new CustomKeyboardEventArgs { Sender = this, GotFocus = false });
-                        VirtualKeyBoardViewModel.OnVirtualKeyboardEvent -= ViewModel_OnVirtualKeyboardEvent;
+                        KeyboardView.ViewModel.OnVirtualKeyboardEvent -= ViewModel_OnVirtualKeyboardEvent;
                         return;
                     case ESpecialKey.Backspace:
                         if (source != null)

@@ -15,10 +15,13 @@ namespace Awesomium.Core
         public static WebPreferences Default => new WebPreferences();
     }
 
-    public class WebSession
+    public class WebSession : IDisposable
     {
         public string DataPath { get; internal set; }
         public WebPreferences Preferences { get; internal set; }
+        public bool IsDisposed { get; private set; }
+
+        public void Dispose() => IsDisposed = true;
     }
 
     public class WebView : IDisposable

@@ -6,7 +6,6 @@ namespace Selrolio.Core.ViewModels.Buttons
 	using System.Windows;
 	using System.Windows.Input;
 	using Cart;
-	using Helpers;
 	using Mediator;
 	using Prism.Commands;
 	using Prism.Events;

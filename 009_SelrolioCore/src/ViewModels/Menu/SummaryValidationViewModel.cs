@@ -12,15 +12,12 @@ namespace Selrolio.Core.ViewModels.Menu
 	using Cart;
 	using Data.Configuration.Contracts;
 	using Data.Configuration.Models;
-	using Data.Kitchen.Contracts;
 	using Data.Navigation.Base;
 	using Data.Navigation.Contracts;
 	using Data.Navigation.Models;
 	using Data.Order;
 	using Data.Order.Events;
 	using Data.Printing.Contracts;
-	using Data.Services;
-	using Data.Services.Contracts;
 	using Prism.Commands;
 	using Prism.Events;
 	using Route = Data.Navigation.Models.Route;

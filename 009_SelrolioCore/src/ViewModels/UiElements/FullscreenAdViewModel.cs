@@ -1,7 +1,6 @@
 using System.ComponentModel.Composition;
 using System.Windows.Input;
 using Awesomium.Core;
-using Awesomium.Windows.Controls;
 using Selrolio.Data.Navigation.Contracts;
 using Selrolio.Data.Navigation.Events;
 using Prism.Commands;
