@@ -4,7 +4,6 @@ using System.ComponentModel.Composition.Hosting;
 using System.ComponentModel.Composition.Primitives;
 using System.Windows;
 using Prism.Events;
-using Prism.Logging;
 using Prism.Mef;
 using Shell = Selrolio.Shell;
 

@@ -372,7 +372,7 @@ namespace Selrolio.Core.ViewModels.User
             // A new Random is created on each call; calls made in quick succession can share a
             // seed and return the same ad. Example: with 3 ads, Next(0, 3) returns 0 to 2, and
             // Skip(2).First() picks the third.
-            return this.Ads.Skip(rnd.Next(0, this.Ads.Count)).First();
+            return this.Ads.Skip(rnd.Next(0, this.Ads.Count)).FirstOrDefault();
             // @formatter:on
         }
 
