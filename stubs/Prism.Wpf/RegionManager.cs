@@ -16,7 +16,7 @@ namespace Prism.Regions
         public static readonly DependencyProperty RegionNameProperty =
             DependencyProperty.RegisterAttached("RegionName", typeof(string), typeof(RegionManager), new PropertyMetadata(null, OnRegionNameChanged));
 
-        private static readonly Dictionary<string, ContentControl> Hosts = new Dictionary<string, ContentControl>();
+        private static readonly Dictionary<string, DependencyObject> Hosts = new Dictionary<string, DependencyObject>();
         private static readonly List<RegionManager> Managers = new List<RegionManager>();
 
         private readonly Dictionary<string, List<Type>> _views = new Dictionary<string, List<Type>>();
@@ -37,7 +37,7 @@ namespace Prism.Regions
         private static void OnRegionNameChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             var name = (string)e.NewValue;
-            Hosts[name] = (ContentControl)d;
+            Hosts[name] = d;
             foreach (var manager in Managers)
             {
                 manager.Fill(name);
@@ -59,7 +59,7 @@ namespace Prism.Regions
         {
             if (Hosts.TryGetValue(regionName, out var host) && _views.TryGetValue(regionName, out var types) && types.Any())
             {
-                host.Content = ViewFactory(types.Last());
+                host.SetValue(ContentControl.ContentProperty, ViewFactory(types.Last()));
             }
         }
     }

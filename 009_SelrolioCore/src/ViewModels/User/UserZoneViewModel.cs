@@ -230,8 +230,8 @@ namespace Selrolio.Core.ViewModels.User
                 Icon = Application.Current.FindResource(new ComponentResourceKey(typeof(MainScreen), "ExpressyonIcon")) as StreamGeometry
             });
 
-            // Ads is loaded once per instance; SelectRandomAd throws if this list is empty,
-            // because First is called on an empty sequence.
+            // Ads is loaded once per instance; SelectRandomAd gives no ad (null) if this list is
+            // empty.
             this.Ads = AdsService.GetAds().ToList();
         }
 
