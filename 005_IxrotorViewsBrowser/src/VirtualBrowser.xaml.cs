@@ -241,6 +241,9 @@ namespace Ixrotor.Views.Browser
             {
                 if (value == _browserBarPosition) return;
                 _browserBarPosition = value;
+                // Each position is a state of LayoutRoot (none before InitializeComponent: the
+                // XAML starts at Bottom).
+                if (LayoutRoot != null) VisualStateManager.GoToElementState(LayoutRoot, value.ToString(), true);
                 OnPropertyChanged();
             }
         }
@@ -300,7 +303,7 @@ namespace Ixrotor.Views.Browser
 
                 LinkButtons.Add(linkButton);
 
-                OnPropertyChanged();
+                OnPropertyChanged("LinkButtons");
             
             }
 
@@ -377,14 +380,14 @@ namespace Ixrotor.Views.Browser
                 FavIconUrl = browser.FavIconUrl;
             }
 
-            // Off the UI thread, the link highlight update is posted to the dispatcher and this
-            // call ends there.
+            // Off the UI thread, the URL and link highlight update is posted to the dispatcher and
+            // this call ends there.
             if (!this.Dispatcher.CheckAccess())
             {
                 this.Dispatcher.BeginInvoke(DispatcherPriority.Normal,
                                                      (Action)(() =>
                                                                   {
-                                                             
+                                                                          CurrentUrl = browser.currentUrl;
                                                                           UpdateLinksState(browser.currentUrl);
                                                                      
                                                                   })
@@ -393,6 +396,7 @@ namespace Ixrotor.Views.Browser
             }
            
             CurrentUrl = browser.currentUrl;
+            UpdateLinksState(browser.currentUrl);
            
         }
 
@@ -640,12 +644,18 @@ namespace Ixrotor.Views.Browser
                             HideKeyboard();
                         }
                         break;
+                    case ESpecialKey.Shift:
+                    case ESpecialKey.Numbers:
+                        // The keyboard itself changes its layout for these.
+                        return;
                     case ESpecialKey.Close:
+                    case ESpecialKey.Escape:
                         HideKeyboard();
                         return;
                     // Delete always returns here, in both branches, so no text composition follows
                     // a backspace.
                     case ESpecialKey.Delete:
+                    case ESpecialKey.Backspace:
                         if (IsUrlFocused)
                         {
                             this.TextBox.RaiseEvent(new KeyEventArgs(InputManager.Current.PrimaryKeyboardDevice, PresentationSource.FromVisual(browser), 0, Key.Back){RoutedEvent = Keyboard.KeyDownEvent});
@@ -806,6 +816,11 @@ namespace Ixrotor.Views.Browser
             }
 
            
+        }
+
+        private void BarButtonOnClick(object sender, RoutedEventArgs e)
+        {
+            GetType().GetMethod((string)((FrameworkElement)sender).Tag).Invoke(this, null);
         }
 
         public void BrowserTouchDown(object sender, RoutedEventArgs args)

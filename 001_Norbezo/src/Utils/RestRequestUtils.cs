@@ -28,10 +28,9 @@ namespace Norbezo.Utils
             {
                 if (response.ErrorException != null)
                 {
-                    // This throw happens inside the callback, not in the caller's task. The
-                    // returned task then never completes, so awaiting it after a failed request
-                    // waits forever.
-                    throw new ApplicationException("Error retrieving response.  Check inner details for more info.", response.ErrorException);
+                    // The error ends the caller's task.
+                    taskCompletionSource.SetException(new ApplicationException("Error retrieving response.  Check inner details for more info.", response.ErrorException));
+                    return;
                 }
                 taskCompletionSource.SetResult(response.Data);
             });

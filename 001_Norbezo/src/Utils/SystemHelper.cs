@@ -96,7 +96,7 @@ namespace Norbezo.Utils
             var appbarData = new Appbardata
             {
                 cbSize = (UInt32)Marshal.SizeOf(typeof(Appbardata)),
-                hWnd = (IntPtr)FindWindow("System_TrayWnd", null),
+                hWnd = (IntPtr)FindWindow("Shell_TrayWnd", null),
                 lParam = (int)AppBarStates.AutoHide
             };
             // SetState applies to the system taskbar as a whole, not to a single window. The
@@ -109,7 +109,7 @@ namespace Norbezo.Utils
             var appbarData = new Appbardata
             {
                 cbSize = (UInt32)Marshal.SizeOf(typeof(Appbardata)),
-                hWnd = (IntPtr)FindWindow("System_TrayWnd", null),
+                hWnd = (IntPtr)FindWindow("Shell_TrayWnd", null),
                 lParam = (int)AppBarStates.AlwaysOnTop
             };
             // Passing AlwaysOnTop without AutoHide turns auto-hide off again.

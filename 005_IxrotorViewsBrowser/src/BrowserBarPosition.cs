@@ -1,0 +1,10 @@
+namespace Ixrotor.Views.Browser
+{
+    public enum BrowserBarPosition
+    {
+        Top,
+        Bottom,
+        TopHidden,
+        BottomHidden
+    }
+}
