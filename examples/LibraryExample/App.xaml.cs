@@ -1,0 +1,8 @@
+using System.Windows;
+
+namespace LibraryExample
+{
+    public partial class App : Application
+    {
+    }
+}
