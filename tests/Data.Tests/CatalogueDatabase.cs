@@ -58,9 +58,9 @@ namespace Data.Tests
                 var burgers = new Category { Id = 3, Order = 1, Depth = 2, Parent = mains, Names = Names("Burgers"), Products = new List<Product>() };
                 c.Categories.AddRange(new[] { mains, starters, burgers });
 
-                var cooking = new Option { Names = Names("Cuisson"), TextsToShow = Names("Quelle cuisson ?") };
-                var rare = new OptionValue { Names = Names("Saignant"), Option = cooking };
-                var medium = new OptionValue { Names = Names("A point"), Option = cooking };
+                var cooking = new Option { Id = 1, Names = Names("Cuisson"), TextsToShow = Names("Quelle cuisson ?") };
+                var rare = new OptionValue { Id = 1, Names = Names("Saignant"), Option = cooking };
+                var medium = new OptionValue { Id = 2, Names = Names("A point"), Option = cooking };
                 c.Options.Add(cooking);
                 c.OptionValues.AddRange(new[] { rare, medium });
                 c.SaveChanges();

@@ -8,7 +8,6 @@ using System.Net;
 using System.Threading;
 using System.Transactions;
 using Selrolio.Common.Helpers;
-using Selrolio.Common.Resources.Languages;
 using Selrolio.Data.Configuration.Context;
 using Selrolio.Data.Configuration.Domain;
 using Selrolio.Data.Utils;
@@ -111,7 +110,7 @@ namespace Selrolio.Data.Updates
 
         private void ManageOptionValues(SelrolioContext context, IEnumerable<OptionValueResponse> optionValues)
         {
-            context.OptionValues.Load();
+            context.OptionValues.Include(ov => ov.Names).Load();
             foreach (var optionValueResponse in optionValues)
             {
                 OptionValue optionValue = context.OptionValues.FirstOrDefault(ov => ov.Id == optionValueResponse.Id);
@@ -120,8 +119,7 @@ namespace Selrolio.Data.Updates
                     if (optionValue != null)
                     {
                         optionValue.Clear(context);
-                        Option option = context.Options.FirstOrDefault(ov => ov.Id == optionValueResponse.OptionId);
-                        option?.OptionValues.Remove(optionValue);
+                        context.OptionValues.Remove(optionValue);
                     }
                 }
                 else
@@ -390,6 +388,7 @@ namespace Selrolio.Data.Updates
                         {
                             item = new Product();
                             item.AddProduct(dbContext, itemResponse, medias);
+                            dbContext.Products.Add(item);
                         }
                         else
                         {
@@ -434,7 +433,7 @@ namespace Selrolio.Data.Updates
             Settings settings = selrolioContext.Settings.FirstOrDefault();
             if (settings == null)
             {
-                settings = new Settings();
+                settings = new Settings { About = new List<LocalizedText>() };
                 selrolioContext.Settings.Add(settings);
             }
             

@@ -9,7 +9,8 @@ using Bellabex.Modules;
 using Bellabex.Modules.GenericAdmin;
 using Bellabex.Modules.GenericAdmin.UpdateModel;
 using RestSharp;
-using RestSharp.Deserializers;
+using RestSharp.Serialization.Json;
+using System.Configuration;
 
 namespace Selrolio.Data.Updates
 {
@@ -21,7 +22,7 @@ namespace Selrolio.Data.Updates
     /// </summary>
     public class UpdateWrapper : GenericAdminWrapper
     {
-        private string _apiUrl = "https://service.example/api/";
+        private string _apiUrl = ConfigurationManager.AppSettings["BackOfficeUrl"] ?? "https://service.example/api/";
 
         public RestClient RestClient { get; }
 
@@ -74,7 +75,7 @@ namespace Selrolio.Data.Updates
                 {
                     // Ads are fetched only after the menu response succeeds, so a failed menu
                     // update also skips the ads.
-                    var adsResponse = Ads.AdsWrapper.UpdateAds(SettingsService.GetPubTimestamp(),licenceKey);
+                    var adsResponse = Bellabex.Modules.Ads.AdsWrapper.UpdateAds(SettingsService.GetPubTimestamp(),licenceKey);
                     _manager.InstallUpdates(genericResponse.Data, adsResponse, licenceKey, apiKey);
 
                     return new UpdateError();
@@ -82,6 +83,7 @@ namespace Selrolio.Data.Updates
 
                 // A failed response keeps the server code and maps it to a message through the
                 // base class.
+                _manager.UpdateStatus = EUpdateStatus.UpdateDataError;
                 return new UpdateError()
                 {
                     Code = genericResponse.Data.Code,
@@ -91,6 +93,7 @@ namespace Selrolio.Data.Updates
             }
             catch (Exception)
             {
+                _manager.UpdateStatus = EUpdateStatus.UpdateDataError;
                 return new UpdateError()
                 {
                     Code = EErrorCodes.NoNetwork,

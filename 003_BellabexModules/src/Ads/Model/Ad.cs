@@ -1,3 +1,5 @@
+using System.ComponentModel.DataAnnotations.Schema;
+
 namespace Bellabex.Modules.Ads.Model
 {
     /// <summary>
@@ -5,6 +7,10 @@ namespace Bellabex.Modules.Ads.Model
     /// </summary>
     public class Ad
     {
+        /// <summary>
+        /// Ids come from the back office.
+        /// </summary>
+        [DatabaseGenerated(DatabaseGeneratedOption.None)]
         public int Id { get; set; }
         public string MediaPath { get; set; }
         public string Url { get; set; }

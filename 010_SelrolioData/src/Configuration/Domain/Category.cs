@@ -36,7 +36,7 @@ namespace Selrolio.Data.Configuration.Domain
         /// <summary>
         /// Rebuilds this category from a remote term. The old Names are replaced, not removed, so
         /// ClearCategory must run first to delete them from the store. The parent must already be
-        /// stored, or First throws.
+        /// in the context, saved or not, or Find gives null.
         /// </summary>
         public void UpdateCategory(SelrolioContext dbContext, TermReponse termResponse)
         {
@@ -50,7 +50,7 @@ namespace Selrolio.Data.Configuration.Domain
                 // A child's depth comes from its parent in the store, so parents have to be
                 // processed before their children.
                 Depth = CategoryService.GetDepth(dbContext, termResponse.Parent.Value);
-                Parent = dbContext.Categories.First(c => c.Id == termResponse.Parent);
+                Parent = dbContext.Categories.Find(termResponse.Parent.Value);
             }
 
             Id = termResponse.Id;

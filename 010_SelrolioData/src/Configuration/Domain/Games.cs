@@ -1,4 +1,5 @@
 using System.ComponentModel.DataAnnotations;
+using System.ComponentModel.DataAnnotations.Schema;
 
 namespace Selrolio.Data.Configuration.Domain
 {
@@ -9,6 +10,7 @@ namespace Selrolio.Data.Configuration.Domain
     public class Games
     {
         [Key]
+        [DatabaseGenerated(DatabaseGeneratedOption.None)]
         public int Id { get; set; }
         public string Name { get; set; }
     }

@@ -3,6 +3,7 @@ using Bellabex.Modules.GenericAdmin.UpdateModel.Dataset;
 using Selrolio.Data.Configuration.Context;
 using System.Collections.Generic;
 using System;
+using System.ComponentModel.DataAnnotations.Schema;
 
 namespace Selrolio.Data.Configuration.Domain
 {
@@ -12,6 +13,7 @@ namespace Selrolio.Data.Configuration.Domain
     [Serializable]
     public class Option
     {
+        [DatabaseGenerated(DatabaseGeneratedOption.None)]
         public int Id { get; set; }
         public ICollection<LocalizedText> Names { get; set; }
         public ICollection<LocalizedText> TextsToShow { get; set; }

@@ -14,6 +14,7 @@ namespace Selrolio.Data.Configuration.Domain
     public class OptionValue
     {
         [Key]
+        [DatabaseGenerated(DatabaseGeneratedOption.None)]
         public int Id { get; set; }
         public ICollection<LocalizedText> Names { get; set; }
         /// <summary>

@@ -94,7 +94,7 @@ namespace Selrolio.Data.Configuration.Services
         /// </summary>
         public static int GetDepth(SelrolioContext context, int parentId)
         {
-            var current = context.Categories.First(c => c.Id == parentId);
+            var current = context.Categories.Find(parentId);
             return current.Depth + 1;
         }
     }
