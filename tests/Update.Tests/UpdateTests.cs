@@ -1,0 +1,113 @@
+using System.Data.Entity;
+using System.IO;
+using System.Linq;
+using Bellabex.Modules;
+using Bellabex.Modules.Ads;
+using Bellabex.Modules.GenericAdmin.UpdateModel;
+using Selrolio.Common.Helpers;
+using Selrolio.Data.Configuration.Context;
+using Selrolio.Data.Configuration.Services;
+using Selrolio.Data.Updates;
+using Selrolio.Data.Updates.UpdateModel;
+using Xunit;
+
+namespace Update.Tests
+{
+    /// <summary>
+    /// The splash screen's update check and install (OnLineCheck, OnStartUpdate) against the
+    /// back-office stand-in.
+    /// </summary>
+    public class UpdateTests : IClassFixture<BackOffice>
+    {
+        private static readonly SelrolioUpdateParameters Parameters = new SelrolioUpdateParameters(Tools.GetDataDirectory() + "\\");
+        private readonly BackOffice _backOffice;
+
+        public UpdateTests(BackOffice backOffice) => _backOffice = backOffice;
+
+        [Fact]
+        public void FirstInstallFillsTheDatabaseAndTheNextUpdateChangesIt()
+        {
+            var wrapper = new UpdateWrapper();
+            Assert.True(wrapper.CheckUpdate(wrapper.RestClient, SettingsService.GetTimestamp(), "api-token").HasUpdates);
+            Assert.True(AdsWrapper.CheckUpdateAds(SettingsService.GetPubTimestamp(), "KEY-1").HasUpdates);
+            var progress = 0;
+            wrapper.Manager.ProgressChanged += (s, e) => progress = e.ProgressPercentage;
+            var result = wrapper.UpdateModule(Parameters, "KEY-1", "api-token");
+            Assert.True(result.Success, result.Message);
+            Assert.Equal(100, progress);
+            using (var c = new SelrolioContext())
+            {
+                var burgers = c.Categories.Include(x => x.Parent).Single(x => x.Id == 2);
+                Assert.Equal((1, 2), (burgers.Parent.Id, burgers.Depth));
+                var combination = c.Menus.Single().Combinations.Single(m => m.Id == 21);
+                Assert.Equal(12.5, combination.Price);
+                Assert.Equal(new[] { 10, 11 }, combination.Products.Select(p => p.Id).OrderBy(i => i));
+                Assert.Equal(new[] { 1, 2 }, combination.Details.Select(d => d.Category.Id).OrderBy(i => i));
+                var burger = c.Products.Single(p => p.Id == 10);
+                Assert.Equal((9.5, true, 2, "Boeuf"), (burger.Price, burger.IsHighlighted, burger.Category.Id, burger.Descriptions.Single().Text));
+                Assert.Equal("burger picture", File.ReadAllText(burger.ImagePath));
+                Assert.Equal(new[] { 7, 8 }, burger.ProductOptionDetails.Single(d => d.IsMandatory).OptionCombinations.Select(oc => oc.OptionValueId).OrderBy(i => i));
+                Assert.Equal(new[] { 5, 5 }, c.OptionValues.Select(v => v.OptionId));
+                var settings = c.Settings.Single();
+                Assert.Equal((100L, 100L, "KEY-1", "api-token", "1234"), (settings.LastUpdateTimeStamp, settings.LastPubTimeStamp, settings.LicenceKey, settings.ApiKey, settings.AdminPassword));
+                Assert.Equal("background picture", File.ReadAllText(settings.BackgroundPath));
+                Assert.Equal(new[] { 3, 4 }, c.Games.Select(g => g.Id).OrderBy(i => i));
+                Assert.Equal("ad one", File.ReadAllText(c.Ads.Single().MediaPath));
+            }
+            Assert.False(Directory.Exists(Tools.ToDataPath("Temp")));
+            Assert.False(wrapper.CheckUpdate(wrapper.RestClient, SettingsService.GetTimestamp(), SettingsService.GetApiKey()).HasUpdates);
+            Assert.False(AdsWrapper.CheckUpdateAds(SettingsService.GetPubTimestamp(), "KEY-1").HasUpdates);
+
+            // A category renamed, an item changed, another deleted with an option value, an ad replaced.
+            _backOffice.Serve("second.json");
+            wrapper = new UpdateWrapper();
+            Assert.True(wrapper.CheckUpdate(wrapper.RestClient, SettingsService.GetTimestamp(), SettingsService.GetApiKey()).HasUpdates);
+            Assert.True(wrapper.UpdateModule(Parameters, SettingsService.GetKey(), SettingsService.GetApiKey()).Success);
+
+            // The caches the splash screen loads before launching (OnStartApp).
+            Assert.Equal("Burgers maison", CategoryService.GetCategoryById(2).Names.Single().Text);
+            Assert.Empty(CategoryService.GetCategoryById(1).Products);
+            var burgerModel = ProductService.GetProductById(10);
+            Assert.Equal(10.5, burgerModel.Price);
+            Assert.True(burgerModel.Options.Single().Mandatory);
+            Assert.Equal("Saignant", burgerModel.Options.Single().Values.Single().Names.Single().Text);
+            Assert.Equal("burger picture", File.ReadAllText(burgerModel.ImagePath));
+            Assert.Equal(10, MenuService.GetMenus().Single().Combinations.Single(m => m.Id == 21).Products.Single().Id);
+            Assert.Equal((200L, 200L), (SettingsService.GetTimestamp(), SettingsService.GetPubTimestamp()));
+            Assert.Equal("A propos", SettingsService.GetFirstSettings().About.Single().Text);
+            var ad = AdsService.GetAds().Single();
+            Assert.Equal(("Pub 2", "ad two"), (ad.Title, File.ReadAllText(ad.MediaPath)));
+            Assert.False(File.Exists(Tools.ToDataPath("pub.jpg")));
+        }
+
+        [Fact]
+        public void ARefusalOrNoAnswerGivesAnUpdateErrorAndLeavesTheDatabase()
+        {
+            var before = Snapshot();
+            var wrapper = new UpdateWrapper();
+            var refused = wrapper.UpdateModule(Parameters, "KEY-1", "wrong-token");
+            Assert.Equal((false, EErrorCodes.InvalidKey, EUpdateStatus.UpdateDataError), (refused.Success, refused.Code, wrapper.Manager.UpdateStatus));
+            Assert.False(wrapper.CheckUpdate(wrapper.RestClient, 0, "wrong-token").HasUpdates);
+            _backOffice.Stop();
+            try
+            {
+                wrapper = new UpdateWrapper();
+                var unreachable = wrapper.UpdateModule(Parameters, "KEY-1", "api-token");
+                Assert.Equal((false, EErrorCodes.NoNetwork, EUpdateStatus.UpdateDataError), (unreachable.Success, unreachable.Code, wrapper.Manager.UpdateStatus));
+                Assert.False(wrapper.CheckUpdate(wrapper.RestClient, 0, "api-token").HasUpdates);
+                Assert.False(AdsWrapper.CheckUpdateAds(0, "KEY-1").HasUpdates);
+            }
+            finally
+            {
+                _backOffice.Start();
+            }
+            Assert.Equal(before, Snapshot());
+        }
+
+        private static string Snapshot()
+        {
+            using (var c = new SelrolioContext())
+                return $"{c.Categories.Count()} {c.Products.Count()} {c.Ads.Count()} {c.Settings.FirstOrDefault()?.LastUpdateTimeStamp}";
+        }
+    }
+}
