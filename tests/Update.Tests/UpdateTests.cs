@@ -43,6 +43,7 @@ namespace Update.Tests
                 Assert.Equal(12.5, combination.Price);
                 Assert.Equal(new[] { 10, 11 }, combination.Products.Select(p => p.Id).OrderBy(i => i));
                 Assert.Equal(new[] { 1, 2 }, combination.Details.Select(d => d.Category.Id).OrderBy(i => i));
+                Assert.Equal(3, c.Products.Count());
                 var burger = c.Products.Single(p => p.Id == 10);
                 Assert.Equal((9.5, true, 2, "Boeuf"), (burger.Price, burger.IsHighlighted, burger.Category.Id, burger.Descriptions.Single().Text));
                 Assert.Equal("burger picture", File.ReadAllText(burger.ImagePath));
