@@ -59,7 +59,8 @@ namespace Update.Tests
             Assert.False(wrapper.CheckUpdate(wrapper.RestClient, SettingsService.GetTimestamp(), SettingsService.GetApiKey()).HasUpdates);
             Assert.False(AdsWrapper.CheckUpdateAds(SettingsService.GetPubTimestamp(), "KEY-1").HasUpdates);
 
-            // A category renamed, an item changed, another deleted with an option value, an ad replaced.
+            // A category and a menu renamed, a combination and an item changed, another item deleted
+            // with an option value, an ad replaced.
             _backOffice.Serve("second.json");
             wrapper = new UpdateWrapper();
             Assert.True(wrapper.CheckUpdate(wrapper.RestClient, SettingsService.GetTimestamp(), SettingsService.GetApiKey()).HasUpdates);
@@ -73,7 +74,9 @@ namespace Update.Tests
             Assert.True(burgerModel.Options.Single().Mandatory);
             Assert.Equal("Saignant", burgerModel.Options.Single().Values.Single().Names.Single().Text);
             Assert.Equal("burger picture", File.ReadAllText(burgerModel.ImagePath));
-            Assert.Equal(10, MenuService.GetMenus().Single().Combinations.Single(m => m.Id == 21).Products.Single().Id);
+            Assert.Equal("Sauce", ProductService.GetProductById(12).Names.Single().Text);
+            var combinationModel = MenuService.GetMenus().Single().Combinations.Single(m => m.Id == 21);
+            Assert.Equal((13.5, 10), (combinationModel.Price, combinationModel.Products.Single().Id));
             Assert.Equal((200L, 200L), (SettingsService.GetTimestamp(), SettingsService.GetPubTimestamp()));
             Assert.Equal("A propos", SettingsService.GetFirstSettings().About.Single().Text);
             var ad = AdsService.GetAds().Single();

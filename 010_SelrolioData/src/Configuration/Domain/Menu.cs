@@ -16,17 +16,12 @@ namespace Selrolio.Data.Configuration.Domain
         public virtual ICollection<MenuCombination> Combinations { get; set; }
 
         /// <summary>
-        /// Deletes this menu's texts, then clears every product in the context, not only those in
-        /// this menu, then clears each combination before removing the combinations themselves.
+        /// Deletes this menu's texts, then clears each combination before removing the
+        /// combinations themselves.
         /// </summary>
         public void ClearMenu(SelrolioContext selrolioContext)
         {
             selrolioContext.LocalizedTexts.RemoveRange(Names);
-            foreach (var p in selrolioContext.Products)
-            {
-                p.ClearProduct(selrolioContext);
-            }
-
             foreach (var c in Combinations)
             {
                 c.ClearCombinationMenu(selrolioContext);

@@ -63,7 +63,8 @@ namespace Selrolio.Data.Configuration.Domain
             } 
         }
         /// <summary>
-        /// Name is null-checked but Details and Products are passed straight to RemoveRange.
+        /// Name is null-checked but Details is passed straight to RemoveRange; the products stay,
+        /// only their links to this combination go.
         /// </summary>
         public void ClearCombinationMenu(SelrolioContext selrolioContext)
         {
@@ -72,7 +73,7 @@ namespace Selrolio.Data.Configuration.Domain
                 selrolioContext.LocalizedTexts.RemoveRange(Name);
             }
             selrolioContext.CombinationDetails.RemoveRange(Details);
-            selrolioContext.Products.RemoveRange(Products);
+            Products.Clear();
         }
     }
 }
