@@ -78,7 +78,9 @@ namespace Update.Tests
             var combinationModel = MenuService.GetMenus().Single().Combinations.Single(m => m.Id == 21);
             Assert.Equal((13.5, 10), (combinationModel.Price, combinationModel.Products.Single().Id));
             Assert.Equal((200L, 200L), (SettingsService.GetTimestamp(), SettingsService.GetPubTimestamp()));
-            Assert.Equal("A propos", SettingsService.GetFirstSettings().About.Single().Text);
+            Assert.Equal("A propos 2", SettingsService.GetFirstSettings().About.Single().Text);
+            using (var c = new SelrolioContext())
+                Assert.Equal(new[] { 3, 4 }, c.Games.Select(g => g.Id).OrderBy(i => i));
             var ad = AdsService.GetAds().Single();
             Assert.Equal(("Pub 2", "ad two"), (ad.Title, File.ReadAllText(ad.MediaPath)));
             Assert.False(File.Exists(Tools.ToDataPath("pub.jpg")));

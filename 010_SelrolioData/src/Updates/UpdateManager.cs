@@ -436,10 +436,15 @@ namespace Selrolio.Data.Updates
                 settings = new Settings { About = new List<LocalizedText>() };
                 selrolioContext.Settings.Add(settings);
             }
-            
-            foreach (Games g in selrolioContext.Games)
+
+            // The dataset replaces the games and the about texts; an update without one keeps them.
+            if (dataSet != null)
             {
-                selrolioContext.Games.Remove(g);
+                foreach (Games g in selrolioContext.Games)
+                {
+                    selrolioContext.Games.Remove(g);
+                }
+                selrolioContext.LocalizedTexts.RemoveRange(settings.About);
             }
             InstallSettings(dataSet, settings, selrolioContext.Games, medias, timestamp, pubTimestamp, licenceKey, apiKey);
         }
