@@ -22,7 +22,7 @@ namespace Selrolio.Data.Updates
     /// </summary>
     public class UpdateWrapper : GenericAdminWrapper
     {
-        private string _apiUrl = ConfigurationManager.AppSettings["BackOfficeUrl"] ?? "https://service.example/api/";
+        private string _apiUrl = ConfigurationManager.AppSettings[BackOfficeApi.UrlSetting] ?? "https://service.example/api/";
 
         public RestClient RestClient { get; }
 
