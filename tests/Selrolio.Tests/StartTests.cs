@@ -23,7 +23,7 @@ namespace Selrolio.Tests
     /// exe holds only the Shell window). Mono cannot load the WPF controls and converters, nor the
     /// receipt printer (System.Printing), so those types are left out and a printer is composed in.
     /// </summary>
-    public class CompositionTests
+    public class StartTests
     {
         private class Printer : IPrinter
         {
