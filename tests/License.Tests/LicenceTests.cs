@@ -33,6 +33,11 @@ namespace License.Tests
             Assert.True(ready.Wait(10000));
         }
 
+        /// <summary>
+        /// Whether the stand-in printed a matching request; its output arrives asynchronously.
+        /// </summary>
+        public bool Saw(Func<string, bool> match) => SpinWait.SpinUntil(() => Requests.Any(match), 5000);
+
         public void Stop()
         {
             _process.Kill();
@@ -58,7 +63,7 @@ namespace License.Tests
             Assert.Null(response.ApiToken);
             Assert.False(check.Success);
             Assert.Equal(2, check.ErrorNumber);
-            Assert.Contains(_server.Requests, r => r.StartsWith("subscribe") && r.Contains("\"key\": \"TYPED-KEY\"") && r.Contains("\"unlimited\": \"true\""));
+            Assert.True(_server.Saw(r => r.StartsWith("subscribe") && r.Contains("\"key\": \"TYPED-KEY\"") && r.Contains("\"unlimited\": \"true\"")));
 
             // The launcher's account screen: error 2 is shown as an invalid key, the demo limits stay.
             var launcher = LicenseManager.SubscribeTo<LauncherV2Rights>("TYPED-KEY", AppId.LauncherV2);
@@ -79,7 +84,7 @@ namespace License.Tests
             var rights = LicenseManager.CheckRights<LauncherV2Rights>();
             Assert.False(rights.Success);
             Assert.Equal(2, rights.ErrorNumber);
-            Assert.Contains(_server.Requests, r => r.StartsWith("check") && r.Contains("\"key\": \"STORED-KEY\"") && r.Contains("\"app\": \"LauncherV2\""));
+            Assert.True(_server.Saw(r => r.StartsWith("check") && r.Contains("\"key\": \"STORED-KEY\"") && r.Contains("\"app\": \"LauncherV2\"")));
             Assert.True(Utils.CheckAndDeleteLauncherV2Key());
             Assert.Equal(string.Empty, Utils.DecryptAndGetLauncherV2Key());
             var demo = LauncherV2Rights.GetDefault();
@@ -99,14 +104,14 @@ namespace License.Tests
             // Selrolio's UnSubscribeLicense.
             var selrolio = LicenseManager.UnSubscribeTo<RestoMenuRights>("OLD-KEY");
             Assert.False(selrolio.Success);
-            Assert.Contains(_server.Requests, r => r.StartsWith("unsubscribe") && r.Contains("\"key\": \"OLD-KEY\""));
+            Assert.True(_server.Saw(r => r.StartsWith("unsubscribe") && r.Contains("\"key\": \"OLD-KEY\"")));
 
             // The account screen: error 2 (not 5), so the stored key stays.
             Assert.True(Utils.SaveAndEncryptLauncherV2Key("KEPT-KEY", 20, 8));
             var launcher = LicenseManager.UnSubscribeTo<LauncherV2Rights>(AppId.LauncherV2);
             Assert.False(launcher.Success);
             Assert.Equal(2, launcher.ErrorNumber);
-            Assert.Contains(_server.Requests, r => r.StartsWith("unsubscribe") && r.Contains("\"key\": \"KEPT-KEY\""));
+            Assert.True(_server.Saw(r => r.StartsWith("unsubscribe") && r.Contains("\"key\": \"KEPT-KEY\"")));
             Assert.Equal("KEPT-KEY", Utils.DecryptAndGetLauncherV2Key());
             Utils.CheckAndDeleteLauncherV2Key();
         }
