@@ -107,6 +107,10 @@ namespace Selrolio.Core
 
                         }
                         return;
+                    case ESpecialKey.Escape:
+                    case ESpecialKey.Numbers:
+                        // The keyboard handles these itself; the password gets nothing.
+                        return;
                     default:
                         // Any other special key throws.
                         throw new ArgumentOutOfRangeException();
