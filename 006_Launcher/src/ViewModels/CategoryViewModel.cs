@@ -8,10 +8,9 @@ using System.Xml.Linq;
 using Norbezo.Localization;
 using Norbezo.Models;
 using Norbezo.ViewModels;
-using Launcher.DataManager;
+using Launcher.Core.DataManagers;
 using Launcher.Models;
-using Launcher.Properties;
-using Launcher.Views;
+using Resources = Launcher.Core.Resources.LocalizableStrings;
 
 namespace Launcher.ViewModels
 {
@@ -220,25 +219,25 @@ namespace Launcher.ViewModels
         #region Helpers
 
         /// <summary>
-        /// Reads only the EN, DE, FR and ES child elements; Add throws if the same language is
-        /// already present, so call this once per model.
+        /// Reads the French, English, German and Italian child elements; Add throws if the same
+        /// language is already present, so call this once per model.
         /// </summary>
         public void GetLocalizedName(XElement currentXElement)
         {
-            if (currentXElement.Elements(ELanguage.EN.ToString()).FirstOrDefault() != null)
-                Model.LocalizedName.Add(ELanguage.EN, currentXElement.Elements(ELanguage.EN.ToString()).FirstOrDefault().Value);
+            if (currentXElement.Elements(ELanguage.English.ToString()).FirstOrDefault() != null)
+                Model.LocalizedName.Add(ELanguage.English, currentXElement.Elements(ELanguage.English.ToString()).FirstOrDefault().Value);
 
 
-            if (currentXElement.Elements(ELanguage.DE.ToString()).FirstOrDefault() != null)
-                Model.LocalizedName.Add(ELanguage.DE, currentXElement.Elements(ELanguage.DE.ToString()).FirstOrDefault().Value);
+            if (currentXElement.Elements(ELanguage.German.ToString()).FirstOrDefault() != null)
+                Model.LocalizedName.Add(ELanguage.German, currentXElement.Elements(ELanguage.German.ToString()).FirstOrDefault().Value);
 
 
-            if (currentXElement.Elements(ELanguage.FR.ToString()).FirstOrDefault() != null)
-                Model.LocalizedName.Add(ELanguage.FR, currentXElement.Elements(ELanguage.FR.ToString()).FirstOrDefault().Value);
+            if (currentXElement.Elements(ELanguage.French.ToString()).FirstOrDefault() != null)
+                Model.LocalizedName.Add(ELanguage.French, currentXElement.Elements(ELanguage.French.ToString()).FirstOrDefault().Value);
 
 
-            if (currentXElement.Elements(ELanguage.ES.ToString()).FirstOrDefault() != null)
-                Model.LocalizedName.Add(ELanguage.ES, currentXElement.Elements(ELanguage.ES.ToString()).FirstOrDefault().Value);
+            if (currentXElement.Elements(ELanguage.Italian.ToString()).FirstOrDefault() != null)
+                Model.LocalizedName.Add(ELanguage.Italian, currentXElement.Elements(ELanguage.Italian.ToString()).FirstOrDefault().Value);
         }
 
         public void OnApplicationNavigation(EDirection eDirection)

@@ -6,10 +6,11 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Threading;
 using Norbezo.Models;
-using Launcher.Core;
+using Launcher.Core.DataManagers;
+using Norbezo.Utils;
 using Launcher.Models;
 using Launcher.ViewModels;
-using LoopPanel;
+using Norbezo.UiElements.Panels;
 using Touch = System.Windows.Input.Touch;
 
 namespace Launcher.Views
@@ -21,7 +22,7 @@ namespace Launcher.Views
         /// <summary>
         /// Resolved in OnLoad. Stays null until then.
         /// </summary>
-        public LoopPanel.LoopPanel LoopPanel;
+        public Norbezo.UiElements.Panels.LoopPanel LoopPanel;
         /// <summary>
         /// Drag pixels are divided by this to get offset units, and one unit is one item. A
         /// 400-pixel drag moves the carousel by one application.
@@ -58,7 +59,7 @@ namespace Launcher.Views
 
         /// <summary>
         /// Set false at the start of each gesture and true once the cumulative drag passes
-        /// App.TapTolerance. Tap handlers act only while it is false.
+        /// DataWrapper.TapTolerance. Tap handlers act only while it is false.
         /// </summary>
         public bool _hasMoved = true; 
         #endregion
@@ -99,7 +100,7 @@ namespace Launcher.Views
                     {
                         if (ViewModel.SelectionState == ESelectionState.Selected)
                         {
-                            ViewModel.CurrentApplication.SelectionState = ViewModel.VisualState == EViewState.Horizontal
+                            ViewModel.CurrentApplication.SelectionState = ViewModel.VisualState == EVisualState.Line
                                 ? ESelectionState.Selected
                                 : ESelectionState.Normal;
                         }
@@ -111,7 +112,7 @@ namespace Launcher.Views
                     ViewModel.ApplicationNavigationRequested += OnApplicationNavigationRequested;
                 }
             }));
-            LoopPanel.LoopPanel lp = Utils.GetChildOfType<LoopPanel.LoopPanel>(ApplicationsItemsControl);
+            var lp = ApplicationsItemsControl.GetChildOfType<Norbezo.UiElements.Panels.LoopPanel>();
             if (lp != null)
             {
                 LoopPanel = lp;
@@ -173,7 +174,7 @@ namespace Launcher.Views
             {
                 // Compares the cumulative totals saved by the previous delta event. Parallel.For
                 // runs on pool threads, so each flag change is queued to the dispatcher.
-                if (_deltaManipulationX > App.TapTolerance||_deltaManipulationY > App.TapTolerance)
+                if (_deltaManipulationX > DataWrapper.TapTolerance||_deltaManipulationY > DataWrapper.TapTolerance)
                 {
                     Parallel.For(0, ViewModel.Applications.Count, 
                         index =>
@@ -206,7 +207,7 @@ namespace Launcher.Views
 
             _deltaManipulationX = Math.Abs(e.CumulativeManipulation.Translation.X);
             _deltaManipulationY = Math.Abs(e.CumulativeManipulation.Translation.Y);
-            if (_deltaManipulationX > App.TapTolerance || _deltaManipulationY > App.TapTolerance)
+            if (_deltaManipulationX > DataWrapper.TapTolerance || _deltaManipulationY > DataWrapper.TapTolerance)
             {
                 _hasMoved = true;
             }
@@ -266,7 +267,7 @@ namespace Launcher.Views
                                                     LoopPanel.Offset = index + _originOffset;
                                                     _isTouchedItem = false;
                                                 };
-            LoopPanel.BeginAnimation(LoopingListBox.OffsetProperty, animation);
+            LoopPanel.BeginAnimation(Norbezo.UiElements.Panels.LoopPanel.OffsetProperty, animation);
             // Selection changes immediately, not when the animation ends.
             _previousSelectedItem = _selectedItem;
             _selectedItem = index;
@@ -296,7 +297,7 @@ namespace Launcher.Views
         /// </summary>
         public void ChangeUi()
         {
-            if (ViewModel.SelectionState == ESelectionState.Selected&&ViewModel.VisualState == EViewState.Horizontal)
+            if (ViewModel.SelectionState == ESelectionState.Selected&&ViewModel.VisualState == EVisualState.Line)
             {
                 ViewModel.CurrentApplication = ViewModel.Applications[_selectedItem];
                 ViewModel.CurrentApplication.SelectionState = ESelectionState.Selected;
@@ -322,7 +323,7 @@ namespace Launcher.Views
                                        {
                                            LoopPanel.Offset = targetedOffset;
                                        };
-            LoopPanel.BeginAnimation(LoopingListBox.OffsetProperty, animation);
+            LoopPanel.BeginAnimation(Norbezo.UiElements.Panels.LoopPanel.OffsetProperty, animation);
         }
 
         /// <summary>
@@ -336,7 +337,7 @@ namespace Launcher.Views
                 return;
             if (!_hasMoved)
             {
-                if (ViewModel.VisualState == EViewState.Horizontal)
+                if (ViewModel.VisualState == EVisualState.Line)
                 {
                     int index = ViewModel.Applications.IndexOf((sender as ApplicationView).ViewModel);
                     if (index != _selectedItem)
@@ -362,7 +363,7 @@ namespace Launcher.Views
                 return;
             if (!_hasMoved)
             {
-                if (ViewModel.VisualState == EViewState.Horizontal)
+                if (ViewModel.VisualState == EVisualState.Line)
                 {
                     int index = ViewModel.Applications.IndexOf((sender as ApplicationView).ViewModel);
                     if (index != _selectedItem)

@@ -15,11 +15,10 @@ using Norbezo.VirtualKeyboard.ViewModel;
 using Bellabex.LicenseCheck;
 using Bellabex.LicenseCheck.Rights;
 using IWshRuntimeLibrary;
-using Launcher.Core.Models;
-using Launcher.Core.ViewModels;
+using Launcher.Models;
+using Launcher.ViewModels;
 using File = System.IO.File;
 using NLog;
-using Culture = Launcher.Core.Properties;
 
 namespace Launcher.Core.DataManagers
 {
@@ -307,9 +306,10 @@ namespace Launcher.Core.DataManagers
             }
             else
             {
-                // The new category is given no id here. Each application whose category is not
-                // listed in category.xml therefore gets a category of its own.
+                // The new category takes the application's category id, so the other applications
+                // of that id join it and it can be saved.
                 var newCategory = new CategoryViewModel();
+                newCategory.Model.CategoryId = category;
                 newCategory.Applications.Add(currentApplicationViewModel);
                 categoriesViewModel.Add(newCategory);
             }
@@ -554,12 +554,7 @@ namespace Launcher.Core.DataManagers
                         // carry it, the last one wins. DefaultLanguage follows the same value.
                         if (xe.Descendants(AvailableLanguagesTag).Descendants().ElementAt(i).HasAttributes)
                         {
-                            GlobalSettings.Instance.CurrentLanguage =
-                                xe.Descendants(AvailableLanguagesTag)
-                                    .Descendants()
-                                    .ElementAt(i)
-                                    .Attribute(DefaultLanguageTag)
-                                    .Value.GetLanguage();
+                            GlobalSettings.Instance.CurrentLanguage = GlobalSettings.Instance.AvailableLanguages[i];
                             GlobalSettings.Instance.DefaultLanguage = GlobalSettings.Instance.CurrentLanguage;
                         }
                     }

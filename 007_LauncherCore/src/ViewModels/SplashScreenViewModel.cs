@@ -10,17 +10,21 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
+using System.Configuration;
 using System.IO;
 using System.Net;
 using System.Threading.Tasks;
 using System.Windows;
+using LicenseManager = Bellabex.LicenseCheck.LicenseManager;
 
 namespace Launcher.Core.ViewModels
 {
     public class SplashScreenViewModel : AbstractSplashScreenViewModel
     {
         public static string PackageId = "Launcher";
-        public static string DefaultDirectory = (new FileInfo(Environment.GetFolderPath(Environment.SpecialFolder.ProgramFiles)) + "\\Bellabex\\");
+        public static string DefaultDirectory = Environment.GetFolderPath(Environment.SpecialFolder.ProgramFiles) + "\\Bellabex\\";
+        // Where the demo content (.dym packages) is downloaded from (setting DemoDownloadUrl).
+        private static readonly string DownloadUrl = ConfigurationManager.AppSettings["DemoDownloadUrl"] ?? "http://downloads.vendor.example/";
         public SplashScreenViewModel() : base()
         {
             _welcomeText = "Bonjour";
@@ -33,7 +37,7 @@ namespace Launcher.Core.ViewModels
         public override void Initialize()
         {
             LicenseKey = Bellabex.LicenseCheck.Utils.DecryptAndGetLauncherV2Key(); 
-            Connected = Common.CheckForInternetConnection();
+            Connected = Common.CheckInternetConnection();
             KeyNeeded = false;
             DownloadPossible = false;
             IsLoading = false;
@@ -58,7 +62,7 @@ namespace Launcher.Core.ViewModels
             if (!Directory.Exists(DefaultDirectory + "SpecialEffects"))
             {
                 string tempFolder = Path.Combine(Path.GetTempPath(), PackageId);
-                Tuple<Uri, string> item = new Tuple<Uri, string>(new Uri("http://downloads.vendor.example/specialeffects.dym"), tempFolder + "\\specialeffects.dym");
+                Tuple<Uri, string> item = new Tuple<Uri, string>(new Uri(DownloadUrl + "specialeffects.dym"), tempFolder + "\\specialeffects.dym");
 
                 using (WebClient client = new WebClient())
                 {
@@ -119,19 +123,19 @@ namespace Launcher.Core.ViewModels
             Queue<Tuple<Uri, string>> itemToDownload = new Queue<Tuple<Uri, string>>();
             if (!Directory.Exists(DefaultDirectory + "Weather"))
             {
-                itemToDownload.Enqueue(new Tuple<Uri, string>(new Uri("http://downloads.vendor.example/weather.dym"), Path.Combine(Path.GetTempPath(), PackageId) + "\\weather.dym"));
+                itemToDownload.Enqueue(new Tuple<Uri, string>(new Uri(DownloadUrl + "weather.dym"), Path.Combine(Path.GetTempPath(), PackageId) + "\\weather.dym"));
 
             }
 
             if (!Directory.Exists(DefaultDirectory + "BookReader"))
             {
-                itemToDownload.Enqueue(new Tuple<Uri, string>(new Uri("http://downloads.vendor.example/bookreader.dym"), Path.Combine(Path.GetTempPath(), PackageId) + "\\bookreader.dym"));
+                itemToDownload.Enqueue(new Tuple<Uri, string>(new Uri(DownloadUrl + "bookreader.dym"), Path.Combine(Path.GetTempPath(), PackageId) + "\\bookreader.dym"));
 
             }
 
             if (!Directory.Exists(DefaultDirectory + "ImageViewer"))
             {
-                itemToDownload.Enqueue(new Tuple<Uri, string>(new Uri("http://downloads.vendor.example/imageviewer.dym"), Path.Combine(Path.GetTempPath(), PackageId) + "\\imageviewer.dym"));
+                itemToDownload.Enqueue(new Tuple<Uri, string>(new Uri(DownloadUrl + "imageviewer.dym"), Path.Combine(Path.GetTempPath(), PackageId) + "\\imageviewer.dym"));
             }
 
             using (WebClient client = new WebClient())

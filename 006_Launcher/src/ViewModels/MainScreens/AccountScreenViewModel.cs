@@ -6,12 +6,12 @@ using Norbezo.ViewModels;
 using Bellabex.LicenseCheck;
 using Bellabex.LicenseCheck.Models;
 using Bellabex.LicenseCheck.Rights;
-using Launcher.DataManager;
+using Launcher.Core.DataManagers;
 using Launcher.Models;
-using Launcher.Properties;
+using Resources = Launcher.Core.Resources.LocalizableStrings;
 using Launcher.ViewModels.UiElements.Buttons;
 using Launcher.Views;
-using Microsoft.Practices.Prism.Commands;
+using Prism.Commands;
 
 namespace Launcher.ViewModels.MainScreens
 {

@@ -8,13 +8,13 @@ using System.Windows.Input;
 using System.Windows.Threading;
 using Norbezo.Models;
 using Norbezo.ViewModels;
-using Launcher.DataManager;
+using Launcher.Core.DataManagers;
 using Launcher.Models;
-using Launcher.Properties;
+using Resources = Launcher.Core.Resources.LocalizableStrings;
 using Launcher.ViewModels.UiElements;
 using Launcher.ViewModels.UiElements.Buttons;
-using Launcher.Views;
-using Microsoft.Practices.Prism.Commands;
+using Norbezo.UiElements;
+using Prism.Commands;
 
 namespace Launcher.ViewModels.MainScreens
 {
@@ -143,7 +143,7 @@ namespace Launcher.ViewModels.MainScreens
         /// </summary>
         private void OnDeleteAll()
         {
-            MessageBoxResult result = LauncherMessageBox.Show(Resources.MessageBox_Categorie, Resources.MessageBox_Title, MessageBoxButton.YesNo);
+            MessageBoxResult result = DymMessageBox.Show(Resources.MessageBox_Categorie, Resources.MessageBox_Title, MessageBoxButton.YesNo);
 
             if (result == MessageBoxResult.Yes)
             {
@@ -256,6 +256,7 @@ namespace Launcher.ViewModels.MainScreens
                 });
                  
                 EditorViewModel.CurrentApplication = null;
+                EditorViewModel.GetData();
 
                 if (Categories.Count > 0)
                 {

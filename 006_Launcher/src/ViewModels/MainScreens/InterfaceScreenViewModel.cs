@@ -5,11 +5,12 @@ using System.Windows.Input;
 using Norbezo.Models;
 using Norbezo.ViewModels;
 using Launcher.Core.Helpers;
-using Launcher.Events;
+using Launcher.Core.Events;
 using Launcher.Models;
-using Launcher.Views;
-using Microsoft.Practices.Prism.Commands;
-using Launcher.Properties;
+using Norbezo.Extensions;
+using DataManager = Launcher.Core.DataManagers;
+using Prism.Commands;
+using Resources = Launcher.Core.Resources.LocalizableStrings;
 using MessageBox = System.Windows.MessageBox;
 using OpenFileDialog = Microsoft.Win32.OpenFileDialog;
 using System.Windows.Media;
@@ -221,7 +222,7 @@ namespace Launcher.ViewModels.MainScreens
                 solidColorBrush = (SolidColorBrush)converter.ConvertFrom("#FF8bc24c");
                 msg = Resources.Save_Success;
             }
-            App.EventAggregator.GetEvent<PopupEvent>().Publish(new PopupEventArgs
+            LauncherAggregator.Instance.GetEvent<PopupEvent>().Publish(new PopupEventArgs
             {
                 Message = msg,
                 Background = solidColorBrush,

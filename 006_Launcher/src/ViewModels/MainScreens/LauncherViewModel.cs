@@ -1,10 +1,10 @@
 using Norbezo.Models;
 using Norbezo.ViewModels;
-using Launcher.DataManager;
+using Launcher.Core.DataManagers;
 using Launcher.Models;
-using Launcher.Properties;
+using Resources = Launcher.Core.Resources.LocalizableStrings;
 using Launcher.Views;
-using Microsoft.Practices.Prism.Commands;
+using Prism.Commands;
 using System;
 using System.Collections.ObjectModel;
 using System.Linq;

@@ -4,10 +4,11 @@ using System.Threading.Tasks;
 using System.Windows.Input;
 using System.Windows.Media;
 using Norbezo.Models;
-using Launcher.DataManager;
-using Launcher.Events;
+using Launcher.Core.DataManagers;
+using Launcher.Core.Events;
+using Launcher.Core.Resources;
 using Launcher.Models;
-using Microsoft.Practices.Prism.Commands;
+using Prism.Commands;
 using ThreadState = System.Threading.ThreadState;
 
 namespace Launcher.ViewModels.MainScreens
@@ -108,7 +109,7 @@ namespace Launcher.ViewModels.MainScreens
             if (!CanSave(out args))
             {
                 args.Background = (SolidColorBrush) new BrushConverter().ConvertFrom("#99FFFFFF");
-                App.EventAggregator.GetEvent<PopupEvent>().Publish(args);
+                LauncherAggregator.Instance.GetEvent<PopupEvent>().Publish(args);
                 return;
             }
             Save();
@@ -151,12 +152,12 @@ namespace Launcher.ViewModels.MainScreens
                                       // dispatcher.
                                       System.Windows.Application.Current.Dispatcher.Invoke(new Action(() =>
                                           {
-                                              App.EventAggregator.GetEvent<PopupEvent>().Publish(
+                                              LauncherAggregator.Instance.GetEvent<PopupEvent>().Publish(
                                    new PopupEventArgs
                                        {
                                            ActiveTime = 3,
                                            Background = (SolidColorBrush) new BrushConverter().ConvertFrom("#99FFFFFF"),
-                                           Message = Properties.Resources.AppSave_Success
+                                           Message = LocalizableStrings.AppSave_Success
                                        });
                                               if (CloseSetting != null)
                                                   CloseSetting(this, new EventArgs());

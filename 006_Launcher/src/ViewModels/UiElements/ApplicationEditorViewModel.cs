@@ -5,14 +5,14 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Input;
 using Norbezo.ViewModels;
-using Launcher.DataManager;
-using Launcher.Events;
-using Launcher.Models.ApplicationModel;
-using Launcher.Views;
-using Microsoft.Practices.Prism.Commands;
+using Launcher.Core.DataManagers;
+using Launcher.Core.Events;
+using Launcher.Models;
+using Norbezo.UiElements;
+using Prism.Commands;
 using Microsoft.Win32;
 using System.Windows.Media;
-using Launcher.Properties;
+using Resources = Launcher.Core.Resources.LocalizableStrings;
 
 namespace Launcher.ViewModels.UiElements
 {
@@ -138,7 +138,7 @@ namespace Launcher.ViewModels.UiElements
         private void OnDelete()
         {
 
-            if (LauncherMessageBox.Show(Resources.MessageBox_Application, Resources.MessageBox_Title,MessageBoxButton.YesNo)==MessageBoxResult.Yes)
+            if (DymMessageBox.Show(Resources.MessageBox_Application, Resources.MessageBox_Title,MessageBoxButton.YesNo)==MessageBoxResult.Yes)
             {
                 DataWrapper.DeleteApplication(CurrentApplication);
                 CurrentApplication = null;
@@ -179,7 +179,7 @@ namespace Launcher.ViewModels.UiElements
                 DescrNotFilled = string.IsNullOrEmpty(CurrentApplication.Model.Description);
                 ExeNotFilled = string.IsNullOrEmpty(CurrentApplication.Model.AppPath);
             }
-            App.EventAggregator.GetEvent<PopupEvent>().Publish(new PopupEventArgs
+            LauncherAggregator.Instance.GetEvent<PopupEvent>().Publish(new PopupEventArgs
             {
                 Message = msg,
                 Background = solidColorBrush,

@@ -1,7 +1,7 @@
 using System;
 using Norbezo.Models;
 using Launcher.Models;
-using Microsoft.Practices.Prism.Commands;
+using Prism.Commands;
 
 namespace Launcher.ViewModels.UiElements
 {

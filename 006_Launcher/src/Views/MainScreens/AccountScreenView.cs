@@ -6,6 +6,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Threading;
 // Project
+using Launcher.Core.DataManagers;
 using Launcher.ViewModels.MainScreens;
 
 #endregion
@@ -31,7 +32,7 @@ namespace Launcher.Views.MainScreens
         {
             InitializeComponent();
 
-            VersionRun.Text = "V " + App.Version;
+            VersionRun.Text = "V " + DataWrapper.Version;
 
             // Deferred to Loaded priority so a DataContext set after construction is in place
             // before the licence check.

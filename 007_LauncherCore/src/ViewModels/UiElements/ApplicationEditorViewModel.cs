@@ -14,6 +14,7 @@ using Prism.Commands;
 using Microsoft.Win32;
 using System.Windows.Threading;
 using Launcher.Core.Resources;
+using Launcher.ViewModels;
 
 namespace Launcher.Core.ViewModels.UiElements
 {

@@ -1,7 +1,7 @@
 using Norbezo.Models;
 using Norbezo.ViewModels;
 using Launcher.Models;
-using Microsoft.Practices.Prism.Commands;
+using Prism.Commands;
 
 namespace Launcher.ViewModels.UiElements.Buttons
 {

@@ -1,0 +1,10 @@
+namespace Norbezo.Models
+{
+    public enum EDirection
+    {
+        Left,
+        Right,
+        Up,
+        Down
+    }
+}

@@ -1,0 +1,9 @@
+namespace Norbezo.Models
+{
+    public enum ESelectionState
+    {
+        Normal,
+        Selected,
+        Disselected
+    }
+}

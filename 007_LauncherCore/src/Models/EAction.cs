@@ -1,0 +1,10 @@
+namespace Launcher.Models
+{
+    public enum EAction
+    {
+        Reboot,
+        Shutdown,
+        CloseApp,
+        OpenSetting
+    }
+}

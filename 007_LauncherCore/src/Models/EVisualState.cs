@@ -1,0 +1,8 @@
+namespace Launcher.Models
+{
+    public enum EVisualState
+    {
+        Line,
+        Grid
+    }
+}
