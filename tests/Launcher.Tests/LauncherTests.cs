@@ -70,7 +70,8 @@ namespace Launcher.Tests
         public void Dispose()
         {
             Directory.Delete(_temp, true);
-            if (Directory.Exists(Data)) Directory.Delete(Data, true);
+            if (Directory.Exists(Data)) Directory.Delete(Path.GetDirectoryName(Path.GetDirectoryName(Data)), true);
+            if (Directory.Exists(Path.Combine(Path.GetTempPath(), "Launcher"))) Directory.Delete(Path.Combine(Path.GetTempPath(), "Launcher"), true);
         }
 
         private string TempFile(string name, string content)
@@ -174,9 +175,18 @@ namespace Launcher.Tests
             DataWrapper.SaveConfiguration();
             DataWrapper.LoadConfiguration();
 
+            // The application settings screen selects the first category; touching an application
+            // opens it in the editor, whose category chooser lists every category.
             var categories = DataWrapper.CategoryViewModels;
+            var settings = new ApplicationSettingViewModel();
+            settings.GetData();
+            Assert.Same(categories[0], settings.CurrentCategory);
+            Assert.Same(categories, settings.EditorViewModel.Categories);
+            categories[0].Applications[0].ButtonViewModel.TouchCommand.Execute(null);
+            Assert.Same(categories[0].Applications[0], settings.EditorViewModel.CurrentApplication);
+
             categories[0].Model.Name = "Jeux de plateau";
-            var go = categories[0].Applications[0].Model;
+            var go = settings.EditorViewModel.CurrentApplication.Model;
             go.Name = "Jeu de go";
             // New pictures (Mono's folder names mix separators, so the kept-in-place branch misfires here).
             go.PictureLinePath = TempFile("new-line.png", "new line");
