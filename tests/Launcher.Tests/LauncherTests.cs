@@ -9,6 +9,7 @@ using System.Threading;
 using Bellabex.LicenseCheck;
 using Launcher.Core.DataManagers;
 using Launcher.Core.Resources;
+using Launcher.Core.ViewModels;
 using Launcher.ViewModels;
 using Launcher.ViewModels.MainScreens;
 using Norbezo.Extensions;
@@ -263,6 +264,34 @@ namespace Launcher.Tests
             Assert.Equal(LocalizableStrings.Licence_ErrorInvalide, account.LicenseStatus);
             Assert.False(DataWrapper.LicenseActive);
             Assert.Equal(string.Empty, Utils.DecryptAndGetLauncherV2Key());
+        }
+
+        [Fact]
+        public void DemoContentIsDownloadedUnpackedAndLoaded()
+        {
+            // The package's data folder is an application folder as the launcher writes it.
+            DataWrapper.LoadConfiguration();
+            DataWrapper.CategoryViewModels.Add(Category("demo", "Effets", "Effects", App("fx", "Effets speciaux", "Special effects")));
+            DataWrapper.SaveConfiguration();
+            var package = Path.Combine(_servers.DemoRoot, "specialeffects");
+            Directory.CreateDirectory(Path.Combine(package, "app"));
+            File.WriteAllText(Path.Combine(package, "app", "effects.exe"), "program");
+            Directory.Move(Data + "fx", Path.Combine(package, "data"));
+            File.Delete(Data + "category.xml");
+            if (Directory.Exists(Path.Combine(Path.GetTempPath(), "Launcher"))) Directory.Delete(Path.Combine(Path.GetTempPath(), "Launcher"), true);
+
+            SplashScreenViewModel.DefaultDirectory = _temp + "/";
+            new SplashScreenViewModel().OnLaunchCompleted();
+            Assert.True(WaitFor(() => File.Exists(Path.Combine(_temp, "SpecialEffects", "effects.exe"))));
+            DataWrapper.LoadConfiguration();
+            var effects = Assert.Single(DataWrapper.CategoryViewModels);
+            Assert.Equal("Effets speciaux", Assert.Single(effects.Applications).Model.Name);
+
+            // Its category, missing from category.xml, is kept under its id once named.
+            effects.Model.Name = "Effets";
+            DataWrapper.SaveConfiguration();
+            DataWrapper.LoadConfiguration();
+            Assert.Equal("Effets", Assert.Single(DataWrapper.CategoryViewModels).Model.Name);
         }
 
         [Fact]
