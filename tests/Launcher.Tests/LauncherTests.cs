@@ -71,7 +71,7 @@ namespace Launcher.Tests
         public void Dispose()
         {
             Directory.Delete(_temp, true);
-            if (Directory.Exists(Data)) Directory.Delete(Path.GetDirectoryName(Path.GetDirectoryName(Data)), true);
+            if (Directory.Exists(Data)) Directory.Delete(Data, true);
             if (Directory.Exists(Path.Combine(Path.GetTempPath(), "Launcher"))) Directory.Delete(Path.Combine(Path.GetTempPath(), "Launcher"), true);
         }
 
