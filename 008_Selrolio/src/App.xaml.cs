@@ -4,7 +4,6 @@ using System.Globalization;
 using System.Net.NetworkInformation;
 using System.Windows;
 using System.Windows.Threading;
-using AutoMapper;
 using Selrolio.Core.Localization;
 using Selrolio.Data.Configuration.Context;
 using Selrolio.Data.Configuration.Domain;
@@ -12,7 +11,6 @@ using Selrolio.Data.Configuration.Models;
 using Selrolio.Common.Helpers;
 using Norbezo.Statistics;
 using Norbezo.Utils;
-using Bellabex.Modules.Ads.Model;
 using Bellabex.Modules.SplashScreen.Models;
 using Bellabex.Modules.SplashScreen.Views;
 using NLog;
@@ -88,29 +86,7 @@ namespace Selrolio
 			splashScreen.Show();
 
 			// Maps must exist before ViewModel.Initialize, which may map loaded entities.
-			Mapper.Initialize(cfg =>
-			{
-				cfg.CreateMap<Category, CategoryModel>();
-				cfg.CreateMap<LocalizedText, LocalizedTextModel>();
-				cfg.CreateMap<Option, OptionModel>();
-				cfg.CreateMap<OptionValue, OptionValueModel>();
-				cfg.CreateMap<Product, ProductModel>();
-				cfg.CreateMap<Menu, MenuModel>();
-				cfg.CreateMap<Settings, SettingsModel>();
-				cfg.CreateMap<MenuCombination, MenuCombinationModel>();
-				cfg.CreateMap<CombinationDetails, CombinationDetailsModel>();
-				cfg.CreateMap<Games, GamesModel>();
-				cfg.CreateMap<Ad, AdsModel>();
-				cfg.CreateMap<OptionCombination, OptionCombinationModel>();
-				cfg.CreateMap<ProductOptionDetail, ProductOptionDetailModel>();
-				// PreserveReferences keeps cyclic entity graphs (for example product to option and
-				// back) from recursing during mapping.
-				cfg.ForAllMaps((t, c) =>
-				{
-					c.PreserveReferences();
-					t.PreserveReferences = true;
-				});
-			});
+			ModelMaps.Initialize();
 			splashScreen.ViewModel.Initialize();
 			// Statistics are keyed by this machine's MAC address and name, and recorded only once
 			// the splash screen asks to launch.

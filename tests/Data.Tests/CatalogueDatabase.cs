@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Data.Entity;
 using System.IO;
-using AutoMapper;
 using Bellabex.Modules.Ads.Model;
 using Selrolio.Data.Configuration.Context;
 using Selrolio.Data.Configuration.Domain;
@@ -28,28 +27,7 @@ namespace Data.Tests
             Directory.CreateDirectory(folder);
             AppDomain.CurrentDomain.SetData("DataDirectory", folder);
             Database.SetInitializer(new DropCreateDatabaseIfModelChanges<SelrolioContext>());
-            // The maps of 008_Selrolio/src/App.xaml.cs (LaunchSplashScreen).
-            Mapper.Initialize(cfg =>
-            {
-                cfg.CreateMap<Category, CategoryModel>();
-                cfg.CreateMap<LocalizedText, LocalizedTextModel>();
-                cfg.CreateMap<Option, OptionModel>();
-                cfg.CreateMap<OptionValue, OptionValueModel>();
-                cfg.CreateMap<Product, ProductModel>();
-                cfg.CreateMap<Menu, MenuModel>();
-                cfg.CreateMap<Settings, SettingsModel>();
-                cfg.CreateMap<MenuCombination, MenuCombinationModel>();
-                cfg.CreateMap<CombinationDetails, CombinationDetailsModel>();
-                cfg.CreateMap<Games, GamesModel>();
-                cfg.CreateMap<Ad, AdsModel>();
-                cfg.CreateMap<OptionCombination, OptionCombinationModel>();
-                cfg.CreateMap<ProductOptionDetail, ProductOptionDetailModel>();
-                cfg.ForAllMaps((t, c) =>
-                {
-                    c.PreserveReferences();
-                    t.PreserveReferences = true;
-                });
-            });
+            ModelMaps.Initialize();
 
             using (var c = new SelrolioContext())
             {

@@ -3,7 +3,6 @@ using System.Data.Entity;
 using System.Diagnostics;
 using System.IO;
 using System.Threading;
-using AutoMapper;
 using Bellabex.Modules.Ads.Model;
 using Selrolio.Common.Helpers;
 using Selrolio.Data.Configuration.Context;
@@ -22,8 +21,7 @@ namespace Update.Tests
     {
         private Process _process;
         private readonly string _folder = Path.Combine(Path.GetTempPath(), "selrolio-update-tests-" + Guid.NewGuid());
-        private static readonly string Bellabex = Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) + "\\Bellabex";
-        private readonly string _created = !Directory.Exists(Bellabex) ? Bellabex : !Directory.Exists(Tools.GetDataDirectory()) ? Tools.GetDataDirectory() : null;
+        private readonly string _created = !Directory.Exists(Tools.GetDataDirectory()) ? Tools.GetDataDirectory() : null;
 
         public BackOffice()
         {
@@ -33,28 +31,7 @@ namespace Update.Tests
             Serve("first.json");
             AppDomain.CurrentDomain.SetData("DataDirectory", _folder);
             Database.SetInitializer(new DropCreateDatabaseIfModelChanges<SelrolioContext>());
-            // The maps of 008_Selrolio/src/App.xaml.cs (LaunchSplashScreen).
-            Mapper.Initialize(cfg =>
-            {
-                cfg.CreateMap<Category, CategoryModel>();
-                cfg.CreateMap<LocalizedText, LocalizedTextModel>();
-                cfg.CreateMap<Option, OptionModel>();
-                cfg.CreateMap<OptionValue, OptionValueModel>();
-                cfg.CreateMap<Product, ProductModel>();
-                cfg.CreateMap<Menu, MenuModel>();
-                cfg.CreateMap<Settings, SettingsModel>();
-                cfg.CreateMap<MenuCombination, MenuCombinationModel>();
-                cfg.CreateMap<CombinationDetails, CombinationDetailsModel>();
-                cfg.CreateMap<Games, GamesModel>();
-                cfg.CreateMap<Ad, AdsModel>();
-                cfg.CreateMap<OptionCombination, OptionCombinationModel>();
-                cfg.CreateMap<ProductOptionDetail, ProductOptionDetailModel>();
-                cfg.ForAllMaps((t, c) =>
-                {
-                    c.PreserveReferences();
-                    t.PreserveReferences = true;
-                });
-            });
+            ModelMaps.Initialize();
             Start();
         }
 
