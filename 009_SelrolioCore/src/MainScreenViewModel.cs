@@ -16,6 +16,7 @@ using Selrolio.Common.Helpers;
 using Selrolio.Core.Cart;
 using Selrolio.Core.Mediator;
 using Selrolio.Core.ViewModels.Buttons;
+using Selrolio.Core.ViewModels.Menu.Popups;
 using Norbezo.Extensions;
 using Selrolio.Data;
 using Selrolio.Data.Configuration.Contracts;
@@ -181,6 +182,11 @@ namespace Selrolio.Core
             set { SetProperty(ref _finalValidationButtonViewModel, value); }
         }
 
+        /// <summary>
+        /// The order confirmation shown while ShowFinalValidation is set.
+        /// </summary>
+        public CommandSucceededViewModel CommandSucceededViewModel { get; set; }
+
 
         [ImportingConstructor]
         public MainScreenViewModel(ExportFactory<IUserModel> userFactory, IEventAggregator eventAggregator, IPrinter printer)
@@ -223,6 +229,7 @@ namespace Selrolio.Core
             ChangeLanguage = new DelegateCommand<CultureInfo>(OnChangeLanguage);
             OpenLanguagePanel = new DelegateCommand(OnOpenLanguagePanel);
             ValidationButtonViewModel = new FinalValidationButtonViewModel(eventAggregator);
+            CommandSucceededViewModel = new CommandSucceededViewModel();
 
             var manager = CartManager.GetInstance();
             manager.Printer = printer;
@@ -288,6 +295,8 @@ namespace Selrolio.Core
         {
             CommandMediator.Instance.Register((o) =>
             {
+                // The zones holding items are the ones the order is sent for.
+                Users.Where(u => u.Details.ItemsInCart != null).ToList().ForEach(u => u.Details.ZoneState = UserZoneState.Command);
                 ShowFinalValidation = true;
             }, CommandMediator.ViewModelMessages.CommandValidated);
 
@@ -411,7 +420,7 @@ namespace Selrolio.Core
             {
                 EventAggregator.GetEvent<CartUpdatedEvent>().Publish(new CartUpdatedEventArgs()
                 {
-                    Action = CartAction.Full,
+                    Action = CartAction.Update,
                     Cart = this.Cart.Where(
                         kvp =>
                             this.Users.Single(u => u.Position == kvp.Key).Details.ZoneState != UserZoneState.Ready).ToList()
@@ -439,25 +448,22 @@ namespace Selrolio.Core
 
             EventAggregator.GetEvent<CartUpdatedEvent>().Publish(new CartUpdatedEventArgs()
             {
-                Action = CartAction.Reset,
+                Action = CartAction.Delete,
                 Cart = this.Cart.Where(
                         kvp =>
                             this.Users.Single(u => u.Position == kvp.Key).Details.ZoneState != UserZoneState.Ready).ToList()
             });
 
-            // The message reads "added" although this path removes an item.
-            LogManager.GetCurrentClassLogger().Info("Product : {0} is added to the cart", itemToRemove?.Names?.DefaultValue());
+            LogManager.GetCurrentClassLogger().Info("Product : {0} is removed from the cart", itemToRemove?.Names?.DefaultValue());
         }
 
         private void Option_PopupClosed(object sender, PopupClosedEventArgs e)
         {
-            // Only a Done close counts as the options being completed; any other close type
+            // Only a Validate close counts as the options being completed; any other close type
             // cancels the add.
-            bool result = e.Type == PopupClosedType.Done ? true : false;
-            // Users is indexed by the position taken from the event. Positions start at 1 while
-            // the list starts at 0, so this picks the zone after the one that opened the popup,
-            // and the last position runs past the end of the list.
-            Users[e.Position].Option.PopupClosed -= Option_PopupClosed;
+            bool result = e.Type == PopupClosedType.Validate ? true : false;
+            // Positions start at 1 while the list starts at 0.
+            Users[e.Position - 1].Option.PopupClosed -= Option_PopupClosed;
             IsOptionSelected.TrySetResult(result);
         }
 
@@ -465,7 +471,7 @@ namespace Selrolio.Core
         {
             var product = args.Product;
 
-            // Waits for the option popup when needed; if it is not closed with Done, the product
+            // Waits for the option popup when needed; if it is not closed with Validate, the product
             // is dropped.
             if (!await AreMandatoryOptionsSelected(product as ProductModel, args.Position))
             {
@@ -500,14 +506,14 @@ namespace Selrolio.Core
             {
                 IsOptionSelected = new TaskCompletionSource<bool>();
 
-                // Same indexing as Option_PopupClosed: position is used directly as a list index.
-                Users[position].Option.Payload = product;
+                // Same indexing as Option_PopupClosed: positions start at 1.
+                Users[position - 1].Option.Payload = product;
 
-                Users[position].Option.PopupClosed += Option_PopupClosed;
+                Users[position - 1].Option.PopupClosed += Option_PopupClosed;
                 EventAggregator.GetEvent<PopupRequestedEvent>().Publish(new PopupRequestedEventArgs()
                 {
                     Position = position,
-                    Popup = Users[position].Option
+                    Popup = Users[position - 1].Option
                 });
                 // Completes only when Option_PopupClosed sets the result; if the popup never
                 // closes, the add stays pending.

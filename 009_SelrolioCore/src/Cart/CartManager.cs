@@ -55,7 +55,7 @@ namespace Selrolio.Core.Cart
         {
             // Prints the carts as they were last passed to UpdateCart.
             _printer.PrintReceipt(new PrintingArgs() {Cart = Carts,TableName = "Table 1"});
-            UserDetailsManager.UpdateStatuses(OrderStatus.Start);
+            UserDetailsManager.UpdateStatuses(OrderStatus.Sent);
             LogManager.GetCurrentClassLogger().Info("Validating the order");
         }
 
@@ -68,9 +68,9 @@ namespace Selrolio.Core.Cart
             Carts = carts;
             switch (cartArgs.Action)
             {
-                case Selrolio.Data.Order.Events.CartAction.ItemAdded:
+                case Selrolio.Data.Order.Events.CartAction.Add:
                     break;
-                case Selrolio.Data.Order.Events.CartAction.ItemDeleted:
+                case Selrolio.Data.Order.Events.CartAction.Delete:
                     if (CheckAllCartsAreEmpty())
                     {
                         CommandMediator.Instance.NotifyColleagues(CommandMediator.ViewModelMessages.CommandCanceled, null);

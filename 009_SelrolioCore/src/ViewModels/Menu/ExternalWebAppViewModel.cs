@@ -138,13 +138,6 @@ namespace Selrolio.Core.ViewModels.Menu
         /// </summary>
         public override void Init()
         {
-            // Every CommandValidated message after this registration points the web view at a
-            // fixed page.
-            Mediator.CommandMediator.Instance.Register(o =>
-            {
-                this.WebView.Source = new Uri("https://msdn.microsoft.com/fr-fr/library/ff382817%28v=vs.110%29.aspx?f=255&MSPPError=-2147217396");
-            }, Mediator.CommandMediator.ViewModelMessages.CommandValidated);
-
             // The session folder name is keyed by Position, so each kiosk position keeps its own
             // cookie store, and temporary and persistent stores never share a path.
             var path = this.TempCookies

@@ -149,7 +149,7 @@ namespace Selrolio.Core.ViewModels.Menu
                             {
                                 Destination = new Route("ItemsList", value.Id),
                                 Position = Position,
-                                Direction = Direction.Backward
+                                Direction = Direction.Back
                             });
                 }
 
@@ -348,7 +348,7 @@ namespace Selrolio.Core.ViewModels.Menu
 
         private void Option_PopupClosed(object sender, PopupClosedEventArgs<ProductModel> e)
         {
-            if (e.Type == PopupClosedType.Ok)
+            if (e.Type == PopupClosedType.Validate)
             {
                 // Each option takes its values from the matching option in the same result, found
                 // by id; Single throws if two options share an id.
@@ -440,7 +440,7 @@ namespace Selrolio.Core.ViewModels.Menu
             Route destination = Journal.GetPreviousPage();
 
             EventAggregator.GetEvent<NavigationRequestedEvent>().Publish(
-                new NavigationRequestedEventArgs { Destination = destination, Position = Position, Direction = Direction.Backward });
+                new NavigationRequestedEventArgs { Destination = destination, Position = Position, Direction = Direction.Back });
         }
 
         private int GetProductQuantity()

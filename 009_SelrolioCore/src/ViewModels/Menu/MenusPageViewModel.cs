@@ -200,7 +200,7 @@ namespace Selrolio.Core.ViewModels.Menu
                 case MenuUpdateAction.Add:
                     OnAddToMenu(args.Product);
                     break;
-                case MenuUpdateAction.Delete:
+                case MenuUpdateAction.Remove:
                     OnRemoveFromMenu(args.Product);
                     break;
                 default:
@@ -263,9 +263,8 @@ namespace Selrolio.Core.ViewModels.Menu
 
         private void ValidationScreen_PopupClosed(object sender, PopupClosedEventArgs e)
         {
-            // First() throws when there is no plain category, so the null check below never picks
-            // the summary route.
-            var cat = Categories.AllCategories.OfType<CategoryModel>().First();
+            // With no plain category the summary route is taken.
+            var cat = Categories.AllCategories.OfType<CategoryModel>().FirstOrDefault();
             var nav = cat != null
                 ? new Route("ItemsList", cat.Id)
                 : new Route("SummaryValidation");
@@ -288,7 +287,7 @@ namespace Selrolio.Core.ViewModels.Menu
 
         private void Option_PopupClosed(object sender, PopupClosedEventArgs e)
         {
-            var result = e.Type == PopupClosedType.Validated;
+            var result = e.Type == PopupClosedType.Validate;
             Option.PopupClosed -= Option_PopupClosed;
             // TrySetResult is used so that a second close of the same source does not throw.
             IsOptionSelected.TrySetResult(result);

@@ -125,6 +125,8 @@ namespace Selrolio.Core.ViewModels.Menu
 		    EventAggregator.GetEvent<CartUpdatedEvent>().Subscribe(OnCartUpdated);
 
 			this.DeleteProduct = new DelegateCommand<IOrderable>(OnDelete);
+			// Sending from the summary asks for the same confirmation as the final validation button.
+			this.SendOrder = new DelegateCommand(() => Mediator.CommandMediator.Instance.NotifyColleagues(Mediator.CommandMediator.ViewModelMessages.CommandValidated, true));
 
 			this._cartManager = CartManager.GetInstance();
 		}

@@ -34,7 +34,7 @@ namespace Selrolio.Core.ViewModels.UiElements
 
         private void OnMediaTouched(string destinationUrl)
         {
-            // Touching media that has no destination acts as closing the ad. Otherwise Opened is
+            // Touching media that has no destination acts as closing the ad. Otherwise Clicked is
             // published, and the receiving zone opens its own CurrentAd.Url, not this argument.
             if (string.IsNullOrWhiteSpace(destinationUrl))
             {
@@ -44,7 +44,7 @@ namespace Selrolio.Core.ViewModels.UiElements
             this.EventAggregator.GetEvent<AdsEvent>()
                 .Publish(new AdsEventArgs()
                 {
-                    Action = Action.Opened,
+                    Action = Action.Clicked,
                     Position = this.Position
                 });
         }

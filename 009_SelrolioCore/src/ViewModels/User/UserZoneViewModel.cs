@@ -125,7 +125,7 @@ namespace Selrolio.Core.ViewModels.User
             this.EventAggregator = eventAggregator;
             this.ActivateUserZone = new DelegateCommand(this.OnActivate);
             this.MainTabTouchCommand = new DelegateCommand<TabButtonViewModel>(this.OnActivateMainTab);
-            this.DeactivateUserZone = new DelegateCommand(() => this.Details.ZoneState = UserZoneState.MainMenu);
+            this.DeactivateUserZone = new DelegateCommand(() => this.Details.ZoneState = UserZoneState.Closed);
             this.ReduceUserZone = new DelegateCommand(() => this.Details.ZoneState = this.Details.ZoneState == UserZoneState.Maximized
                                                                                          ? UserZoneState.Reduced
                                                                                          : UserZoneState.Maximized);
@@ -172,7 +172,7 @@ namespace Selrolio.Core.ViewModels.User
                                 Parameters = 
                                 {
 // @formatter:off
-                                    {"url", "http://www8.agame.com/mirror/html5/l/Let+Me+Grow/en_US/index.html?gp=1&amp;siteid=79&amp;channelid=2&amp;siteLocale=en-US&amp;spilStorageId=49492767692"},
+                                    {"url", "http://www8.agame.com/mirror/html5/l/Let+Me+Grow/en_US/index.html?gp=1&siteid=79&channelid=2&siteLocale=en-US&spilStorageId=49492767692"},
 // @formatter:on
                                     {"tempCookies", true.ToString()},
                                 }
@@ -239,7 +239,7 @@ namespace Selrolio.Core.ViewModels.User
         {
             switch (info.Action)
             {
-                case Action.Opened:
+                case Action.Clicked:
                     // Navigates directly instead of publishing, so the Position filter is
                     // bypassed; CurrentAd must still be set here or reading its Url throws.
                     this.OnNavigationRequested(new NavigationRequestedEventArgs()
@@ -262,7 +262,7 @@ namespace Selrolio.Core.ViewModels.User
                     this.CurrentAd = null;
                     break;
                 default:
-                    // Only Opened and Closed are handled; any other Action value throws.
+                    // Only Clicked and Closed are handled; any other Action value throws.
                     throw new ArgumentOutOfRangeException();
             }
         }
@@ -337,7 +337,7 @@ namespace Selrolio.Core.ViewModels.User
 
         private void OnActivateOrGoHome()
         {
-            if (this.Details.ZoneState == UserZoneState.MainMenu)
+            if (this.Details.ZoneState == UserZoneState.Closed)
             {
                 this.OnActivate();
             }
@@ -383,7 +383,7 @@ namespace Selrolio.Core.ViewModels.User
                 return;
             }
 
-            // GetPreviousPage is only reached after CanGoBack, and the request is marked Backward
+            // GetPreviousPage is only reached after CanGoBack, and the request is marked Back
             // so OnNavigationRequested does not push it onto the journal again.
             Route page = this.Journal.GetPreviousPage();
             this.EventAggregator.GetEvent<NavigationRequestedEvent>()
@@ -391,7 +391,7 @@ namespace Selrolio.Core.ViewModels.User
                 {
                     Destination = page,
                     Position = this.Position,
-                    Direction = Direction.Backward
+                    Direction = Direction.Back
                 });
         }
 
@@ -439,7 +439,7 @@ namespace Selrolio.Core.ViewModels.User
             }
             // Backward moves are not recorded, otherwise going back would keep pushing the page
             // being left.
-            if (requested.Direction != Direction.Backward)
+            if (requested.Direction != Direction.Back)
             {
                 this.Journal.AddPage(this.CurrentView.Page);
             }
@@ -503,8 +503,8 @@ namespace Selrolio.Core.ViewModels.User
             this.Details = UserDetailsManager.GetInstance(this.Position);
             this.Details.StateChanged += this.Details_StateChanged;
             // Details is a per-position shared instance; the handler is attached first so this
-            // reset to MainMenu is also published.
-            this.Details.ZoneState = UserZoneState.MainMenu;
+            // reset to Closed is also published.
+            this.Details.ZoneState = UserZoneState.Closed;
             this.AdViewModel.Position = this.Position;
 
             string baseDirectory = AppDomain.CurrentDomain.BaseDirectory;

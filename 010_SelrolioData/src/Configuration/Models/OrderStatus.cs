@@ -3,5 +3,5 @@ namespace Selrolio.Data.Configuration.Models
     /// <summary>
     /// Values count from zero in declaration order, so inserting a member renumbers later ones.
     /// </summary>
-    public enum OrderStatus { Ordering, Validated, Sent, Served, Start }
+    public enum OrderStatus { Ordering, Validated, Sent, Served }
 }

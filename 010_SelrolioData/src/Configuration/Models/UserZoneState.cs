@@ -4,5 +4,5 @@ namespace Selrolio.Data.Configuration.Models
     /// Values count from zero in declaration order, so reordering changes stored or compared
     /// values.
     /// </summary>
-    public enum UserZoneState  {Activated,Reduced,Maximized, Closed, MainMenu, Ready, Command }
+    public enum UserZoneState  {Activated,Reduced,Maximized, Closed, Ready, Command }
 }

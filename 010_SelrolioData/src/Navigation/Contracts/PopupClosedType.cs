@@ -7,10 +7,6 @@ namespace Selrolio.Data.Navigation.Contracts
    {
        Validate,
             Abort,
-       Ok,
-       Cancel,
-       Done,
-       Validated,
        Internal,
    }
 }

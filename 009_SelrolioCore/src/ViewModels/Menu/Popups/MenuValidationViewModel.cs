@@ -13,7 +13,7 @@ namespace Selrolio.Core.ViewModels.Menu.Popups
 
 	/// <summary>
 	/// Exported under "MenuValidation". It is non-shared, so each import gets its own instance. It
-	/// is not cancelable, so closing always reports Ok.
+	/// is not cancelable, so closing always reports Validate.
 	/// </summary>
 	[Export("MenuValidation", typeof(IPopup))]
 	[PartCreationPolicy(CreationPolicy.NonShared)]
@@ -82,12 +82,12 @@ namespace Selrolio.Core.ViewModels.Menu.Popups
 		{
 			var handler = PopupClosed;
 
-		    // Every close reports Ok together with the popup's Position, whichever way it was
+		    // Every close reports Validate together with the popup's Position, whichever way it was
 		    // triggered.
 		    handler?.Invoke(this,
 		        new PopupClosedEventArgs
 		        {
-		            Type = PopupClosedType.Ok,
+		            Type = PopupClosedType.Validate,
 		            Position = Position,
 		        });
 		}

@@ -181,7 +181,7 @@ namespace Selrolio.Core.ViewModels.Menu.Popups
 		    handler?.Invoke(this,
 		        new PopupClosedEventArgs<ProductModel>
 		        {
-		            Type = PopupClosedType.Ok,
+		            Type = PopupClosedType.Validate,
 		            Result = Payload,
 		            Position = Position,
 		        });
@@ -191,7 +191,7 @@ namespace Selrolio.Core.ViewModels.Menu.Popups
 		    eventHandler?.Invoke(this,
 		        new PopupClosedEventArgs
 		        {
-		            Type = PopupClosedType.Ok,
+		            Type = PopupClosedType.Validate,
 		            Position = Position,
 		        });
 		}
@@ -229,14 +229,14 @@ namespace Selrolio.Core.ViewModels.Menu.Popups
 			    }
 			}
 
-			// Cancel events still carry Payload, but with the selections restored to their state
+			// Abort events still carry Payload, but with the selections restored to their state
 			// at Open.
 			var handler = PopupClosedWithResult;
 
 		    handler?.Invoke(this,
 		        new PopupClosedEventArgs<ProductModel>
 		        {
-		            Type = PopupClosedType.Cancel,
+		            Type = PopupClosedType.Abort,
 		            Result = Payload,
 		            Position = Position,
 		        });
@@ -246,7 +246,7 @@ namespace Selrolio.Core.ViewModels.Menu.Popups
 		    eventHandler?.Invoke(this,
 		        new PopupClosedEventArgs
 		        {
-		            Type = PopupClosedType.Cancel,
+		            Type = PopupClosedType.Abort,
 		            Position = Position,
 		        });
 		}
