@@ -45,7 +45,7 @@ namespace Selrolio.Tests
             protected override DependencyObject CreateShell() => null;
         }
 
-        private static Type[] LoadableTypes(Assembly assembly)
+        internal static Type[] LoadableTypes(Assembly assembly)
         {
             Type[] types;
             try { types = assembly.GetTypes(); }
@@ -72,7 +72,7 @@ namespace Selrolio.Tests
             Assert.Same(container.GetExportedValue<IEventAggregator>(), container.GetExportedValue<IEventAggregator>());
             Assert.Single(container.GetExports<IRegionManager>());
             var pages = container.GetExports<IMenuPage, IPageMetadata>().Select(p => p.Metadata.Name).OrderBy(n => n);
-            Assert.Equal(new[] { "ExternalWebApp", "ItemDetails", "ItemsList", "MenuHome", "MenusPage", "SummaryValidation" }, pages);
+            Assert.Equal(new[] { "About", "ExternalWebApp", "ItemDetails", "ItemsList", "MenuHome", "MenusPage", "SummaryValidation" }, pages);
         }
 
         [Fact]

@@ -237,14 +237,15 @@ namespace Selrolio.Core.ViewModels.Menu
                     SelectedProducts = products
                 }
             });
-            // The handler unhooks itself when the popup closes, so the handler is attached once
-            // per validation.
-            ValidationScreen.PopupClosed += ValidationScreen_PopupClosed;
             EventAggregator.GetEvent<PopupRequestedEvent>().Publish(new PopupRequestedEventArgs()
             {
                 Position = Position,
                 Popup = ValidationScreen
             });
+            // The handler unhooks itself when the popup closes, so the handler is attached once
+            // per validation; it comes after the zone's own, so the zone has let the popup go
+            // when the next page is asked for.
+            ValidationScreen.PopupClosed += ValidationScreen_PopupClosed;
             // The saved selection is reset to the first menu, combination and slot, so the next
             // visit starts a new meal. The current properties are left as they are.
             ClearCurrentSelection();
