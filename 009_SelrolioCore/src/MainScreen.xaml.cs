@@ -66,10 +66,13 @@ namespace Selrolio.Core
                         }
                         break;
                     case ESpecialKey.Shift:
-                        // Shift publishes a focus-lost keyboard event, detaches this handler and
-                        // returns without raising text input.
+                        // Shift publishes a focus-lost keyboard event and returns without raising
+                        // text input; the keyboard keeps the shift state itself.
                         ScreenMenuViewModel.EventAggregator.GetEvent<KeyboardEvent>().Publish(new CustomKeyboardEventArgs { Sender = this, GotFocus = false });
-                        KeyboardView.ViewModel.OnVirtualKeyboardEvent -= ViewModel_OnVirtualKeyboardEvent;
+                        return;
+                    case ESpecialKey.Escape:
+                    case ESpecialKey.Numbers:
+                        // The keyboard handles these itself (escape event, numbers layout).
                         return;
                     case ESpecialKey.Backspace:
                         if (source != null)

@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.Linq;
 using Norbezo.Extensions;
 using Selrolio.Core;
@@ -8,6 +9,7 @@ using Selrolio.Core.ViewModels.User;
 using Selrolio.Data.Configuration.Models;
 using Selrolio.Data.Configuration.Services;
 using Selrolio.Data.Navigation.Models;
+using WPFLocalizeExtension.Engine;
 using Xunit;
 
 namespace Selrolio.Tests
@@ -210,9 +212,17 @@ namespace Selrolio.Tests
         }
 
         [Fact]
-        public void AdminPasswordWrongThenRight()
+        public void AdminPasswordWrongThenRightAndLanguage()
         {
             var screen = Table.New<MainScreenViewModel>();
+            var culture = LocalizeDictionary.Instance.Culture;
+            Table.Call(screen, "OnOpenLanguagePanel");
+            Assert.True(screen.IsLanguageOpen);
+            Table.Call(screen, "OnChangeLanguage", new CultureInfo("en-GB"));
+            Assert.Equal("en-GB", LocalizeDictionary.Instance.Culture.Name);
+            Assert.False(screen.IsLanguageOpen);
+            screen.CurrentCulture = culture;
+
             Table.Call(screen, "OnOpenAdminPanel");
             Assert.True(screen.ShowPanel && screen.IsKeyboardVisible);
 
