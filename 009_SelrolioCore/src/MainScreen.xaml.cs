@@ -110,10 +110,6 @@ namespace Selrolio.Core
 
                         }
                         return;
-                    case ESpecialKey.Escape:
-                    case ESpecialKey.Numbers:
-                        // The keyboard handles these itself; the password gets nothing.
-                        return;
                     default:
                         // Any other special key throws.
                         throw new ArgumentOutOfRangeException();
