@@ -38,7 +38,7 @@ namespace Data.Tests
             UserDetailsManager.UpdateStatuses(OrderStatus.Validated);
 
             Assert.Same(first, UserDetailsManager.GetInstance(11));
-            Assert.Null(second.Cart);
+            Assert.Empty(second.Cart);
             Assert.Equal(UserZoneState.Maximized, changes.Single().NewState);
             Assert.Equal(OrderStatus.Validated, second.Status);
         }

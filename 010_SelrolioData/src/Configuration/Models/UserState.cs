@@ -21,7 +21,7 @@ namespace Selrolio.Data.Configuration.Models
     /// </summary>
     public class UserDetails : BindableBase
     {
-        private List<KeyValuePair<int, List<IOrderable>>> _cart;
+        private List<KeyValuePair<int, List<IOrderable>>> _cart = new List<KeyValuePair<int, List<IOrderable>>>();
         private int? _itemsInCart;
         private UserZoneState _zoneState;
         private OrderStatus _status;
