@@ -14,7 +14,8 @@ namespace Launcher.Views.MainScreens
         public LauncherView()
         {
             InitializeComponent();
-            DataContextChanged += OnDataContextChanged;
+            Loaded += OnLoaded;
+            Unloaded += OnUnloaded;
         }
 
         public LauncherViewModel ViewModel
@@ -22,20 +23,17 @@ namespace Launcher.Views.MainScreens
             get { return DataContext as LauncherViewModel; }
         }
 
-        private void OnDataContextChanged(object sender, DependencyPropertyChangedEventArgs e)
+        private void OnLoaded(object sender, RoutedEventArgs e)
         {
-            var old = e.OldValue as LauncherViewModel;
-            if (old != null)
-            {
-                old.CategoryNavigationRequested -= OnCategoryNavigationRequested;
-                old.PropertyChanged -= OnViewModelPropertyChanged;
-            }
-            if (ViewModel != null)
-            {
-                ViewModel.CategoryNavigationRequested += OnCategoryNavigationRequested;
-                ViewModel.PropertyChanged += OnViewModelPropertyChanged;
-                SelectCurrentCategory();
-            }
+            ViewModel.CategoryNavigationRequested += OnCategoryNavigationRequested;
+            ViewModel.PropertyChanged += OnViewModelPropertyChanged;
+            SelectCurrentCategory();
+        }
+
+        private void OnUnloaded(object sender, RoutedEventArgs e)
+        {
+            ViewModel.CategoryNavigationRequested -= OnCategoryNavigationRequested;
+            ViewModel.PropertyChanged -= OnViewModelPropertyChanged;
         }
 
         /// <summary>
