@@ -14,6 +14,7 @@ using Point = System.Windows.Point;
 using System.Linq;
 using System.Windows.Media.Animation;
 using Bellabex.Modules.Dysplay.Events;
+using MediaPlayer = Bellabex.Modules.Dysplay.VideoPlayer.MediaPlayer;
 
 namespace Bellabex.Modules.Dysplay.ProductSheet
 {
@@ -115,6 +116,15 @@ namespace Bellabex.Modules.Dysplay.ProductSheet
 			gdPhoto = Template.FindName("gdPhoto", this) as Grid;
 			lbPhotos = Template.FindName("lbPhotos", this) as ItemsControl;
 			lbMini = Template.FindName("lbMini", this) as ListBox;
+			_zoomButton = Template.FindName("zoomButton", this) as UIElement;
+			if (_zoomButton != null)
+				_zoomButton.ManipulationCompleted += ZoomButtonOnManipulationCompleted;
+			var btnPrevious = Template.FindName("btnPrevious", this) as UIElement;
+			if (btnPrevious != null)
+				btnPrevious.TouchDown += btnPrevious_TouchDown;
+			var btnNext = Template.FindName("btnNext", this) as UIElement;
+			if (btnNext != null)
+				btnNext.TouchDown += btnNext_TouchDown;
 			if (lbMini != null)
 			{
 				lbMini.SelectionChanged += list_SelectionChanged;

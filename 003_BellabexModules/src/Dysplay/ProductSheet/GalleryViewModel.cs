@@ -155,7 +155,7 @@ namespace Bellabex.Modules.Dysplay.ProductSheet
 					this._currentPhoto = value;
 				}
 				OnPropertyChanged("PreviousPhoto");
-				OnPropertyChanged("CurrentPhoto");
+				OnPropertyChanged("NextPhoto");
 				OnPropertyChanged("CurrentPhotoNumber");
 			}
 		}
@@ -238,7 +238,7 @@ namespace Bellabex.Modules.Dysplay.ProductSheet
 
 		private Uri GetPhoto(int index)
 		{
-			if (this._currentPhoto < 0 || this._currentPhoto >= this._photoCount)
+			if (index < 0 || index >= this._photoCount)
 			{
 				return null;
 			}
