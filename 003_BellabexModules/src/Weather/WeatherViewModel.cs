@@ -5,6 +5,7 @@ namespace Bellabex.Modules.Weather
     using System;
     using System.Collections.ObjectModel;
     using System.ComponentModel.Composition;
+    using System.Configuration;
     using System.Globalization;
     using System.Linq;
     using System.Xml;
@@ -128,11 +129,12 @@ namespace Bellabex.Modules.Weather
             this.ForecastWeathers = new ObservableCollection<WeatherModel>();
 
             // The query takes the first place matching the text, so an ambiguous name resolves to
-            // a single woeid.
+            // a single woeid. The setting WeatherServiceUrl gives the service's address.
             var query =
                 string.Format(
-                    "https://query.yahooapis.com/v1/public/yql?q=select%20*%20from%20weather.forecast%20where%20woeid%20in%20(select%20woeid%20from%20geo.places(1)%20where%20text%3D%22{0}%22)&format=xml&env=store%3A%2F%2Fdatatables.org%2Falltableswithkeys",
-                    location);
+                    "{0}?q=select%20*%20from%20weather.forecast%20where%20woeid%20in%20(select%20woeid%20from%20geo.places(1)%20where%20text%3D%22{1}%22)&format=xml&env=store%3A%2F%2Fdatatables.org%2Falltableswithkeys",
+                    ConfigurationManager.AppSettings["WeatherServiceUrl"] ?? "https://query.yahooapis.com/v1/public/yql",
+                    Uri.EscapeDataString(location));
 
             XDocument weatherXdoc;
             // DTD processing is prohibited, so a response carrying a DTD makes Load throw instead
