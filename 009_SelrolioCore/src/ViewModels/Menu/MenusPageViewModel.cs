@@ -200,7 +200,7 @@ namespace Selrolio.Core.ViewModels.Menu
                 case MenuUpdateAction.Add:
                     OnAddToMenu(args.Product);
                     break;
-                case MenuUpdateAction.Delete:
+                case MenuUpdateAction.Remove:
                     OnRemoveFromMenu(args.Product);
                     break;
                 default:
@@ -237,14 +237,15 @@ namespace Selrolio.Core.ViewModels.Menu
                     SelectedProducts = products
                 }
             });
-            // The handler unhooks itself when the popup closes, so the handler is attached once
-            // per validation.
-            ValidationScreen.PopupClosed += ValidationScreen_PopupClosed;
             EventAggregator.GetEvent<PopupRequestedEvent>().Publish(new PopupRequestedEventArgs()
             {
                 Position = Position,
                 Popup = ValidationScreen
             });
+            // The handler unhooks itself when the popup closes, so the handler is attached once
+            // per validation; it comes after the zone's own, so the zone has let the popup go
+            // when the next page is asked for.
+            ValidationScreen.PopupClosed += ValidationScreen_PopupClosed;
             // The saved selection is reset to the first menu, combination and slot, so the next
             // visit starts a new meal. The current properties are left as they are.
             ClearCurrentSelection();
@@ -263,9 +264,8 @@ namespace Selrolio.Core.ViewModels.Menu
 
         private void ValidationScreen_PopupClosed(object sender, PopupClosedEventArgs e)
         {
-            // First() throws when there is no plain category, so the null check below never picks
-            // the summary route.
-            var cat = Categories.AllCategories.OfType<CategoryModel>().First();
+            // With no plain category the summary route is taken.
+            var cat = Categories.AllCategories.OfType<CategoryModel>().FirstOrDefault();
             var nav = cat != null
                 ? new Route("ItemsList", cat.Id)
                 : new Route("SummaryValidation");
@@ -288,7 +288,7 @@ namespace Selrolio.Core.ViewModels.Menu
 
         private void Option_PopupClosed(object sender, PopupClosedEventArgs e)
         {
-            var result = e.Type == PopupClosedType.Validated;
+            var result = e.Type == PopupClosedType.Validate;
             Option.PopupClosed -= Option_PopupClosed;
             // TrySetResult is used so that a second close of the same source does not throw.
             IsOptionSelected.TrySetResult(result);
