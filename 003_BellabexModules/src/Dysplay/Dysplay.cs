@@ -1,4 +1,3 @@
-using System.Globalization;
 using System.Resources;
 
 namespace Bellabex.Modules.Dysplay
@@ -10,21 +9,14 @@ namespace Bellabex.Modules.Dysplay
 	{
 		private static readonly ResourceManager resourceMan = new ResourceManager("Bellabex.Modules.Dysplay.Dysplay", typeof(Dysplay).Assembly);
 
-		public static ResourceManager ResourceManager
-		{
-			get { return resourceMan; }
-		}
-
-		public static CultureInfo Culture { get; set; }
-
 		public static string Modules_Gallery
 		{
-			get { return ResourceManager.GetString("Modules_Gallery", Culture); }
+			get { return resourceMan.GetString("Modules_Gallery"); }
 		}
 
 		public static string Modules_Pdf
 		{
-			get { return ResourceManager.GetString("Modules_Pdf", Culture); }
+			get { return resourceMan.GetString("Modules_Pdf"); }
 		}
 	}
 }
