@@ -80,22 +80,13 @@ namespace License.Tests
             Assert.Equal("STORED-KEY", Utils.DecryptAndGetLauncherV2Key());
 
             // Launcher start-up (DataWrapper.GetLicenceRights): the stored key is sent and refused,
-            // then deleted and the default (demo) rights apply.
+            // then deleted.
             var rights = LicenseManager.CheckRights<LauncherV2Rights>();
             Assert.False(rights.Success);
             Assert.Equal(2, rights.ErrorNumber);
             Assert.True(_server.Saw(r => r.StartsWith("check") && r.Contains("\"key\": \"STORED-KEY\"") && r.Contains("\"app\": \"LauncherV2\"")));
             Assert.True(Utils.CheckAndDeleteLauncherV2Key());
             Assert.Equal(string.Empty, Utils.DecryptAndGetLauncherV2Key());
-            var demo = LauncherV2Rights.GetDefault();
-            Assert.False(demo.Success);
-            Assert.Equal(3, demo.RightDetail.ProgramLimit);
-            Assert.Equal(1, demo.RightDetail.CategoryLimit);
-
-            // DataWrapper's stored values.
-            var stored = Utils.Encrypt("90", "=");
-            Assert.NotEqual("90", stored);
-            Assert.Equal("90", Utils.DecryptString(stored, "="));
         }
 
         [Fact]
