@@ -23,9 +23,9 @@ namespace GhostscriptSharp
 
 namespace GhostscriptSharp.Settings
 {
-    public enum GhostscriptDevices { jpeg, png16m, pnggray, tiff24nc }
+    public enum GhostscriptDevices { jpeg }
 
-    public enum GhostscriptPageSizes { a4, a3, letter, legal }
+    public enum GhostscriptPageSizes { a4 }
 
     public class GhostscriptPageSize
     {

@@ -7,8 +7,6 @@ namespace IWshRuntimeLibrary
 {
     public interface IWshShortcut
     {
-        string FullName { get; }
-
         string TargetPath { get; }
     }
 
@@ -28,11 +26,8 @@ namespace IWshRuntimeLibrary
 
         public WshShortcut(string fullName)
         {
-            FullName = fullName;
             TargetPath = File.Exists(fullName) ? ReadTarget(File.ReadAllBytes(fullName)) : string.Empty;
         }
-
-        public string FullName { get; }
 
         public string TargetPath { get; }
 

@@ -18,7 +18,6 @@ namespace Squirrel
     {
         StartMenu = 1,
         Desktop = 2,
-        Startup = 4,
         AppRoot = 8
     }
 
