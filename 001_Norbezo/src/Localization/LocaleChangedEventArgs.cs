@@ -5,13 +5,10 @@ namespace Norbezo.Localization
 {
     public class LocaleChangedEventArgs : EventArgs
     {
-        public LocaleChangedEventArgs(CultureInfo oldLocale, CultureInfo newLocale)
+        public LocaleChangedEventArgs(CultureInfo newLocale)
         {
-            OldLocale = oldLocale;
             NewLocale = newLocale;
         }
-
-        public CultureInfo OldLocale { get; private set; }
 
         public CultureInfo NewLocale { get; private set; }
     }

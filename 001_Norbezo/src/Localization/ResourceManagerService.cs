@@ -16,13 +16,12 @@ namespace Norbezo.Localization
 
         public static void ChangeLocale(string cultureName)
         {
-            var oldLocale = CurrentLocale;
             CurrentLocale = CultureInfo.GetCultureInfo(cultureName);
             Thread.CurrentThread.CurrentCulture = CurrentLocale;
             Thread.CurrentThread.CurrentUICulture = CurrentLocale;
             CultureInfo.DefaultThreadCurrentCulture = CurrentLocale;
             CultureInfo.DefaultThreadCurrentUICulture = CurrentLocale;
-            LocaleChanged?.Invoke(null, new LocaleChangedEventArgs(oldLocale, CurrentLocale));
+            LocaleChanged?.Invoke(null, new LocaleChangedEventArgs(CurrentLocale));
         }
     }
 }

@@ -11,20 +11,19 @@ namespace Norbezo.Statistics
     {
         private static readonly Logger Logger = LogManager.GetLogger("Statistics");
 
-        public static string Application { get; private set; }
-
-        public static string Licence { get; private set; }
+        private static string _application;
+        private static string _licence;
 
         public static void Initialize(string application, string licence, string server)
         {
-            Application = application;
-            Licence = licence;
+            _application = application;
+            _licence = licence;
             Logger.Info("{0} {1} started", application, licence);
         }
 
         public static void WriteStatistic(string name, int id)
         {
-            Logger.Info("{0} {1} {2} {3} {4:o}", Application, Licence, name, id, DateTime.UtcNow);
+            Logger.Info("{0} {1} {2} {3} {4:o}", _application, _licence, name, id, DateTime.UtcNow);
         }
     }
 }

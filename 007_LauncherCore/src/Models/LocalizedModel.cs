@@ -1,18 +1,16 @@
 using System.Collections.Generic;
-using System.ComponentModel;
 using Launcher.Core.DataManagers;
 using Norbezo.Localization;
 using Norbezo.Models;
+using Norbezo.ViewModels;
 
 namespace Launcher.Models
 {
     /// <summary>
     /// Base of the stored models: a name per language, shown in the current language.
     /// </summary>
-    public abstract class LocalizedModel : INotifyPropertyChanged
+    public abstract class LocalizedModel : BaseViewModel
     {
-        public event PropertyChangedEventHandler PropertyChanged;
-
         public Dictionary<ELanguage, string> LocalizedName { get; set; } = new Dictionary<ELanguage, string>();
 
         /// <summary>
@@ -49,11 +47,6 @@ namespace Launcher.Models
         {
             texts[GlobalSettings.Instance.CurrentLanguage] = value;
             OnPropertyChanged(propertyName);
-        }
-
-        protected void OnPropertyChanged(string propertyName)
-        {
-            PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
         }
     }
 }

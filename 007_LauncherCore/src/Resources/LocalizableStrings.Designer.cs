@@ -1,4 +1,3 @@
-using System.Globalization;
 using System.Resources;
 
 namespace Launcher.Core.Resources
@@ -8,44 +7,42 @@ namespace Launcher.Core.Resources
     /// </summary>
     public static class LocalizableStrings
     {
-        public static ResourceManager ResourceManager { get; } = new ResourceManager("Launcher.Core.Resources.LocalizableStrings", typeof(LocalizableStrings).Assembly);
+        private static readonly ResourceManager Strings = new ResourceManager("Launcher.Core.Resources.LocalizableStrings", typeof(LocalizableStrings).Assembly);
 
-        public static CultureInfo Culture { get; set; }
-
-        public static string AppSave_Success => ResourceManager.GetString("AppSave_Success", Culture);
-        public static string Bouton_Licence_Can => ResourceManager.GetString("Bouton_Licence_Can", Culture);
-        public static string Bouton_Licence_Conf => ResourceManager.GetString("Bouton_Licence_Conf", Culture);
-        public static string Bouton_Licence_Dem => ResourceManager.GetString("Bouton_Licence_Dem", Culture);
-        public static string Bouton_Licence_Save => ResourceManager.GetString("Bouton_Licence_Save", Culture);
-        public static string Bouton_Licence_Unsub => ResourceManager.GetString("Bouton_Licence_Unsub", Culture);
-        public static string Bouton_Licence_Val => ResourceManager.GetString("Bouton_Licence_Val", Culture);
-        public static string CatSave_Error => ResourceManager.GetString("CatSave_Error", Culture);
-        public static string Licence_Actif => ResourceManager.GetString("Licence_Actif", Culture);
-        public static string Licence_ActifOffLine => ResourceManager.GetString("Licence_ActifOffLine", Culture);
-        public static string Licence_Check => ResourceManager.GetString("Licence_Check", Culture);
-        public static string Licence_Demo => ResourceManager.GetString("Licence_Demo", Culture);
-        public static string Licence_Error1 => ResourceManager.GetString("Licence_Error1", Culture);
-        public static string Licence_ErrorAlreadyUse => ResourceManager.GetString("Licence_ErrorAlreadyUse", Culture);
-        public static string Licence_ErrorApp => ResourceManager.GetString("Licence_ErrorApp", Culture);
-        public static string Licence_ErrorEcriture => ResourceManager.GetString("Licence_ErrorEcriture", Culture);
-        public static string Licence_ErrorInvalide => ResourceManager.GetString("Licence_ErrorInvalide", Culture);
-        public static string Licence_ErrorLogToWebsite => ResourceManager.GetString("Licence_ErrorLogToWebsite", Culture);
-        public static string Licence_ErrorSuppr => ResourceManager.GetString("Licence_ErrorSuppr", Culture);
-        public static string Licence_Inactif => ResourceManager.GetString("Licence_Inactif", Culture);
-        public static string Licence_ServerIssue => ResourceManager.GetString("Licence_ServerIssue", Culture);
-        public static string MessageBox_Application => ResourceManager.GetString("MessageBox_Application", Culture);
-        public static string MessageBox_Categorie => ResourceManager.GetString("MessageBox_Categorie", Culture);
-        public static string MessageBox_Title => ResourceManager.GetString("MessageBox_Title", Culture);
-        public static string NewCat_Name => ResourceManager.GetString("NewCat_Name", Culture);
-        public static string PwdDataVal_ConfPass => ResourceManager.GetString("PwdDataVal_ConfPass", Culture);
-        public static string PwdDataVal_ConfPass2 => ResourceManager.GetString("PwdDataVal_ConfPass2", Culture);
-        public static string PwdDataVal_NewPass => ResourceManager.GetString("PwdDataVal_NewPass", Culture);
-        public static string PwdDataVal_OldPass => ResourceManager.GetString("PwdDataVal_OldPass", Culture);
-        public static string Save_ErrorConfPass => ResourceManager.GetString("Save_ErrorConfPass", Culture);
-        public static string Save_ErrorField => ResourceManager.GetString("Save_ErrorField", Culture);
-        public static string Save_ErrorOldPass => ResourceManager.GetString("Save_ErrorOldPass", Culture);
-        public static string Save_Success => ResourceManager.GetString("Save_Success", Culture);
-        public static string Settings_Compte => ResourceManager.GetString("Settings_Compte", Culture);
-        public static string Settings_Interface => ResourceManager.GetString("Settings_Interface", Culture);
+        public static string AppSave_Success => Strings.GetString("AppSave_Success");
+        public static string Bouton_Licence_Can => Strings.GetString("Bouton_Licence_Can");
+        public static string Bouton_Licence_Conf => Strings.GetString("Bouton_Licence_Conf");
+        public static string Bouton_Licence_Dem => Strings.GetString("Bouton_Licence_Dem");
+        public static string Bouton_Licence_Save => Strings.GetString("Bouton_Licence_Save");
+        public static string Bouton_Licence_Unsub => Strings.GetString("Bouton_Licence_Unsub");
+        public static string Bouton_Licence_Val => Strings.GetString("Bouton_Licence_Val");
+        public static string CatSave_Error => Strings.GetString("CatSave_Error");
+        public static string Licence_Actif => Strings.GetString("Licence_Actif");
+        public static string Licence_ActifOffLine => Strings.GetString("Licence_ActifOffLine");
+        public static string Licence_Check => Strings.GetString("Licence_Check");
+        public static string Licence_Demo => Strings.GetString("Licence_Demo");
+        public static string Licence_Error1 => Strings.GetString("Licence_Error1");
+        public static string Licence_ErrorAlreadyUse => Strings.GetString("Licence_ErrorAlreadyUse");
+        public static string Licence_ErrorApp => Strings.GetString("Licence_ErrorApp");
+        public static string Licence_ErrorEcriture => Strings.GetString("Licence_ErrorEcriture");
+        public static string Licence_ErrorInvalide => Strings.GetString("Licence_ErrorInvalide");
+        public static string Licence_ErrorLogToWebsite => Strings.GetString("Licence_ErrorLogToWebsite");
+        public static string Licence_ErrorSuppr => Strings.GetString("Licence_ErrorSuppr");
+        public static string Licence_Inactif => Strings.GetString("Licence_Inactif");
+        public static string Licence_ServerIssue => Strings.GetString("Licence_ServerIssue");
+        public static string MessageBox_Application => Strings.GetString("MessageBox_Application");
+        public static string MessageBox_Categorie => Strings.GetString("MessageBox_Categorie");
+        public static string MessageBox_Title => Strings.GetString("MessageBox_Title");
+        public static string NewCat_Name => Strings.GetString("NewCat_Name");
+        public static string PwdDataVal_ConfPass => Strings.GetString("PwdDataVal_ConfPass");
+        public static string PwdDataVal_ConfPass2 => Strings.GetString("PwdDataVal_ConfPass2");
+        public static string PwdDataVal_NewPass => Strings.GetString("PwdDataVal_NewPass");
+        public static string PwdDataVal_OldPass => Strings.GetString("PwdDataVal_OldPass");
+        public static string Save_ErrorConfPass => Strings.GetString("Save_ErrorConfPass");
+        public static string Save_ErrorField => Strings.GetString("Save_ErrorField");
+        public static string Save_ErrorOldPass => Strings.GetString("Save_ErrorOldPass");
+        public static string Save_Success => Strings.GetString("Save_Success");
+        public static string Settings_Compte => Strings.GetString("Settings_Compte");
+        public static string Settings_Interface => Strings.GetString("Settings_Interface");
     }
 }

@@ -1,4 +1,3 @@
-using System.Globalization;
 using System.Resources;
 
 namespace Launcher.Core.Resources
@@ -8,10 +7,8 @@ namespace Launcher.Core.Resources
     /// </summary>
     public static class SplashScreenMessage
     {
-        public static ResourceManager ResourceManager { get; } = new ResourceManager("Launcher.Core.Resources.SplashScreenMessage", typeof(SplashScreenMessage).Assembly);
+        private static readonly ResourceManager Strings = new ResourceManager("Launcher.Core.Resources.SplashScreenMessage", typeof(SplashScreenMessage).Assembly);
 
-        public static CultureInfo Culture { get; set; }
-
-        public static string Update_Download => ResourceManager.GetString("Update_Download", Culture);
+        public static string Update_Download => Strings.GetString("Update_Download");
     }
 }
