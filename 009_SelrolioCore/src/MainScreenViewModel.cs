@@ -355,9 +355,8 @@ namespace Selrolio.Core
             var testPassword = "a".ToSecureString();
 
             // Both sides are converted to byte arrays and compared with
-            // PasswordHashing.SequenceEquals. Password must already be set, or ToByteArray is
-            // called on null.
-            if (PasswordHashing.SequenceEquals(Password.ToByteArray(), testPassword.ToByteArray()))
+            // PasswordHashing.SequenceEquals. Before anything is typed Password is null: wrong.
+            if (Password != null && PasswordHashing.SequenceEquals(Password.ToByteArray(), testPassword.ToByteArray()))
             {
                 IsKeyboardVisible = false;
                 IsPasswordWrong = false;

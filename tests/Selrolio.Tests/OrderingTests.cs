@@ -226,6 +226,8 @@ namespace Selrolio.Tests
             Table.Call(screen, "OnOpenAdminPanel");
             Assert.True(screen.ShowPanel && screen.IsKeyboardVisible);
 
+            Table.Call(screen, "OnPasswordValidated"); // Enter before typing
+            Assert.True(screen.IsPasswordWrong);
             screen.Password = "b".ToSecureString();
             Table.Call(screen, "OnPasswordValidated");
             Assert.True(screen.IsPasswordWrong);
