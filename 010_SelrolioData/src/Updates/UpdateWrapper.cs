@@ -10,7 +10,6 @@ using Bellabex.Modules.GenericAdmin;
 using Bellabex.Modules.GenericAdmin.UpdateModel;
 using RestSharp;
 using RestSharp.Serialization.Json;
-using System.Configuration;
 
 namespace Selrolio.Data.Updates
 {
@@ -22,7 +21,7 @@ namespace Selrolio.Data.Updates
     /// </summary>
     public class UpdateWrapper : GenericAdminWrapper
     {
-        private string _apiUrl = ConfigurationManager.AppSettings[BackOfficeApi.UrlSetting] ?? "https://service.example/api/";
+        private string _apiUrl = BackOfficeApi.Url;
 
         public RestClient RestClient { get; }
 
