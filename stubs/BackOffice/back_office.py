@@ -38,7 +38,7 @@ def load():
         return json.load(f)
 
 
-def after(entries, data, since):
+def after(entries, since):
     """The entries updated after since, without their "updated" mark."""
     return [{k: v for k, v in e.items() if k != "updated"} for e in entries or []
             if e.get("updated", 1) > since]
@@ -50,15 +50,15 @@ def media(file):
 
 
 def catalogue(data, since):
-    medias = [dict(media(m["file"]), id=m["id"]) for m in after(data.get("medias"), data, since)]
-    dataset = after([data["dataset"]], data, since) if data.get("dataset") else []
+    medias = [dict(media(m["file"]), id=m["id"]) for m in after(data.get("medias"), since)]
+    dataset = after([data["dataset"]], since) if data.get("dataset") else []
     return {
         "fileUpdates": medias,
         "medias": medias,
-        "taxonomies": [{"name": t["name"], "terms": after(t["terms"], data, since)} for t in data.get("taxonomies", [])],
-        "options": after(data.get("options"), data, since),
-        "optionValues": after(data.get("optionValues"), data, since),
-        "items": after(data.get("items"), data, since),
+        "taxonomies": [{"name": t["name"], "terms": after(t["terms"], since)} for t in data.get("taxonomies", [])],
+        "options": after(data.get("options"), since),
+        "optionValues": after(data.get("optionValues"), since),
+        "items": after(data.get("items"), since),
         "dataset": dataset[0] if dataset else None,
     }
 
@@ -69,7 +69,7 @@ def has_updates(updates):
 
 def ads(data, since):
     served = []
-    for ad in after(data.get("ads"), data, since):
+    for ad in after(data.get("ads"), since):
         file = ad.pop("file", None)
         if file:
             ad["media"] = dict(media(file), id=ad["id"])

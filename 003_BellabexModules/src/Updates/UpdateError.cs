@@ -17,7 +17,6 @@ namespace Bellabex.Modules
     {
         None,
         NoNetwork,
-        InvalidKey,
-        ServerError
+        InvalidKey
     }
 }
