@@ -18,17 +18,12 @@ namespace Awesomium.Core
     public class WebSession : IDisposable
     {
         public string DataPath { get; internal set; }
-        public WebPreferences Preferences { get; internal set; }
-        public bool IsDisposed { get; private set; }
 
-        public void Dispose() => IsDisposed = true;
+        public void Dispose() { }
     }
 
     public class WebView : IDisposable
     {
-        public WebSession Session { get; internal set; }
-        public int Width { get; internal set; }
-        public int Height { get; internal set; }
         public Uri Source { get; set; }
         public bool IsDisposed { get; private set; }
 
@@ -37,19 +32,16 @@ namespace Awesomium.Core
 
     public static class WebCore
     {
-        public static WebConfig Configuration { get; private set; }
-        public static bool IsInitialized => Configuration != null;
-
-        public static void Initialize(WebConfig config) => Configuration = config;
+        public static void Initialize(WebConfig config) { }
 
         public static WebSession CreateWebSession(string dataPath, WebPreferences preferences)
         {
             Directory.CreateDirectory(dataPath);
-            return new WebSession { DataPath = dataPath, Preferences = preferences };
+            return new WebSession { DataPath = dataPath };
         }
 
         public static WebView CreateWebView(int width, int height, WebSession session)
-            => new WebView { Width = width, Height = height, Session = session };
+            => new WebView();
     }
 
     public static class Utilities

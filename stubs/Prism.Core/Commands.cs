@@ -34,9 +34,5 @@ namespace Prism.Commands
             : base(o => execute(), canExecute == null ? (Func<object, bool>)null : o => canExecute())
         {
         }
-
-        public void Execute() => Execute(null);
-
-        public bool CanExecute() => CanExecute(null);
     }
 }

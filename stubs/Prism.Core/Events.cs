@@ -6,7 +6,7 @@ using System.Threading;
 
 namespace Prism.Events
 {
-    public enum ThreadOption { PublisherThread, UIThread, BackgroundThread }
+    public enum ThreadOption { PublisherThread, UIThread }
 
     public class SubscriptionToken
     {
@@ -31,12 +31,6 @@ namespace Prism.Events
 
         public SubscriptionToken Subscribe(Action<TPayload> action) => Subscribe(action, ThreadOption.PublisherThread, false, null);
 
-        public SubscriptionToken Subscribe(Action<TPayload> action, ThreadOption threadOption) => Subscribe(action, threadOption, false, null);
-
-        public SubscriptionToken Subscribe(Action<TPayload> action, bool keepSubscriberReferenceAlive) => Subscribe(action, ThreadOption.PublisherThread, keepSubscriberReferenceAlive, null);
-
-        public SubscriptionToken Subscribe(Action<TPayload> action, ThreadOption threadOption, bool keepSubscriberReferenceAlive) => Subscribe(action, threadOption, keepSubscriberReferenceAlive, null);
-
         public virtual SubscriptionToken Subscribe(Action<TPayload> action, ThreadOption threadOption, bool keepSubscriberReferenceAlive, Predicate<TPayload> filter)
         {
             var subscription = new Subscription { Token = new SubscriptionToken(), Action = action, Option = threadOption, Filter = filter };
@@ -51,9 +45,7 @@ namespace Prism.Events
             foreach (var s in targets)
             {
                 if (s.Filter != null && !s.Filter(payload)) continue;
-                if (s.Option == ThreadOption.BackgroundThread)
-                    ThreadPool.QueueUserWorkItem(_ => s.Action(payload));
-                else if (s.Option == ThreadOption.UIThread && Context != null && Context != SynchronizationContext.Current)
+                if (s.Option == ThreadOption.UIThread && Context != null && Context != SynchronizationContext.Current)
                     Context.Send(_ => s.Action(payload), null);
                 else
                     s.Action(payload);
@@ -68,11 +60,6 @@ namespace Prism.Events
         public virtual void Unsubscribe(SubscriptionToken token)
         {
             lock (_subscriptions) _subscriptions.RemoveAll(s => s.Token == token);
-        }
-
-        public bool Contains(Action<TPayload> subscriber)
-        {
-            lock (_subscriptions) return _subscriptions.Any(s => s.Action == subscriber);
         }
     }
 

@@ -11,9 +11,6 @@ namespace Prism.Mef.Modularity
         public ModuleExportAttribute(Type moduleType)
             : base(typeof(IModule))
         {
-            ModuleType = moduleType;
         }
-
-        public Type ModuleType { get; private set; }
     }
 }

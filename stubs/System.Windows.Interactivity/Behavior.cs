@@ -1,4 +1,5 @@
-// Stand-in for System.Windows.Interactivity: a behaviour attached to one element.
+// Stand-in for System.Windows.Interactivity: the base of a behaviour, with the element it works on
+// and the hooks a behaviour overrides (nothing here attaches one).
 using System.Windows;
 
 namespace System.Windows.Interactivity
@@ -6,18 +7,6 @@ namespace System.Windows.Interactivity
     public abstract class Behavior : DependencyObject
     {
         public DependencyObject AssociatedObject { get; private set; }
-
-        public void Attach(DependencyObject dependencyObject)
-        {
-            AssociatedObject = dependencyObject;
-            OnAttached();
-        }
-
-        public void Detach()
-        {
-            OnDetaching();
-            AssociatedObject = null;
-        }
 
         protected virtual void OnAttached() { }
 
