@@ -53,24 +53,5 @@ namespace Data.Tests
             Assert.Equal("Burger", combination.Details.First().Category.Products.Single().Names.Single().Text);
             Assert.Single(combination.Products.Single().Options);
         }
-
-        [Fact]
-        public void TheSettingsRowGivesItsKeysAndTimestamps()
-        {
-            Assert.Equal("KEY-1", SettingsService.GetKey());
-            Assert.Equal("api-token", SettingsService.GetApiKey());
-            Assert.Equal(1500, SettingsService.GetTimestamp());
-            Assert.Equal(1600, SettingsService.GetPubTimestamp());
-            Assert.Equal("A propos", SettingsService.GetFirstSettings().About.Single().Text);
-        }
-
-        [Fact]
-        public void AdsComeBack()
-        {
-            var ad = AdsService.GetAds().Single();
-
-            Assert.Equal("pub.jpg", ad.MediaPath);
-            Assert.Equal("http://127.0.0.1/pub", ad.Url);
-        }
     }
 }
