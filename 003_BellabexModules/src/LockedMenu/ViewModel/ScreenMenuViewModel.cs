@@ -7,6 +7,6 @@ namespace Bellabex.Modules.LockedMenu.ViewModel
     /// </summary>
     public class ScreenMenuViewModel
     {
-        public static IEventAggregator EventAggregator { get; set; } = new EventAggregator();
+        public static IEventAggregator EventAggregator { get; } = new EventAggregator();
     }
 }
