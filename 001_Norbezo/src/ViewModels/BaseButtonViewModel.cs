@@ -1,6 +1,7 @@
 using System;
 using System.Windows.Input;
 using Norbezo.Models;
+using Prism.Commands;
 
 namespace Norbezo.ViewModels
 {
@@ -15,7 +16,7 @@ namespace Norbezo.ViewModels
 
         protected BaseButtonViewModel()
         {
-            TouchCommand = new TouchCommandImpl(this);
+            TouchCommand = new DelegateCommand(OnTouch);
         }
 
         public ICommand TouchCommand { get; set; }
@@ -33,22 +34,6 @@ namespace Norbezo.ViewModels
         protected virtual void OnTouch()
         {
             TouchEvent?.Invoke(this, EventArgs.Empty);
-        }
-
-        private class TouchCommandImpl : ICommand
-        {
-            private readonly BaseButtonViewModel _owner;
-
-            public TouchCommandImpl(BaseButtonViewModel owner)
-            {
-                _owner = owner;
-            }
-
-            public event EventHandler CanExecuteChanged { add { } remove { } }
-
-            public bool CanExecute(object parameter) => true;
-
-            public void Execute(object parameter) => _owner.OnTouch();
         }
     }
 }
