@@ -13,20 +13,12 @@ namespace Bellabex.Modules.Ads
         /// </summary>
         public static CheckUpdateResponse CheckUpdateAds(long pubTimestamp, string licenceKey)
         {
-            return new RestClient(BackOfficeApi.Url).Execute<CheckUpdateResponse>(CreateRequest(BackOfficeApi.CheckAdsResource, pubTimestamp, licenceKey)).Data ?? new CheckUpdateResponse();
+            return new RestClient(BackOfficeApi.Url).Execute<CheckUpdateResponse>(BackOfficeApi.CreateRequest(BackOfficeApi.CheckAdsResource, pubTimestamp, BackOfficeApi.LicenceKeyParameter, licenceKey)).Data ?? new CheckUpdateResponse();
         }
 
         public static GenericResponse UpdateAds(long pubTimestamp, string licenceKey)
         {
-            return new RestClient(BackOfficeApi.Url).Execute<GenericResponse>(CreateRequest(BackOfficeApi.AdsResource, pubTimestamp, licenceKey)).Data;
-        }
-
-        private static RestRequest CreateRequest(string resource, long pubTimestamp, string licenceKey)
-        {
-            var request = new RestRequest(resource, Method.GET);
-            request.AddQueryParameter(BackOfficeApi.TimestampParameter, pubTimestamp.ToString());
-            request.AddQueryParameter(BackOfficeApi.LicenceKeyParameter, licenceKey ?? "");
-            return request;
+            return new RestClient(BackOfficeApi.Url).Execute<GenericResponse>(BackOfficeApi.CreateRequest(BackOfficeApi.AdsResource, pubTimestamp, BackOfficeApi.LicenceKeyParameter, licenceKey)).Data;
         }
     }
 }

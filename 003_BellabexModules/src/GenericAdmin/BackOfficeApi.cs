@@ -1,4 +1,5 @@
 using System.Configuration;
+using RestSharp;
 
 namespace Bellabex.Modules.GenericAdmin
 {
@@ -24,5 +25,13 @@ namespace Bellabex.Modules.GenericAdmin
         public const string LicenceKeyParameter = "licenceKey";
 
         public static string Url => ConfigurationManager.AppSettings[UrlSetting] ?? DefaultUrl;
+
+        public static RestRequest CreateRequest(string resource, long timestamp, string keyParameter, string key)
+        {
+            var request = new RestRequest(resource, Method.GET);
+            request.AddQueryParameter(TimestampParameter, timestamp.ToString());
+            request.AddQueryParameter(keyParameter, key ?? "");
+            return request;
+        }
     }
 }

@@ -12,12 +12,12 @@ namespace Bellabex.Modules.GenericAdmin
         /// </summary>
         public CheckUpdateResponse CheckUpdate(RestClient client, long timestamp, string apiKey)
         {
-            return client.Execute<CheckUpdateResponse>(CreateRequest(BackOfficeApi.CheckUpdatesResource, timestamp, apiKey)).Data ?? new CheckUpdateResponse();
+            return client.Execute<CheckUpdateResponse>(BackOfficeApi.CreateRequest(BackOfficeApi.CheckUpdatesResource, timestamp, BackOfficeApi.ApiKeyParameter, apiKey)).Data ?? new CheckUpdateResponse();
         }
 
         public IRestResponse<GenericResponse> UpdateDatas(RestClient client, long timestamp, string apiKey)
         {
-            return client.Execute<GenericResponse>(CreateRequest(BackOfficeApi.UpdatesResource, timestamp, apiKey));
+            return client.Execute<GenericResponse>(BackOfficeApi.CreateRequest(BackOfficeApi.UpdatesResource, timestamp, BackOfficeApi.ApiKeyParameter, apiKey));
         }
 
         public string ManageCodeError(EErrorCodes code)
@@ -31,14 +31,6 @@ namespace Bellabex.Modules.GenericAdmin
                 default:
                     return "The back office could not give the update.";
             }
-        }
-
-        private static RestRequest CreateRequest(string resource, long timestamp, string apiKey)
-        {
-            var request = new RestRequest(resource, Method.GET);
-            request.AddQueryParameter(BackOfficeApi.TimestampParameter, timestamp.ToString());
-            request.AddQueryParameter(BackOfficeApi.ApiKeyParameter, apiKey ?? "");
-            return request;
         }
     }
 }
