@@ -5,7 +5,6 @@ using System.Threading.Tasks;
 using System.Windows.Input;
 using Launcher.Core.DataManagers;
 using Launcher.Core.Events;
-using Launcher.Core.Helpers;
 using Launcher.Models;
 using Launcher.ViewModels.MainScreens;
 using Launcher.ViewModels.UiElements;

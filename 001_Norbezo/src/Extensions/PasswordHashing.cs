@@ -1,6 +1,6 @@
 using System.Linq;
 
-namespace Launcher.Core.Helpers
+namespace Norbezo.Extensions
 {
     public static class PasswordHashing
     {
