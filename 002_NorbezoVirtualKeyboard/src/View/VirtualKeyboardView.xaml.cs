@@ -30,6 +30,7 @@ namespace Norbezo.VirtualKeyboard.View
             ManipulationStarting += image_ManipulationStarting;
             ManipulationDelta += image_ManipulationDelta;
             ManipulationCompleted += OnManipulationCompleted;
+            AddHandler(TouchUpEvent, new EventHandler<TouchEventArgs>(OnKeyTouchUp));
             DataContextChanged += OnDataContextChanged;
         }
 
@@ -164,6 +165,26 @@ namespace Norbezo.VirtualKeyboard.View
 
         private void image_ManipulationDelta(object sender, ManipulationDeltaEventArgs e)
         {
+            // The host gives the keyboard a TransformGroup whose second child is its translation.
+            var translation = (TranslateTransform)((TransformGroup)RenderTransform).Children[1];
+            translation.X += e.DeltaManipulation.Translation.X;
+            translation.Y += e.DeltaManipulation.Translation.Y;
+            if (e.DeltaManipulation.Translation.Length > 0)
+            {
+                ViewModel.IsManipulating = true;
+            }
+            e.Handled = true;
+        }
+
+        private void OnKeyTouchUp(object sender, TouchEventArgs e)
+        {
+            // Inside a manipulation-enabled keyboard WPF turns no touch into a mouse click, so the
+            // touched key runs its command here; elsewhere the key's MouseBinding does it.
+            var key = (e.OriginalSource as FrameworkElement)?.DataContext as BaseKeyViewModel;
+            if (IsManipulationEnabled && key != null)
+            {
+                key.KeyCommand.Execute(null);
+            }
         }
 
         private void image_ManipulationStarting(object sender, ManipulationStartingEventArgs e)
