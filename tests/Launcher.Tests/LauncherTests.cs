@@ -277,12 +277,13 @@ namespace Launcher.Tests
             Directory.CreateDirectory(Path.Combine(package, "app"));
             File.WriteAllText(Path.Combine(package, "app", "effects.exe"), "program");
             Directory.Move(Data + "fx", Path.Combine(package, "data"));
-            File.Delete(Data + "category.xml");
+            // A fresh machine: neither the data folder nor the programs' folder exists.
+            Directory.Delete(Data, true);
             if (Directory.Exists(Path.Combine(Path.GetTempPath(), "Launcher"))) Directory.Delete(Path.Combine(Path.GetTempPath(), "Launcher"), true);
 
-            SplashScreenViewModel.DefaultDirectory = _temp + "/";
+            SplashScreenViewModel.DefaultDirectory = _temp + "/Bellabex/";
             new SplashScreenViewModel().OnLaunchCompleted();
-            Assert.True(WaitFor(() => File.Exists(Path.Combine(_temp, "SpecialEffects", "effects.exe"))));
+            Assert.True(WaitFor(() => File.Exists(Path.Combine(_temp, "Bellabex", "SpecialEffects", "effects.exe"))));
             DataWrapper.LoadConfiguration();
             var effects = Assert.Single(DataWrapper.CategoryViewModels);
             Assert.Equal("Effets speciaux", Assert.Single(effects.Applications).Model.Name);

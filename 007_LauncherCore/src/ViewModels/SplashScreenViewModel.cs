@@ -72,6 +72,8 @@ namespace Launcher.Core.ViewModels
                                                         {
                                                             Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), PackageId) + "\\specialeffects");
                                                             GzipManager.ExtractZipFile(tempFolder + "\\specialeffects.dym", tempFolder + "\\specialeffects\\");
+                                                            Directory.CreateDirectory(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) + "\\Bellabex\\LauncherV2");
+                                                            Directory.CreateDirectory(DefaultDirectory);
 
                                                             Directory.Move(tempFolder + "\\specialeffects\\data\\", Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) + "\\Bellabex\\LauncherV2\\SpecialEffects");
                                                             Directory.Move(tempFolder + "\\specialeffects\\app\\", DefaultDirectory + "\\SpecialEffects");
@@ -183,6 +185,8 @@ namespace Launcher.Core.ViewModels
         private void ExtractData()
         {
             string tempFolder = Path.Combine(Path.GetTempPath(), PackageId);
+            Directory.CreateDirectory(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) + "\\Bellabex\\LauncherV2");
+            Directory.CreateDirectory(DefaultDirectory);
 
             if (File.Exists(tempFolder + "\\weather.dym"))
             {
