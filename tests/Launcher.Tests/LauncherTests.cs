@@ -241,6 +241,10 @@ namespace Launcher.Tests
 
             var app = category.Applications[0];
             Assert.True(app.CanSave(out message));
+            // A mistyped program is refused, where saving it would lose the application.
+            app.Model.AppPath += ".missing";
+            Assert.False(app.CanSave(out message));
+            Assert.Equal(LocalizableStrings.Save_ErrorField, message);
             app.Model.PictureLinePath = null;
             Assert.False(app.CanSave(out message));
             Assert.Equal(LocalizableStrings.Save_ErrorField, message);
