@@ -87,15 +87,21 @@ namespace Launcher.Tests
             Assert.False(main.PasswordVisible);
             var settings = Assert.IsType<SettingsViewModel>(main.CurrentRegion);
 
+            // English added and chosen as default: the category's name is typed in it, and it can be saved.
+            var screen = settings.GeneralSettingViewModel.InterfaceScreenViewModel;
+            screen.LanguageTouchedCommand.Execute(ELanguage.English);
+            screen.DefaultLanguage = ELanguage.English;
+            DataWrapper.CategoryViewModels[0].Model.Name = "Board games";
+            Assert.True(DataWrapper.CategoryViewModels[0].CanSave(out _));
+
             // Saving (which needs the WPF dispatcher) writes the data and empties the categories;
             // closing the settings then reads them again.
-            DataWrapper.CategoryViewModels[0].Model.Name = "Jeux de plateau";
             DataWrapper.SaveConfiguration();
             DataWrapper.CategoryViewModels.Clear();
             var closeSetting = (EventHandler)typeof(SettingsViewModel).GetField("CloseSetting", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(settings);
             UpToTheLauncherScreen(() => closeSetting(settings, EventArgs.Empty));
             Assert.Null(main.Settings);
-            Assert.Equal("Jeux de plateau", Assert.Single(DataWrapper.CategoryViewModels).Model.Name);
+            Assert.Equal("Board games", Assert.Single(DataWrapper.CategoryViewModels).Model.Name);
         }
     }
 }

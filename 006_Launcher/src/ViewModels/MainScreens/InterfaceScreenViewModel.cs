@@ -102,6 +102,8 @@ namespace Launcher.ViewModels.MainScreens
             set
             {
                 _defaultLanguage = value;
+                // Made current at once, so that the category names can be typed in it.
+                DataManager.GlobalSettings.Instance.CurrentLanguage = value;
                 OnPropertyChanged(nameof(DefaultLanguage));
             }
         }
@@ -138,6 +140,10 @@ namespace Launcher.ViewModels.MainScreens
                         DataManager.GlobalSettings.Instance.AvailableLanguages.Count > 0
                             ? DataManager.GlobalSettings.Instance.AvailableLanguages[0]
                             : 0;
+                }
+                if (language == DefaultLanguage)
+                {
+                    DefaultLanguage = DataManager.GlobalSettings.Instance.CurrentLanguage;
                 }
             }
             else
