@@ -76,6 +76,7 @@ namespace Selrolio
                 if (response.Success)
                 {
                     AppDomain.CurrentDomain.SetData("DataDirectory", Tools.GetDataDirectory());
+                    SettingsService.SaveApiKey(response.ApiToken);
                 }
 
                 Application.Current.Dispatcher.Invoke(
@@ -84,8 +85,6 @@ namespace Selrolio
                             this.LicenseActive = check.Success;
                             this._apiToken = response.ApiToken;
                         });
-
-                SettingsService.SaveApiKey(response.ApiToken);
             }
         }
 
@@ -117,7 +116,7 @@ namespace Selrolio
 
                 if (this.LicenseKey != null)
                 {
-                    var response = LicenseManager.CheckRights<DysplayRights>(this.LicenseKey);
+                    var response = LicenseManager.CheckRights<RestoMenuRights>(this.LicenseKey);
                     Application.Current.Dispatcher.Invoke(() => { return this.LicenseActive = response.Success; });
                 }
                 else
@@ -719,7 +718,7 @@ namespace Selrolio
             }
             
             // Vider le dossier
-            var directory = new DirectoryInfo(this.DataFolderPath + this.LicenseKey);
+            var directory = new DirectoryInfo(this.DataFolderPath);
             foreach (FileInfo file in directory.GetFiles()) file.Delete();
             foreach (DirectoryInfo subDirectory in directory.GetDirectories()) subDirectory.Delete(true);
             

@@ -1,6 +1,7 @@
 using System;
 using System.ComponentModel.Composition;
 using System.ComponentModel.Composition.Hosting;
+using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Runtime.Serialization;
@@ -14,6 +15,7 @@ using Selrolio.Data.Configuration.Models;
 using Selrolio.Data.Navigation.Contracts;
 using Selrolio.Data.Printing.Contracts;
 using Selrolio.Data.Printing.Models;
+using Selrolio.Data.Utils;
 using Xunit;
 
 namespace Selrolio.Tests
@@ -82,6 +84,25 @@ namespace Selrolio.Tests
             var zone = (UserZoneViewModel)FormatterServices.GetUninitializedObject(typeof(UserZoneViewModel));
             zone.Ads = new System.Collections.Generic.List<AdsModel>();
             Assert.Null(zone.SelectRandomAd());
+        }
+
+        [Fact]
+        public void RepairLeavesNoDatabaseNorDownloadedFile()
+        {
+            // The splash's data folder in a temporary folder; after emptying it, Repair runs the
+            // decision tree again, which needs Application.Current (not on Mono).
+            var folder = Path.Combine(Path.GetTempPath(), "selrolio-repair-" + Guid.NewGuid()) + "/";
+            var splash = (SplashScreenViewModel)FormatterServices.GetUninitializedObject(typeof(SplashScreenViewModel));
+            typeof(SplashScreenViewModel).GetField("DataFolderPath").SetValue(splash, folder);
+            splash.LicenseKey = "KEY-1";
+            Directory.CreateDirectory(folder + "Temp");
+            File.WriteAllText(folder + "pub.jpg", "");
+            DataBase.SetPath(folder + "Selrolio.sdf");
+            using (var c = DataBase.CurrentDataBase) c.Database.Create();
+
+            Record.Exception(() => typeof(SplashScreenViewModel).GetMethod("Repair", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(splash, null));
+            Assert.Empty(Directory.GetFileSystemEntries(folder));
+            Directory.Delete(folder);
         }
     }
 }
