@@ -22,7 +22,8 @@ namespace Data.Tests
             Assert.Equal("Salade", CategoryService.GetCategoryById(2).Products.Single().Names.Single().Text);
             using (var c = new SelrolioContext())
             {
-                Assert.Equal(3, CategoryService.GetDepth(c, 3));
+                // Depths stop at 2: a child of Burgers (depth 2) gets 2.
+                Assert.Equal(2, CategoryService.GetDepth(c, 3));
             }
         }
 

@@ -90,12 +90,20 @@ namespace Selrolio.Data.Configuration.Services
         }
 
         /// <summary>
-        /// Gives the depth a child of parentId should get: parent depth plus one.
+        /// Gives the depth a child of parentId should get: parent depth plus one while that depth
+        /// is 0 or 1, the parent's depth beyond.
         /// </summary>
         public static int GetDepth(SelrolioContext context, int parentId)
         {
             var current = context.Categories.Find(parentId);
-            return current.Depth + 1;
+            if (current.Depth > 1)
+            {
+                return current.Depth;
+            }
+            else
+            {
+                return current.Depth + 1;
+            }
         }
     }
 }
