@@ -21,14 +21,14 @@ namespace Prism.Regions
 
         private readonly Dictionary<string, List<Type>> _views = new Dictionary<string, List<Type>>();
 
+        private readonly Func<Type, object> _viewFactory;
+
         /// <param name="viewFactory">Makes a view of a registered type (the bootstrapper's container).</param>
         public RegionManager(Func<Type, object> viewFactory)
         {
-            ViewFactory = viewFactory;
+            _viewFactory = viewFactory;
             Managers.Add(this);
         }
-
-        public Func<Type, object> ViewFactory { get; }
 
         public static string GetRegionName(DependencyObject element) => (string)element.GetValue(RegionNameProperty);
 
@@ -59,7 +59,7 @@ namespace Prism.Regions
         {
             if (Hosts.TryGetValue(regionName, out var host) && _views.TryGetValue(regionName, out var types) && types.Any())
             {
-                host.SetValue(ContentControl.ContentProperty, ViewFactory(types.Last()));
+                host.SetValue(ContentControl.ContentProperty, _viewFactory(types.Last()));
             }
         }
     }

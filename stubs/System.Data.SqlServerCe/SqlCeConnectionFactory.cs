@@ -14,22 +14,11 @@ namespace System.Data.Entity.Infrastructure
     public sealed class SqlCeConnectionFactory : IDbConnectionFactory
     {
         public SqlCeConnectionFactory(string providerInvariantName)
-            : this(providerInvariantName, "|DataDirectory|", "")
         {
+            DatabaseDirectory = "|DataDirectory|";
         }
-
-        public SqlCeConnectionFactory(string providerInvariantName, string databaseDirectory, string baseConnectionString)
-        {
-            ProviderInvariantName = providerInvariantName;
-            DatabaseDirectory = databaseDirectory;
-            BaseConnectionString = baseConnectionString;
-        }
-
-        public string ProviderInvariantName { get; private set; }
 
         public string DatabaseDirectory { get; private set; }
-
-        public string BaseConnectionString { get; private set; }
 
         public DbConnection CreateConnection(string nameOrConnectionString)
         {
@@ -47,7 +36,7 @@ namespace System.Data.Entity.Infrastructure
                 }
                 string directory = DatabaseDirectory.Replace('\\', '/').TrimEnd('/');
                 string path = Path.IsPathRooted(name) ? name : directory + "/" + name;
-                SqlCeConnectionStringBuilder builder = new SqlCeConnectionStringBuilder(BaseConnectionString);
+                SqlCeConnectionStringBuilder builder = new SqlCeConnectionStringBuilder();
                 builder.DataSource = path;
                 connectionString = builder.ToString();
             }

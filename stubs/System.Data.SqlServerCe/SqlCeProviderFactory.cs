@@ -20,11 +20,6 @@ namespace System.Data.SqlServerCe
             return new SQLiteCommand();
         }
 
-        public override DbCommandBuilder CreateCommandBuilder()
-        {
-            return new SQLiteCommandBuilder();
-        }
-
         public override DbConnection CreateConnection()
         {
             return new SQLiteConnection();
@@ -33,11 +28,6 @@ namespace System.Data.SqlServerCe
         public override DbConnectionStringBuilder CreateConnectionStringBuilder()
         {
             return new SqlCeConnectionStringBuilder();
-        }
-
-        public override DbDataAdapter CreateDataAdapter()
-        {
-            return new SQLiteDataAdapter();
         }
 
         public override DbParameter CreateParameter()
