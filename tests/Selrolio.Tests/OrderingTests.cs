@@ -185,6 +185,15 @@ namespace Selrolio.Tests
             Assert.Same(feedback, t.Zone(1).CurrentPopup);
             feedback.ClosePopup.Execute(null);
             Assert.Null(t.Zone(1).CurrentPopup);
+
+            // The table's next order holds only what was added since, and only its zone answers.
+            Table.Call(t.ItemsList(2, 2), "OnAddToCart", starters.Products.Single());
+            summary.SendOrder.Execute(null);
+            t.Screen.CommandSucceededViewModel.AcceptCommand.Execute(null);
+            var next = t.Receipts.Printed.Last().Cart.Single();
+            Assert.Equal(2, next.Key);
+            Assert.Equal(11, next.Value.Single().Id);
+            Assert.Null(t.Zone(1).CurrentPopup);
         }
 
         [Fact]

@@ -10,6 +10,7 @@ using System.Threading;
 using Prism.Events;
 using Selrolio.Core;
 using Selrolio.Core.Cart;
+using Selrolio.Core.Mediator;
 using Selrolio.Core.ViewModels.Buttons;
 using Selrolio.Core.ViewModels.Menu;
 using Selrolio.Core.ViewModels.Menu.Popups;
@@ -75,6 +76,10 @@ namespace Selrolio.Tests
             SynchronizationContext.SetSynchronizationContext(null);
             global::Data.Tests.CatalogueDatabase.EnsureFilled();
             MenuDetailsManager.Reset();
+            // The mediator answers this table only, as the program's one screen and cart manager:
+            // those of earlier tables are dropped from it.
+            ((System.Collections.IDictionary)typeof(CommandMediator).GetField("_callbacks", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(CommandMediator.Instance)).Clear();
+            typeof(CartManager).GetField("_instance", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
             Events = new EventAggregator();
             var container = new CompositionContainer(new TypeCatalog(Parts.Value));
             container.ComposeExportedValue<IEventAggregator>(Events);
