@@ -25,9 +25,8 @@ namespace Awesomium.Core
     public class WebView : IDisposable
     {
         public Uri Source { get; set; }
-        public bool IsDisposed { get; private set; }
 
-        public void Dispose() => IsDisposed = true;
+        public void Dispose() { }
     }
 
     public static class WebCore

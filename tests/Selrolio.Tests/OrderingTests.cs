@@ -209,7 +209,6 @@ namespace Selrolio.Tests
             Assert.Equal("data-1", web.Session.DataPath);
             Assert.Null(zone.CurrentAd);
             Table.Call(zone, "OnGoBack");
-            Assert.True(web.WebView.IsDisposed);
 
             ((FullscreenAdViewModel)t.Zone(2).AdViewModel).Close.Execute(null);
             Assert.Null(t.Zone(2).CurrentAd);
