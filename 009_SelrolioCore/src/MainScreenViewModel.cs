@@ -334,8 +334,8 @@ namespace Selrolio.Core
                         });
                     }
                 }
-                // The order is sent: the table starts a new one. Emptied carts go out as a deletion,
-                // so the cart manager hides the order button.
+                IsCommandButtonVisible = false;
+                // The order is sent: the table starts a new one; its emptied carts go out as a deletion.
                 Users.Where(u => u.Details.ZoneState == UserZoneState.Command).ToList().ForEach(u => u.Details.ZoneState = UserZoneState.Maximized);
                 Cart.Clear();
                 EventAggregator.GetEvent<CartUpdatedEvent>().Publish(new CartUpdatedEventArgs() { Action = CartAction.Delete, Cart = Cart.ToList() });
