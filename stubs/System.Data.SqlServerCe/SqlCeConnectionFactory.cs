@@ -15,10 +15,7 @@ namespace System.Data.Entity.Infrastructure
     {
         public SqlCeConnectionFactory(string providerInvariantName)
         {
-            DatabaseDirectory = "|DataDirectory|";
         }
-
-        public string DatabaseDirectory { get; private set; }
 
         public DbConnection CreateConnection(string nameOrConnectionString)
         {
@@ -34,8 +31,7 @@ namespace System.Data.Entity.Infrastructure
                 {
                     name += ".sdf";
                 }
-                string directory = DatabaseDirectory.Replace('\\', '/').TrimEnd('/');
-                string path = Path.IsPathRooted(name) ? name : directory + "/" + name;
+                string path = Path.IsPathRooted(name) ? name : "|DataDirectory|/" + name;
                 SqlCeConnectionStringBuilder builder = new SqlCeConnectionStringBuilder();
                 builder.DataSource = path;
                 connectionString = builder.ToString();
