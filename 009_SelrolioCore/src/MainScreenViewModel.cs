@@ -378,7 +378,7 @@ namespace Selrolio.Core
 
         /// <summary>
         /// The first call creates GetMaximumUsers() zones with positions 1..n. Later calls reuse
-        /// them and only call Load again. The cart is always replaced, which empties every zone's
+        /// them, call Load again and publish the replaced, empty cart, which empties every zone's
         /// items.
         /// </summary>
         private void Initialize()
@@ -405,6 +405,7 @@ namespace Selrolio.Core
                 {
                     user.Load();
                 }
+                EventAggregator.GetEvent<CartUpdatedEvent>().Publish(new CartUpdatedEventArgs() { Action = CartAction.Delete, Cart = Cart.ToList() });
             }
         }
 

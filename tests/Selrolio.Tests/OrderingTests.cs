@@ -197,6 +197,28 @@ namespace Selrolio.Tests
         }
 
         [Fact]
+        public void RestartEmptiesTheTableAndTheNextOrderHoldsOnlyWhatFollows()
+        {
+            var t = new Table();
+            var starters = t.ItemsList(2, 2);
+            Table.Call(starters, "OnAddToCart", starters.Products.Single());
+            Assert.True(t.Screen.IsCommandButtonVisible);
+
+            // The admin panel's Relancer option.
+            t.Zones.ForEach(z => z.Unload());
+            Table.Call(t.Screen, "Initialize");
+            MenuDetailsManager.Reset();
+            Assert.False(t.Screen.IsCommandButtonVisible);
+            Assert.Null(t.Zone(2).Details.ItemsInCart);
+
+            Table.Call(t.ItemsList(1, 2), "OnAddToCart", starters.Products.Single());
+            Table.Call(t.Zone(1), "OnCartClicked");
+            ((SummaryValidationViewModel)t.Zone(1).CurrentView).SendOrder.Execute(null);
+            t.Screen.CommandSucceededViewModel.AcceptCommand.Execute(null);
+            Assert.Equal(1, Assert.Single(Assert.Single(t.Receipts.Printed).Cart).Key);
+        }
+
+        [Fact]
         public void AdTouchedOpensItsWebPageAdClosedAndAboutPage()
         {
             var t = new Table();

@@ -106,6 +106,8 @@ namespace Selrolio.Tests
                 Zones.Add(zone);
             }
             Screen.Users = Zones.Cast<IUserModel>().ToList();
+            // Initialize keeps the zones it made for a restart.
+            typeof(MainScreenViewModel).GetField("users", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(Screen, Screen.Users);
             Subscribe<AddToCartEvent, AddToCartEventArgs>(Screen, "OnAddToCart", null);
             Subscribe<DeleteProductEvent, DeleteProductEventArgs>(Screen, "OnDelete", null);
             Subscribe<UserZoneStateChangedEvent, UserZoneStateChangedEventArgs>(Screen, "OnStateChange", null);
