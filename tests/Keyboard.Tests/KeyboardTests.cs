@@ -90,6 +90,17 @@ namespace Keyboard.Tests
             Press(back, back);
             Assert.Equal("x", _text.TextTextControl);
             Assert.Equal(0, _text.CursorPosition);
+
+            // The caret at the selection's end: each key acts where the selection started.
+            _text.TextTextControl = "abcdef";
+            var enter = Special(new SpecialKeyViewModel(ESpecialKey.Enter));
+            foreach (var key in new BaseKeyViewModel[] { x, enter, back })
+            {
+                _text.CursorPosition = 3; _text.SelectionStart = 1; _text.SelectionLength = 2;
+                Press(key);
+            }
+            Assert.Equal("af", _text.TextTextControl);
+            Assert.Equal(1, _text.CursorPosition);
         }
 
         [Fact]
@@ -125,6 +136,19 @@ namespace Keyboard.Tests
 
             foreach (var key in new Bx.ViewModel.BaseKeyViewModel[] { a, numbers, a, back, a }) key.KeyCommand.Execute(null);
             Assert.Equal("a1", _text.TextTextControl);
+
+            // The caret at the selection's end: each key acts where the selection started.
+            _text.TextTextControl = "abcdef";
+            _text.IsTextSelectable = true;
+            var enter = new Bx.ViewModel.SpecialKeyViewModel(Bx.Event.ESpecialKey.Enter);
+            enter.OnVirtualKeyboardEvent += kb.OnVirtualKeyBoardEvent;
+            foreach (var key in new Bx.ViewModel.BaseKeyViewModel[] { a, enter, back })
+            {
+                _text.CursorPosition = 3; _text.SelectionStart = 1; _text.SelectionLength = 2;
+                key.KeyCommand.Execute(null);
+            }
+            Assert.Equal("af", _text.TextTextControl);
+            Assert.Equal(1, _text.CursorPosition);
         }
     }
 }

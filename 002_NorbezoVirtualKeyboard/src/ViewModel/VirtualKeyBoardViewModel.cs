@@ -122,9 +122,10 @@ namespace Norbezo.VirtualKeyboard.ViewModel
                     var cursorPos = _inputTextControl.CursorPosition;
 
                     // If the control allows selection, the selected range is removed first. The
-                    // new text is then inserted at the cursor position read before the removal.
+                    // new text is then inserted where the selection started.
                     if (_inputTextControl.IsTextSelectable)
                     {
+                        cursorPos = _inputTextControl.SelectionStart;
                         _inputTextControl.TextTextControl =
                             _inputTextControl.TextTextControl.Remove(_inputTextControl.SelectionStart,
                                 _inputTextControl.SelectionLength);
@@ -159,6 +160,7 @@ namespace Norbezo.VirtualKeyboard.ViewModel
 
                             if (_inputTextControl.IsTextSelectable)
                             {
+                                cursorPos = _inputTextControl.SelectionStart;
                                 _inputTextControl.TextTextControl =
                                     _inputTextControl.TextTextControl.Remove(_inputTextControl.SelectionStart,
                                         _inputTextControl.SelectionLength);
@@ -223,13 +225,13 @@ namespace Norbezo.VirtualKeyboard.ViewModel
                                 // character is removed.
                                 if (_inputTextControl.IsTextSelectable && (_inputTextControl.SelectionLength > 0))
                                 {
+                                    cursorPos = _inputTextControl.SelectionStart;
                                     _inputTextControl.TextTextControl =
                                         _inputTextControl.TextTextControl.Remove(
                                             _inputTextControl.SelectionStart,
                                             _inputTextControl.SelectionLength);
 
-                                    // The cursor is set back to the position read before the
-                                    // selection was removed.
+                                    // The cursor is set where the selection started.
                                     _inputTextControl.CursorPosition = cursorPos;
                                 }
                                 else if (cursorPos > 0)

@@ -111,8 +111,8 @@ namespace Bellabex.Tools.VirtualKeyboard.ViewModel
                     var cursorPosition = _inputTextControl.CursorPosition;
                     if (_inputTextControl.IsTextSelectable)
                     {
-                        // The insert on the next line uses the cursor position read before this
-                        // removal.
+                        // The character takes the place of the selection, at its start.
+                        cursorPosition = _inputTextControl.SelectionStart;
                         _inputTextControl.TextTextControl = _inputTextControl.TextTextControl.Remove(_inputTextControl.SelectionStart, _inputTextControl.SelectionLength);
                         _inputTextControl.TextTextControl = _inputTextControl.TextTextControl.Insert(cursorPosition, virtualkeyboardevent.GetValue());
                     }
@@ -145,9 +145,10 @@ namespace Bellabex.Tools.VirtualKeyboard.ViewModel
                             if (_inputTextControl.TextTextControl.Length > 0)
                                 if (_inputTextControl.IsTextSelectable && _inputTextControl.SelectionLength > 0)
                                 {
+                                    // After deleting a selection, the cursor stands where the
+                                    // selection started.
+                                    cursorPosition = _inputTextControl.SelectionStart;
                                     _inputTextControl.TextTextControl = _inputTextControl.TextTextControl.Remove(_inputTextControl.SelectionStart, _inputTextControl.SelectionLength);
-                                    // After deleting a selection, the cursor returns to where it
-                                    // was before the removal.
                                     _inputTextControl.CursorPosition = cursorPosition;
                                 }
                                 else if (cursorPosition > 0)
@@ -172,9 +173,10 @@ namespace Bellabex.Tools.VirtualKeyboard.ViewModel
                             var cursorPosition = _inputTextControl.CursorPosition;
                             if (_inputTextControl.IsTextSelectable)
                             {
+                                cursorPosition = _inputTextControl.SelectionStart;
                                 _inputTextControl.TextTextControl = _inputTextControl.TextTextControl.Remove(_inputTextControl.SelectionStart, _inputTextControl.SelectionLength);
-                                // Enter inserts "\r" at the cursor, in the same way a character
-                                // key inserts its value.
+                                // Enter inserts "\r" in place of the selection, in the same way a
+                                // character key inserts its value.
                                 _inputTextControl.TextTextControl = _inputTextControl.TextTextControl.Insert(cursorPosition, "\r");
                             }
                             else
