@@ -291,9 +291,9 @@ namespace Ixrotor.Views.Browser
             }
             InitializeKeyboard();
 
-            var linkButtons = ConfigurationManager.GetSection("linkButtons") as NameValueCollection; 
-            // Each key is a button label and its value is the target URL. A touch on the button
-            // navigates through GoToUrl, which also hides the keyboard.
+            var linkButtons = ConfigurationManager.GetSection("linkButtons") as NameValueCollection ?? new NameValueCollection();
+            // Each key is a button label and its value is the target URL (no section, no buttons).
+            // A touch on the button navigates through GoToUrl, which also hides the keyboard.
             foreach (string key in linkButtons.AllKeys)
             {
                 var url = linkButtons.Get(key);

@@ -108,6 +108,11 @@ namespace Library.Tests
             Assert.Equal("1.1.0", File.ReadAllText(exe));
             Assert.Contains("app-1.1.0", File.ReadAllLines(Path.Combine(root, "Kiosk", "Kiosk.lnk"))[0]);
             Assert.False(await AutoUpdaterUtils.CheckUpdate("Kiosk", root, updateUrl));
+
+            // A declination installed under its own name is checked and updated under that name.
+            Directory.CreateDirectory(Path.Combine(root, "KioskTable", "app-1.0.0"));
+            await AutoUpdaterUtils.AutoUpdateDeclinationApp("Kiosk", "KioskTable", root, updateUrl);
+            Assert.True(File.Exists(Path.Combine(root, "KioskTable", "app-1.1.0", "Kiosk.exe")));
         }
     }
 

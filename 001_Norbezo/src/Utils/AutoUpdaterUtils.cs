@@ -39,7 +39,7 @@ namespace Norbezo.Utils
 
             // The availability check runs before the URL is built, and it builds its own URL from
             // the same arguments.
-            var hasUpdate = await CheckUpdate(packageId, rootDirectory, updateUrl);
+            var hasUpdate = await CheckUpdate(packageId, rootDirectory, updateUrl, localPackage);
             Console.WriteLine("hasUpdate");
             Console.WriteLine(hasUpdate);
             if (!hasUpdate)
@@ -202,7 +202,7 @@ namespace Norbezo.Utils
             shellLink.Save(file);
         }
 
-        public static async Task<bool> CheckUpdate(string packageId, string rootDirectory = null, string updateUrl = null)
+        public static async Task<bool> CheckUpdate(string packageId, string rootDirectory = null, string updateUrl = null, string localPackage = null)
         {
             var hasUpdate = false;
 
@@ -224,7 +224,7 @@ namespace Norbezo.Utils
             }
             Console.WriteLine("updateUrl");
             Console.WriteLine(updateUrl);
-            using (var updateMgr = new UpdateManager(updateUrl, packageId, rootDirectory))
+            using (var updateMgr = new UpdateManager(updateUrl, localPackage ?? packageId, rootDirectory))
             {
                 var checkForUpdate = await updateMgr.CheckForUpdate();
                 

@@ -415,9 +415,9 @@ namespace Bellabex.Modules.Dysplay.ProductSheet
 				return;
 
 			double newScrollOffset = 0;
-			if (itemBounds.Value.Bottom >= (double)_scrollViewer.VerticalOffset + _scrollViewer.ScrollableHeight)
+			if (itemBounds.Value.Bottom >= (double)_scrollViewer.VerticalOffset + _scrollViewer.ViewportHeight)
 			{
-				newScrollOffset = Math.Max(0, itemBounds.Value.Bottom - _scrollViewer.ScrollableHeight + 50);
+				newScrollOffset = Math.Max(0, itemBounds.Value.Bottom - _scrollViewer.ViewportHeight + 50);
 			}
 			else if (itemBounds.Value.Top <= (double)_scrollViewer.VerticalOffset)
 			{

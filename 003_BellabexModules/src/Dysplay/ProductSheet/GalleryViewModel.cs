@@ -161,7 +161,7 @@ namespace Bellabex.Modules.Dysplay.ProductSheet
 		}
 
 		/// <summary>
-		/// A null list leaves Photos null and the count at 0. The count is read only here, so
+		/// A null list leaves Photos empty and the count at 0. The count is read only here, so
 		/// replacing Photos later does not change it.
 		/// </summary>
 		public GalleryViewModel(List<MediaModel> medias)
@@ -170,6 +170,10 @@ namespace Bellabex.Modules.Dysplay.ProductSheet
 			{
 				Photos = new ObservableCollection<MediaModel>(medias);
 				this._photoCount = medias.Count;
+			}
+			else
+			{
+				Photos = new ObservableCollection<MediaModel>();
 			}
 			this._currentPhoto = 0;
 			Name = Dysplay.Modules_Gallery;
@@ -277,12 +281,12 @@ namespace Bellabex.Modules.Dysplay.ProductSheet
 		}
 
 		/// <summary>
-		/// Media is read from Photos at SelectedItemIndex, so that index must lie inside the list
-		/// when this runs.
+		/// Media is read from Photos at SelectedItemIndex; while nothing is selected (-1) nothing
+		/// is published.
 		/// </summary>
 		public void SendDisplayEvent()
 		{
-			if (this.EventAggregator != null)
+			if (this.EventAggregator != null && this.SelectedItemIndex >= 0)
 			{
 				this.EventAggregator.GetEvent<DisplayImageEvent>().Publish(new DisplayImageEventArgs()
 				{
