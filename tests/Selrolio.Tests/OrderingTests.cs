@@ -1,5 +1,7 @@
+using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
+using System.Threading;
 using Norbezo.Extensions;
 using Selrolio.Core;
 using Selrolio.Core.ViewModels.Menu;
@@ -143,6 +145,28 @@ namespace Selrolio.Tests
         }
 
         [Fact]
+        public void ASetMealSlotOfQuantityZeroTakesNoItem()
+        {
+            var t = new Table();
+            t.Navigate(1, new Route("MenusPage"));
+            var menus = Assert.IsType<MenusPageViewModel>(t.Zone(1).CurrentView);
+            menus.CurrentCombinationDetails.Quantity = 0;
+            // An error of the add is posted to the UI thread, where it would stop the program.
+            var ui = new UiThread();
+            SynchronizationContext.SetSynchronizationContext(ui);
+            menus.AddToMenu.Execute(ProductService.GetProductById(11));
+            SynchronizationContext.SetSynchronizationContext(null);
+            Assert.Empty(ui.Posted);
+            Assert.Empty(menus.CurrentCombinationDetails.SelectedProducts);
+        }
+
+        private class UiThread : SynchronizationContext
+        {
+            public readonly List<object> Posted = new List<object>();
+            public override void Post(SendOrPostCallback d, object state) => Posted.Add(state);
+        }
+
+        [Fact]
         public void SummaryOfAllTablesThenOrderValidatedCancelledSentAndConfirmed()
         {
             var t = new Table();
@@ -203,6 +227,7 @@ namespace Selrolio.Tests
             var starters = t.ItemsList(2, 2);
             Table.Call(starters, "OnAddToCart", starters.Products.Single());
             Assert.True(t.Screen.IsCommandButtonVisible);
+            t.Navigate(2, new Route("ItemDetails", 11));
 
             // The admin panel's Relancer option.
             t.Zones.ForEach(z => z.Unload());
@@ -210,6 +235,9 @@ namespace Selrolio.Tests
             MenuDetailsManager.Reset();
             Assert.False(t.Screen.IsCommandButtonVisible);
             Assert.Null(t.Zone(2).Details.ItemsInCart);
+            // Back on the home page, without the item page's category list.
+            Assert.Equal("MenuHome", t.Zone(2).CurrentView.Page.FullPath);
+            Assert.Null(t.Zone(2).StickyPanel);
 
             Table.Call(t.ItemsList(1, 2), "OnAddToCart", starters.Products.Single());
             Table.Call(t.Zone(1), "OnCartClicked");
@@ -223,6 +251,9 @@ namespace Selrolio.Tests
         {
             var t = new Table();
             var zone = t.Zone(1);
+            // ShowAds is false here: the zones load without an ad. They get one as with ShowAds on.
+            Assert.All(t.Zones, z => Assert.Null(z.CurrentAd));
+            t.Zones.ForEach(z => z.CurrentAd = z.SelectRandomAd());
             Assert.Equal("Pub", zone.CurrentAd.Title);
 
             ((FullscreenAdViewModel)zone.AdViewModel).MediaTouched.Execute(zone.CurrentAd.Url);

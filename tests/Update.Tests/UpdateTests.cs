@@ -1,11 +1,16 @@
+using System;
+using System.Collections.Generic;
 using System.Data.Entity;
 using System.IO;
 using System.Linq;
 using Bellabex.Modules;
 using Bellabex.Modules.Ads;
+using Bellabex.Modules.GenericAdmin;
 using Bellabex.Modules.GenericAdmin.UpdateModel;
+using Bellabex.Modules.GenericAdmin.UpdateModel.Items;
 using Selrolio.Common.Helpers;
 using Selrolio.Data.Configuration.Context;
+using Selrolio.Data.Configuration.Domain;
 using Selrolio.Data.Configuration.Services;
 using Selrolio.Data.Updates;
 using Selrolio.Data.Updates.UpdateModel;
@@ -109,6 +114,54 @@ namespace Update.Tests
             }
             Assert.Equal(before, Snapshot());
         }
+
+        [Fact]
+        public void AMediaThatCannotBeDownloadedStopsTheInstall()
+        {
+            var before = Snapshot();
+            var missing = new List<MediaObjectResponse> { new MediaObjectResponse { Id = 9, Url = "http://127.0.0.1:47812/media/missing.jpg", Size = 5 } };
+            var response = new GenericResponse { Timestamp = 300, Updates = new GenericUpdates { FileUpdates = missing, Medias = missing } };
+            try
+            {
+                Assert.ThrowsAny<Exception>(() => new UpdateManager().InstallUpdates(response, new GenericResponse(), "KEY-1", "api-token"));
+                Assert.Equal(before, Snapshot());
+            }
+            finally
+            {
+                if (Directory.Exists(Tools.ToDataPath("Temp")))
+                    Directory.Delete(Tools.ToDataPath("Temp"), true);
+            }
+        }
+
+        [Fact]
+        public void AnItemKeepsItsPictureWithoutTheNewFileAndTakesTheOneAlreadyThere()
+        {
+            Directory.CreateDirectory(Tools.GetDataDirectory());
+            var old = Tools.ToDataPath("old-item.jpg");
+            var there = Tools.ToDataPath("there.jpg");
+            File.WriteAllText(old, "old picture");
+            File.WriteAllText(there, "picture there");
+            try
+            {
+                var item = new Product { ImagePath = old };
+                item.UpdateProduct(null, Item(9), new List<MediaObjectResponse> { new MediaObjectResponse { Id = 9, Url = "http://127.0.0.1/media/absent.jpg" } });
+                Assert.Equal("old picture", File.ReadAllText(item.ImagePath));
+                item.UpdateProduct(null, Item(8), new List<MediaObjectResponse> { new MediaObjectResponse { Id = 8, Url = "http://127.0.0.1/media/there.jpg" } });
+                Assert.Equal("picture there", File.ReadAllText(item.ImagePath));
+                Assert.False(File.Exists(old));
+            }
+            finally
+            {
+                File.Delete(old);
+                File.Delete(there);
+            }
+        }
+
+        private static ItemsResponse Item(int mediaId) => new ItemsResponse
+        {
+            Id = 30, Titles = new List<LocalizedTextResponse>(), Attributes = new List<AttributeResponse>(), Options = new List<OptionItemReponse>(),
+            Medias = new List<MediaResponse> { new MediaResponse { Media = new MediaObjectResponse { Id = mediaId } } }
+        };
 
         private static string Snapshot()
         {

@@ -54,7 +54,11 @@ namespace Selrolio.Data.Updates
             {
                 _totalBytes += mediaObjectResponse.Size;
             }
-            DownloadMediasToTempFile(response.Updates.FileUpdates);
+            // A media file that failed to download stops the install: the data refer to it.
+            if (!DownloadMediasToTempFile(response.Updates.FileUpdates))
+            {
+                throw new WebException("A media file of the update could not be downloaded.");
+            }
 
             using (var context = new SelrolioContext())
             {

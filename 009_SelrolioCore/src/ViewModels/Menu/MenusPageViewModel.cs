@@ -302,6 +302,10 @@ namespace Selrolio.Core.ViewModels.Menu
 
         private async void OnAddToMenu(ProductModel clicked)
         {
+            // A slot of quantity 0 takes no product, so it has none to make room for.
+            if (CurrentCombinationDetails.Quantity <= 0)
+                return;
+
             // Products with unset mandatory options open the option popup first. The product is
             // added only if that popup is closed as validated.
             if (clicked.HasUnselectedMandatoryOptions())

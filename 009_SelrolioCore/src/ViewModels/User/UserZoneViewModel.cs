@@ -499,6 +499,8 @@ namespace Selrolio.Core.ViewModels.User
             // CurrentView must exist before any navigation, because OnNavigationRequested reads
             // CurrentView.Page without a null check.
             this.CurrentView = this.GetAndInitViewModelByPage(new Route("MenuHome"));
+            this.CurrentView.Init();
+            this.StickyPanel = this.CurrentView.StickyPanel;
             this.Journal = JournalManager.GetInstance(this.Position);
             this.Details = UserDetailsManager.GetInstance(this.Position);
             this.Details.StateChanged += this.Details_StateChanged;
@@ -522,8 +524,12 @@ namespace Selrolio.Core.ViewModels.User
                 Console.WriteLine(e);
             }
 
-            // A first ad is chosen on load, regardless of the ShowAds setting.
-            this.CurrentAd = this.SelectRandomAd();
+            // A first ad is chosen on load when the ShowAds setting allows it, as in OnActivate.
+            var showAds = ConfigurationManager.AppSettings["ShowAds"];
+            if (showAds == null || Convert.ToBoolean(showAds))
+            {
+                this.CurrentAd = this.SelectRandomAd();
+            }
         }
 
         public void Unload()

@@ -91,9 +91,8 @@ namespace Selrolio.Data.Configuration.Domain
                     // loop.
                     if (GenericUpdateUtils.IsMediaUpdated(medias, m.Media.Id))
                     {
-                        // The old file is deleted before the new one is checked, so if the new
-                        // file is missing, ImagePath still points to a deleted file.
-                        RemoveMedia();
+                        // The old file is deleted only once a new one takes its place, so without
+                        // the new file the product keeps its picture.
                         var mediaObjectResponse = GenericUpdateUtils.FindImageDetailsById(medias, m.Media.Id);
                         if (mediaObjectResponse != null)
                         {
@@ -102,15 +101,20 @@ namespace Selrolio.Data.Configuration.Domain
                             // The new image is expected in the temp location and is moved into the
                             // data folder.
                             var oldPath = Tools.ToDataPath(Tools.GetTemPath(newFileName));
-                            // If the target file already exists, ImagePath is left unchanged.
-                            if (File.Exists(path))
+                            // A target file that already exists, other than the product's own
+                            // picture, is the same media, moved there for another item: the
+                            // product takes it.
+                            if (File.Exists(path) && ImagePath != path)
                             {
+                                RemoveMedia();
+                                ImagePath = path;
                                 break;
                             }
                             if (!File.Exists(oldPath))
                             {
                                 break;
                             }
+                            RemoveMedia();
                             File.Move(oldPath, path);
                             ImagePath = path;
                             break;
@@ -147,12 +151,13 @@ namespace Selrolio.Data.Configuration.Domain
             return this;
         }
         /// <summary>
-        /// Removes texts through the context but only detaches option details from the collection.
+        /// Removes texts and option details (their combinations go with them) through the context.
         /// </summary>
         public void ClearProduct(SelrolioContext selrolioContext)
         {
             selrolioContext.LocalizedTexts.RemoveRange(Names);
             selrolioContext.LocalizedTexts.RemoveRange(Descriptions);
+            selrolioContext.ProductOptionDetails.RemoveRange(ProductOptionDetails);
             ProductOptionDetails.Clear();
         }
         /// <summary>

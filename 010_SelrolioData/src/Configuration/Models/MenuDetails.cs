@@ -34,8 +34,8 @@ namespace Selrolio.Data.Configuration.Models
             // changes are not seen until Reset.
             if (!_menuDetailsSave.ContainsKey(position))
             {
-                _menuDetailsSave.Add(position, new MenuDetails());
-                _menuDetailsSave[position].Menus = MenuService.GetMenus().OrderByDescending(m => m.IsHighlighted).ToList();
+                // Stored once the menus are loaded, so a failed load is not kept.
+                _menuDetailsSave.Add(position, new MenuDetails { Menus = MenuService.GetMenus().OrderByDescending(m => m.IsHighlighted).ToList() });
             }
 
             return _menuDetailsSave[position];
