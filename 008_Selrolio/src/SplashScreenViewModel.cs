@@ -661,6 +661,9 @@ namespace Selrolio
 
                                         this.ButtonCollection.Add(new ButtonViewModel(this.Repair, "Tenter une réparation"));
                                     });
+
+                            // Tâche en échec : la suite garde l'écran de réparation
+                            throw;
                         }
                     });
 
@@ -680,6 +683,7 @@ namespace Selrolio
 
                                         this.ButtonCollection.Add(new ButtonViewModel(this.Repair, "Tenter une réparation"));
                                     });
+                            this._updateWrapper.Manager.ProgressChanged -= this.ProgressHandler;
                             return;
                         }
                         else

@@ -356,11 +356,12 @@ namespace Selrolio.Core
 
         private void OnPasswordValidated()
         {
-            var testPassword = "a".ToSecureString();
+            // The password is the AdminPassword setting; without it nothing unlocks the panel.
+            var testPassword = ConfigurationManager.AppSettings["AdminPassword"]?.ToSecureString();
 
             // Both sides are converted to byte arrays and compared with
             // PasswordHashing.SequenceEquals. Before anything is typed Password is null: wrong.
-            if (Password != null && PasswordHashing.SequenceEquals(Password.ToByteArray(), testPassword.ToByteArray()))
+            if (Password != null && testPassword != null && PasswordHashing.SequenceEquals(Password.ToByteArray(), testPassword.ToByteArray()))
             {
                 IsKeyboardVisible = false;
                 IsPasswordWrong = false;

@@ -93,6 +93,12 @@ namespace Selrolio.Core.Views.Buttons
             {
                 tick.Begin();
             }
+            else if (tick.GetCurrentState() == ClockState.Active)
+            {
+                // Deselected before the tick ends: the select command has not run, so it is
+                // cancelled and neither command runs.
+                tick.Stop();
+            }
             else
             {
                 base.Execute();

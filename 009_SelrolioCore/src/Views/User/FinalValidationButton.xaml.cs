@@ -61,7 +61,11 @@ namespace Selrolio.Core.Views.User
 
         void OnLoaded(object sender, RoutedEventArgs routedEventArgs)
         {
-            // Handlers are attached on Loaded, so each new Loaded event attaches them again.
+            // Handlers are attached on Loaded; a view loaded again detaches them first, so each is
+            // attached once.
+            this.ManipulationDelta -= this.OnManipulationDelta;
+            this.ManipulationStarting -= this.OnManipulationStarting;
+            this.ManipulationCompleted -= this.OnManipulationCompleted;
             this.ManipulationDelta += this.OnManipulationDelta;
             this.ManipulationStarting += this.OnManipulationStarting;
             this.ManipulationCompleted += this.OnManipulationCompleted;
