@@ -300,6 +300,48 @@ namespace Launcher.Tests
         }
 
         [Fact]
+        public void ALaterStartUnpacksTheOneModuleItDownloaded()
+        {
+            // The splash's downloads as they land in the temporary folder: one archive per module.
+            var temp = Path.Combine(Path.GetTempPath(), "Launcher");
+            void Downloaded(string module)
+            {
+                Directory.CreateDirectory(temp);
+                using (var archive = new System.IO.Compression.ZipArchive(File.Create(Path.Combine(temp, module + ".dym")), System.IO.Compression.ZipArchiveMode.Create))
+                {
+                    using (var writer = new StreamWriter(archive.CreateEntry("app/" + module + ".exe").Open())) writer.Write("program");
+                    using (var writer = new StreamWriter(archive.CreateEntry("data/settings.xml").Open())) writer.Write("<Info />");
+                }
+            }
+            var extractData = typeof(SplashScreenViewModel).GetMethod("ExtractData", BindingFlags.NonPublic | BindingFlags.Instance);
+            SplashScreenViewModel.DefaultDirectory = _temp + "/Bellabex/";
+            foreach (var module in new[] { "weather", "bookreader", "imageviewer" }) Downloaded(module);
+            extractData.Invoke(new SplashScreenViewModel(), null);
+            Assert.True(File.Exists(Path.Combine(_temp, "Bellabex", "BookReader", "bookreader.exe")));
+
+            // The weather program is removed (its tile stays): the next start downloads its archive alone.
+            Directory.Delete(Path.Combine(_temp, "Bellabex", "Weather"), true);
+            Downloaded("weather");
+            extractData.Invoke(new SplashScreenViewModel(), null);
+            Assert.True(File.Exists(Path.Combine(_temp, "Bellabex", "Weather", "weather.exe")));
+            Assert.True(File.Exists(Data + "Weather/settings.xml"));
+        }
+
+        [Fact]
+        public void AFailedSpecialEffectsDownloadIsNotUnpacked()
+        {
+            // The demo stand-in has no special-effects package: the download fails.
+            if (Directory.Exists(Path.Combine(_servers.DemoRoot, "specialeffects"))) Directory.Delete(Path.Combine(_servers.DemoRoot, "specialeffects"), true);
+            var temp = Path.Combine(Path.GetTempPath(), "Launcher");
+            SplashScreenViewModel.DefaultDirectory = _temp + "/Bellabex/";
+            new SplashScreenViewModel().OnLaunchCompleted();
+            Assert.True(WaitFor(() => File.Exists(Path.Combine(temp, "specialeffects.dym"))));
+            Thread.Sleep(1000);
+            Assert.False(Directory.Exists(Path.Combine(temp, "specialeffects")));
+            Assert.False(Directory.Exists(Path.Combine(_temp, "Bellabex", "SpecialEffects")));
+        }
+
+        [Fact]
         public void TouchingATileStartsItsProgramAlsoThroughAShortcut()
         {
             var script = Script();

@@ -15,6 +15,7 @@ using System.IO;
 using System.Net;
 using System.Threading.Tasks;
 using System.Windows;
+using NLog;
 using LicenseManager = Bellabex.LicenseCheck.LicenseManager;
 
 namespace Launcher.Core.ViewModels
@@ -68,14 +69,17 @@ namespace Launcher.Core.ViewModels
                 {
                     client.DownloadFileCompleted += (sender, args) =>
                                                     {
-                                                        if (File.Exists(tempFolder + "\\specialeffects.dym"))
+                                                        // A failed download leaves an empty or partial file: it is not unpacked.
+                                                        if (args.Error == null && File.Exists(tempFolder + "\\specialeffects.dym"))
                                                         {
                                                             Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), PackageId) + "\\specialeffects");
                                                             GzipManager.ExtractZipFile(tempFolder + "\\specialeffects.dym", tempFolder + "\\specialeffects\\");
                                                             Directory.CreateDirectory(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) + "\\Bellabex\\LauncherV2");
                                                             Directory.CreateDirectory(DefaultDirectory);
 
-                                                            Directory.Move(tempFolder + "\\specialeffects\\data\\", Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) + "\\Bellabex\\LauncherV2\\SpecialEffects");
+                                                            // A data folder (the tile) that is already there is kept.
+                                                            if (!Directory.Exists(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) + "\\Bellabex\\LauncherV2\\SpecialEffects"))
+                                                                Directory.Move(tempFolder + "\\specialeffects\\data\\", Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) + "\\Bellabex\\LauncherV2\\SpecialEffects");
                                                             Directory.Move(tempFolder + "\\specialeffects\\app\\", DefaultDirectory + "\\SpecialEffects");
                                                         }
                                                     };
@@ -149,16 +153,26 @@ namespace Launcher.Core.ViewModels
 
                 client.DownloadFileCompleted += (sender, args) =>
                                                 {
+                                                    // A failed download leaves an empty or partial file (its path is the user state): it is deleted, so it is not unpacked.
+                                                    if (args.Error != null)
+                                                        File.Delete((string)args.UserState);
                                                     if (itemToDownload.Count > 0)
                                                     {
                                                         Tuple<Uri, string> tempItem = itemToDownload.Dequeue();
-                                                        client.DownloadFileAsync(tempItem.Item1, tempItem.Item2);
+                                                        client.DownloadFileAsync(tempItem.Item1, tempItem.Item2, tempItem.Item2);
                                                     }
                                                     else
                                                     {
                                                         DownloadProgress = 99;
+                                                        // A failed unpacking is logged; the launcher starts with the modules unpacked so
+                                                        // far, and the next start downloads those whose program folder is missing.
                                                         Task.Run(ExtractData)
-                                                            .ContinueWith((task) => Task.Run(OnLaunchRequested));
+                                                            .ContinueWith((task) =>
+                                                            {
+                                                                if (task.IsFaulted)
+                                                                    LogManager.GetCurrentClassLogger().Error(task.Exception);
+                                                                return Task.Run(OnLaunchRequested);
+                                                            });
                                                     }
                                                 };
 
@@ -178,7 +192,7 @@ namespace Launcher.Core.ViewModels
                 });
 
                 Tuple<Uri, string> item = itemToDownload.Dequeue();
-                client.DownloadFileAsync(item.Item1, item.Item2);
+                client.DownloadFileAsync(item.Item1, item.Item2, item.Item2);
             }
         }
 
@@ -188,30 +202,36 @@ namespace Launcher.Core.ViewModels
             Directory.CreateDirectory(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) + "\\Bellabex\\LauncherV2");
             Directory.CreateDirectory(DefaultDirectory);
 
-            if (File.Exists(tempFolder + "\\weather.dym"))
+            // Only the modules whose program folder is missing are unpacked, as GetData downloads them:
+            // an archive left by an earlier start is not. A module's data folder (its tile) that is
+            // already there is kept.
+            if (File.Exists(tempFolder + "\\weather.dym") && !Directory.Exists(DefaultDirectory + "Weather"))
             {
                 Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), PackageId) + "\\weather");
                 GzipManager.ExtractZipFile(tempFolder + "\\weather.dym", tempFolder + "\\weather\\");
 
-                Directory.Move(tempFolder + "\\weather\\data\\", Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) + "\\Bellabex\\LauncherV2\\Weather");
+                if (!Directory.Exists(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) + "\\Bellabex\\LauncherV2\\Weather"))
+                    Directory.Move(tempFolder + "\\weather\\data\\", Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) + "\\Bellabex\\LauncherV2\\Weather");
                 Directory.Move(tempFolder + "\\weather\\app\\", DefaultDirectory + "\\Weather");
             }
 
-            if (File.Exists(tempFolder + "\\bookreader.dym"))
+            if (File.Exists(tempFolder + "\\bookreader.dym") && !Directory.Exists(DefaultDirectory + "BookReader"))
             {
                 Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), PackageId) + "\\bookreader");
                 GzipManager.ExtractZipFile(tempFolder + "\\bookreader.dym", tempFolder + "\\bookreader\\");
 
-                Directory.Move(tempFolder + "\\bookreader\\data\\", Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) + "\\Bellabex\\LauncherV2\\BookReader");
+                if (!Directory.Exists(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) + "\\Bellabex\\LauncherV2\\BookReader"))
+                    Directory.Move(tempFolder + "\\bookreader\\data\\", Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) + "\\Bellabex\\LauncherV2\\BookReader");
                 Directory.Move(tempFolder + "\\bookreader\\app\\", DefaultDirectory + "\\BookReader");
             }
 
-            if (File.Exists(tempFolder + "\\imageviewer.dym"))
+            if (File.Exists(tempFolder + "\\imageviewer.dym") && !Directory.Exists(DefaultDirectory + "ImageViewer"))
             {
                 Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), PackageId) + "\\imageviewer");
                 GzipManager.ExtractZipFile(tempFolder + "\\imageviewer.dym", tempFolder + "\\imageviewer\\");
 
-                Directory.Move(tempFolder + "\\imageviewer\\data\\", Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) + "\\Bellabex\\LauncherV2\\ImageViewer");
+                if (!Directory.Exists(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) + "\\Bellabex\\LauncherV2\\ImageViewer"))
+                    Directory.Move(tempFolder + "\\imageviewer\\data\\", Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) + "\\Bellabex\\LauncherV2\\ImageViewer");
                 Directory.Move(tempFolder + "\\imageviewer\\app\\", DefaultDirectory + "\\ImageViewer");
             }
 
