@@ -61,7 +61,7 @@ namespace Launcher.Views
         /// Set false at the start of each gesture and true once the cumulative drag passes
         /// DataWrapper.TapTolerance. Tap handlers act only while it is false.
         /// </summary>
-        public bool _hasMoved = true; 
+        public bool _hasMoved = false; 
         #endregion
 
         #region Constructor

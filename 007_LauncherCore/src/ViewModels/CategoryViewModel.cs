@@ -179,6 +179,11 @@ namespace Launcher.Core.ViewModels
             }
 
             await Task.Delay(100);
+            // Disable or Dispose may have run during the delay.
+            if (_isDisabled || CurrentApplication == null)
+            {
+                return;
+            }
             
             //Sélection de la prochaine app
             CurrentApplication.LineTouchUpCommand = new DelegateCommand(() => CurrentApplication.OnTouchUp());

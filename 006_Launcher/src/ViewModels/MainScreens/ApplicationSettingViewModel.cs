@@ -180,9 +180,9 @@ namespace Launcher.ViewModels.MainScreens
             if (CurrentCategory.Applications.Count < DataWrapper.LauncherRights.RightDetail.ProgramLimit)
             {
                 var newApp = new ApplicationViewModel();
-                // The folder name comes from the current time to the second, e.g. 20240102030405,
-                // so two additions within one second get the same name.
-                newApp.Model.NameFolder = DateTime.Now.ToString("yyyyMMddHHmmss");
+                // The folder name comes from the current time to the millisecond, e.g.
+                // 20240102030405123, so two additions within one second get different names.
+                newApp.Model.NameFolder = DateTime.Now.ToString("yyyyMMddHHmmssfff");
                 CurrentCategory.Applications.Add(newApp);
                 newApp.ButtonViewModel.TouchEvent += OnApplicationButtonTouched;
                 newApp.DeleteEvent += OnAppDeleted;
@@ -369,9 +369,9 @@ namespace Launcher.ViewModels.MainScreens
                     NewCategoryName = Resources.NewCat_Name;
                 }
                 var newCategory = new CategoryViewModel();
-                // Category ids come from the current time to the second, so two categories added
-                // within one second share an id.
-                newCategory.Model.CategoryId = DateTime.Now.ToString("yyyyMMddHHmmss");
+                // Category ids come from the current time to the millisecond, so two categories
+                // added within one second get different ids.
+                newCategory.Model.CategoryId = DateTime.Now.ToString("yyyyMMddHHmmssfff");
                 newCategory.Model.Name = NewCategoryName;
                 newCategory.Initialize();
                 newCategory.ButtonViewModel.TouchEvent += OnCategoryButtonTouched;

@@ -152,12 +152,14 @@ namespace Launcher.ViewModels.MainScreens
                                       // dispatcher.
                                       System.Windows.Application.Current.Dispatcher.Invoke(new Action(() =>
                                           {
+                                              // A failed save shows its error instead of the success; closing
+                                              // still reads back what was saved.
                                               LauncherAggregator.Instance.GetEvent<PopupEvent>().Publish(
                                    new PopupEventArgs
                                        {
                                            ActiveTime = 3,
                                            Background = (SolidColorBrush) new BrushConverter().ConvertFrom("#99FFFFFF"),
-                                           Message = LocalizableStrings.AppSave_Success
+                                           Message = task.IsFaulted ? task.Exception.GetBaseException().Message : LocalizableStrings.AppSave_Success
                                        });
                                               if (CloseSetting != null)
                                                   CloseSetting(this, new EventArgs());
@@ -195,6 +197,8 @@ namespace Launcher.ViewModels.MainScreens
 
                 Parallel.For(0, DataWrapper.CategoryViewModels[i].Applications.Count, (index, loopState) =>
                 {
+                    // Each application's check has its own message, which the others cannot overwrite.
+                    string errorMsg;
                     if (!DataWrapper.CategoryViewModels[i].Applications[index].CanSave(out errorMsg))
                     {
                         args.Message = DataWrapper.CategoryViewModels[i].Applications[index].Model.Name + " : " + errorMsg;
