@@ -43,7 +43,7 @@ namespace Library.Tests
         [Fact]
         public void ControlsFindTheirIconsPartsAndStates()
         {
-            var dysplay = Theme("Bellabex.Modules.Dysplay", "003_BellabexModules/src/Dysplay");
+            var dysplay = Theme("Bellabex.Modules.Dysplay", "src/Bellabex.Modules/Dysplay");
             var keys = dysplay.Descendants().Select(e => (string)e.Attribute(X + "Key")).ToArray();
             Assert.Contains("{ComponentResourceKey TypeInTargetAssembly={x:Type ps:GalleryView}, ResourceId=GalleryMenuIcon}", keys);
             Assert.Contains("{ComponentResourceKey TypeInTargetAssembly={x:Type ps:GalleryView}, ResourceId=PdfMenuIcon}", keys);
@@ -54,10 +54,10 @@ namespace Library.Tests
             AssertStyle(dysplay, "ps:InformationView", "Touch Rectangle", "asvBrowser AnimatedScrollViewer");
             AssertStyle(dysplay, "ps:PdfGalleryView");
 
-            AssertStyle(Theme("Bellabex.Modules.SplashScreen", "003_BellabexModules/src/SplashScreen"), "views:LabelButton",
+            AssertStyle(Theme("Bellabex.Modules.SplashScreen", "src/Bellabex.Modules/SplashScreen"), "views:LabelButton",
                 "Border Border", "TouchState VisualStateGroup", "Default VisualState", "Over VisualState", "Press VisualState");
-            AssertStyle(Theme("Bellabex.Modules.Weather", "003_BellabexModules/src/Weather"), "btn:RefreshBtn");
-            AssertStyle(Theme("Norbezo.VirtualKeyboard", "002_NorbezoVirtualKeyboard"), "view:KbTextBlock");
+            AssertStyle(Theme("Bellabex.Modules.Weather", "src/Bellabex.Modules/Weather"), "btn:RefreshBtn");
+            AssertStyle(Theme("Norbezo.VirtualKeyboard", "src/Norbezo.VirtualKeyboard"), "view:KbTextBlock");
         }
     }
 }

@@ -18,7 +18,7 @@ namespace Selrolio.Tests
         private static XDocument Load(string path)
         {
             var dir = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory);
-            while (!Directory.Exists(Path.Combine(dir.FullName, "009_SelrolioCore")))
+            while (!Directory.Exists(Path.Combine(dir.FullName, "src")))
                 dir = dir.Parent;
             return XDocument.Load(Path.Combine(dir.FullName, path));
         }
@@ -29,11 +29,11 @@ namespace Selrolio.Tests
         [Fact]
         public void ResourcesLookedUpByKeyAndButtonStylesAreDefined()
         {
-            var theme = Load("009_SelrolioCore/src/Themes/Generic.xaml");
+            var theme = Load("src/Selrolio.Core/Themes/Generic.xaml");
             var themeKeys = Keys(theme);
             foreach (var id in new[] { "ExitIcon", "ResetIcon", "InfoLicenceIcon", "CartIcon", "GameIcon", "AboutIcon", "GameMultiIcon", "ExpressyonIcon", "MainColor", "BackgroundTab" })
                 Assert.Contains(themeKeys, k => k.EndsWith("core:MainScreen}, ResourceId=" + id + "}"));
-            Assert.Contains(Keys(Load("008_Selrolio/src/App.xaml")), k => k.EndsWith("domain:Settings}, ResourceId=MenuIcon}"));
+            Assert.Contains(Keys(Load("src/Selrolio/App.xaml")), k => k.EndsWith("domain:Settings}, ResourceId=MenuIcon}"));
 
             var styled = theme.Descendants().Where(e => e.Name.LocalName == "Style").Select(e => (string)e.Attribute("TargetType")).ToArray();
             foreach (var button in new[] { "b:ProductSelectorButton", "b:QuickActionButton", "b:ServerAlertBtn", "b:TabButton", "b:UserZoneButton", "b:ValidationButton", "u:FinalValidationButton" })
@@ -41,7 +41,7 @@ namespace Selrolio.Tests
             Assert.Contains(theme.Descendants(), e => (string)e.Attribute(X + "Name") == "TickContainer" && e.Name.LocalName == "ContentControl");
 
             // The tick storyboard is found from the button up through MainScreen's resources.
-            Assert.Contains("AnimateTick", Keys(Load("009_SelrolioCore/src/Views/Templates.xaml")));
+            Assert.Contains("AnimateTick", Keys(Load("src/Selrolio.Core/Views/Templates.xaml")));
         }
     }
 }
