@@ -17,11 +17,11 @@ namespace Norbezo.Utils
             }
 
             string host = "8.8.8.8";
-            Ping p = new Ping();
+            Ping ping = new Ping();
             try
             {
                 // Any status other than Success, including a timeout after 2 s, counts as offline.
-                PingReply reply = p.Send(host, 2000);
+                PingReply reply = ping.Send(host, 2000);
                 if (reply.Status == IPStatus.Success)
                     return true;
             }
@@ -88,8 +88,7 @@ namespace Norbezo.Utils
 
         public static long UnixTimeNow()
         {
-            var timespan = (DateTime.UtcNow.ToUnixTime()).TotalSeconds;
-            return (long)timespan;
+            return (long)DateTime.UtcNow.ToUnixTime().TotalSeconds;
         }
 
         public static TimeSpan ToUnixTime(this DateTime date)
