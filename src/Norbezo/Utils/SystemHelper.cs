@@ -20,16 +20,16 @@ namespace Norbezo.Utils
             // debugging.
             if (!Debugger.IsAttached)
             {
-                var proc = Process.GetCurrentProcess();
-                var process =
-                    Process.GetProcessesByName(proc.ProcessName)
+                var currentProcess = Process.GetCurrentProcess();
+                var otherInstance =
+                    Process.GetProcessesByName(currentProcess.ProcessName)
                         .ToList()
-                        .FirstOrDefault(p => p.Id != proc.Id);
-                if (process != null)
+                        .FirstOrDefault(p => p.Id != currentProcess.Id);
+                if (otherInstance != null)
                 {
                     // MainWindowHandle is zero when the other instance has no main window yet.
                     // This instance still shuts down.
-                    SetForegroundWindow(process.MainWindowHandle);
+                    SetForegroundWindow(otherInstance.MainWindowHandle);
                     Application.Current.Shutdown();
                 }
             }
@@ -148,12 +148,10 @@ namespace Norbezo.Utils
         {
             // This takes the first adapter in system order, which may be a loopback or virtual
             // adapter. It is null only when there are no adapters.
-            var firstMacAddress = NetworkInterface
+            return NetworkInterface
                 .GetAllNetworkInterfaces()
                 .Select(adapter => adapter.GetPhysicalAddress())
                 .FirstOrDefault();
-
-            return firstMacAddress;
 
         }
     }
