@@ -290,7 +290,7 @@ namespace Norbezo.Utils
             // Squirrel location.
             var appPath = Environment.GetFolderPath(Environment.SpecialFolder.ProgramFilesX86) + @"\Bellabex\" + packageId;
             //trouver le dossier app-*
-            bool hasApp = false;
+            bool hasPackages = false;
             if (!Directory.Exists(appPath))
             {
                 rootDirectory = null;
@@ -300,7 +300,7 @@ namespace Norbezo.Utils
             {
                 if (d.Contains("packages"))
                 {
-                    hasApp = true;
+                    hasPackages = true;
                     break;
                 }
             }
@@ -309,7 +309,7 @@ namespace Norbezo.Utils
             {
                 // Both a "packages" folder and an "app-" folder must exist. Matching is done by
                 // substring on the full path.
-                if(d.Contains("app-")&& hasApp)
+                if(d.Contains("app-")&& hasPackages)
                 {
                     // Replace removes every occurrence of packageId from the path. The result ends
                     // with a separator, for example C:\...\Bellabex\ for package X.
@@ -332,7 +332,7 @@ namespace Norbezo.Utils
         {
             var appPath = Environment.GetFolderPath(Environment.SpecialFolder.ProgramFilesX86) + @"\Bellabex\" + packageId;
             //trouver le dossier app-*
-            bool hasApp = false;
+            bool hasPackages = false;
             if (!Directory.Exists(appPath))
             {
                 rootDirectory = null;
@@ -342,7 +342,7 @@ namespace Norbezo.Utils
             {
                 if (d.Contains("packages"))
                 {
-                    hasApp = true;
+                    hasPackages = true;
                     break;
                 }
             }
@@ -351,7 +351,7 @@ namespace Norbezo.Utils
 
             foreach (var d in Directory.GetDirectories(appPath +@"\.."))
             {
-                if (d.Contains("app-") && hasApp)
+                if (d.Contains("app-") && hasPackages)
                 {
                     rootDirectory = appPath.Replace(packageId, "");
                     return true;

@@ -33,13 +33,13 @@ namespace Norbezo.Utils
             {
                 // One stopwatch covers a whole batch of Iterations calls. With the defaults, each
                 // of the 10 entries times 100000 calls, not a single call.
-                var s = Stopwatch.StartNew();
+                var watch = Stopwatch.StartNew();
                 for (int it = 0; it < Iterations; it++)
                 {
                     Function();
                 }
-                s.Stop();
-                Watches.Add(s);
+                watch.Stop();
+                Watches.Add(watch);
             }
         }
     }
