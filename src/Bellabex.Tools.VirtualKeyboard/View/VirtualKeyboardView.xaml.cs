@@ -27,8 +27,8 @@ namespace Bellabex.Tools.VirtualKeyboard.View
         {
             InitializeComponent();
 
-            ManipulationStarting += image_ManipulationStarting;
-            ManipulationDelta += image_ManipulationDelta;
+            ManipulationStarting += OnManipulationStarting;
+            ManipulationDelta += OnManipulationDelta;
             ManipulationCompleted += OnManipulationCompleted;
             AddHandler(TouchUpEvent, new EventHandler<TouchEventArgs>(OnKeyTouchUp));
 
@@ -173,7 +173,7 @@ namespace Bellabex.Tools.VirtualKeyboard.View
             }
         }
 
-        private void image_ManipulationDelta(object sender, ManipulationDeltaEventArgs e)
+        private void OnManipulationDelta(object sender, ManipulationDeltaEventArgs e)
         {
             // The host gives the keyboard a TransformGroup whose second child is its translation.
             var translation = (TranslateTransform)((TransformGroup)RenderTransform).Children[1];
@@ -197,7 +197,7 @@ namespace Bellabex.Tools.VirtualKeyboard.View
             }
         }
 
-        private void image_ManipulationStarting(object sender, ManipulationStartingEventArgs e)
+        private void OnManipulationStarting(object sender, ManipulationStartingEventArgs e)
         {
             if (IsManipulationEnabled)
             {

@@ -134,8 +134,7 @@ namespace Bellabex.Tools.VirtualKeyboard.ViewModel
             }
             else
             {
-                var spc = KeyHelper.GetSpecialKey(virtualkeyboardevent);
-                switch (spc)
+                switch (KeyHelper.GetSpecialKey(virtualkeyboardevent))
                 {
                     case ESpecialKey.Backspace:
                         if (_inputTextControl != null)
