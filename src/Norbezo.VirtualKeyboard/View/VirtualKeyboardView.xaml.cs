@@ -27,8 +27,8 @@ namespace Norbezo.VirtualKeyboard.View
         public VirtualKeyboardView()
         {
             InitializeComponent();
-            ManipulationStarting += image_ManipulationStarting;
-            ManipulationDelta += image_ManipulationDelta;
+            ManipulationStarting += OnManipulationStarting;
+            ManipulationDelta += OnManipulationDelta;
             ManipulationCompleted += OnManipulationCompleted;
             AddHandler(TouchUpEvent, new EventHandler<TouchEventArgs>(OnKeyTouchUp));
             DataContextChanged += OnDataContextChanged;
@@ -102,10 +102,10 @@ namespace Norbezo.VirtualKeyboard.View
             }
             foreach (EnterKeyView enterKeyView in FindVisualChildren<EnterKeyView>(Content as DependencyObject))
             {
-                var numberKeyViewViewModel = new SpecialKeyViewModel (ESpecialKey.Enter);
-                numberKeyViewViewModel.OnVirtualKeyboardEvent +=
+                var enterKeyViewModel = new SpecialKeyViewModel (ESpecialKey.Enter);
+                enterKeyViewModel.OnVirtualKeyboardEvent +=
                   virtualKeyBoardViewModel.OnVirtualKeyBoardEvent;
-                enterKeyView.DataContext = numberKeyViewViewModel;
+                enterKeyView.DataContext = enterKeyViewModel;
             }
             foreach (EscapeKeyView keyView in FindVisualChildren<EscapeKeyView>(Content as DependencyObject))
             {
@@ -163,7 +163,7 @@ namespace Norbezo.VirtualKeyboard.View
             }
         }
 
-        private void image_ManipulationDelta(object sender, ManipulationDeltaEventArgs e)
+        private void OnManipulationDelta(object sender, ManipulationDeltaEventArgs e)
         {
             // The host gives the keyboard a TransformGroup whose second child is its translation.
             var translation = (TranslateTransform)((TransformGroup)RenderTransform).Children[1];
@@ -187,7 +187,7 @@ namespace Norbezo.VirtualKeyboard.View
             }
         }
 
-        private void image_ManipulationStarting(object sender, ManipulationStartingEventArgs e)
+        private void OnManipulationStarting(object sender, ManipulationStartingEventArgs e)
         {
             if (IsManipulationEnabled)
             {

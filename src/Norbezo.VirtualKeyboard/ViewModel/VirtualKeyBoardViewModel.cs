@@ -150,8 +150,7 @@ namespace Norbezo.VirtualKeyboard.ViewModel
             }
             else
             {
-                var key = KeyHelper.GetSpecialKey(virtualkeyboardevent);
-                switch (key)
+                switch (KeyHelper.GetSpecialKey(virtualkeyboardevent))
                 {
                     case ESpecialKey.Enter:
                         if (_inputTextControl != null)
