@@ -123,8 +123,7 @@ namespace Launcher.ViewModels
             // state is set first so bindings change before the children do.
             Parallel.For(0, Applications.Count, index =>
             {
-                var vm = Applications[index];
-                vm.SwitchToVisualState(visualState);
+                Applications[index].SwitchToVisualState(visualState);
             });
         }
 
@@ -134,9 +133,9 @@ namespace Launcher.ViewModels
         /// </summary>
         public bool CanSave(out string errorMsg)
         {
-            foreach (ELanguage local in GlobalSettings.Instance.AvailableLanguages)
+            foreach (ELanguage language in GlobalSettings.Instance.AvailableLanguages)
             {
-                if (!Model.LocalizedName.ContainsKey(local) || string.IsNullOrEmpty(Model.LocalizedName[local]))
+                if (!Model.LocalizedName.ContainsKey(language) || string.IsNullOrEmpty(Model.LocalizedName[language]))
                 {
                     errorMsg = Resources.CatSave_Error;
                     return false;
@@ -152,8 +151,7 @@ namespace Launcher.ViewModels
             // data must be final before calling Save.
             Parallel.For(0, Applications.Count, index =>
             {
-                var vm = Applications[index];
-                DataWrapper.WriteApplicationInfo(vm.Model, Model);
+                DataWrapper.WriteApplicationInfo(Applications[index].Model, Model);
             });
         }
 
@@ -173,13 +171,12 @@ namespace Launcher.ViewModels
                     CurrentApplication = Applications[0];
                     Parallel.For(0, Applications.Count, index =>
                     {
-                        var vm = Applications[index];
-                        vm.Initialize();
+                        Applications[index].Initialize();
                     });
                 }
                 ButtonViewModel.Name = Model.Name;
                 Model.Initialize();
-                Model.PropertyChanged += OnModelOnPropertyChanged;
+                Model.PropertyChanged += OnModelPropertyChanged;
                 _isInitialized = true;
             }
         }
@@ -187,8 +184,8 @@ namespace Launcher.ViewModels
         public void Dispose()
         {
             // The handler is detached before the model is disposed and set to null, since
-            // OnModelOnPropertyChanged reads Model.
-            Model.PropertyChanged -= OnModelOnPropertyChanged;
+            // OnModelPropertyChanged reads Model.
+            Model.PropertyChanged -= OnModelPropertyChanged;
             Model.Dispose();
             CurrentApplication = null;
 
@@ -206,7 +203,7 @@ namespace Launcher.ViewModels
         /// Keeps the button label in step with the model name on any model property change, writing
         /// only when the name differs.
         /// </summary>
-        void OnModelOnPropertyChanged(object sender, PropertyChangedEventArgs e)
+        void OnModelPropertyChanged(object sender, PropertyChangedEventArgs e)
         {
             if (Model.Name != ButtonViewModel.Name)
             {
