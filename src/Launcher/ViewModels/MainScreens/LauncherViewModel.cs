@@ -111,20 +111,20 @@ namespace Launcher.ViewModels.MainScreens
            CategoryNavigationCommand = new DelegateCommand<EDirection?>(OnCategoryNavigation);
         }
 
-        private void OnCategoryNavigation(EDirection? obj)
+        private void OnCategoryNavigation(EDirection? direction)
         {
-            CategoryNavigationRequested?.Invoke(this, obj.Value);
+            CategoryNavigationRequested?.Invoke(this, direction.Value);
         }
 
-        private void OnApplicationNavigation(EDirection? obj)
+        private void OnApplicationNavigation(EDirection? direction)
         {
             if (VisualState == EVisualState.Line)
             {
-                CurrentCategory.OnApplicationNavigation(obj.Value);
+                CurrentCategory.OnApplicationNavigation(direction.Value);
             }
             else
             {
-                CategoryNavigationRequested?.Invoke(this, obj.Value.ToVertical());
+                CategoryNavigationRequested?.Invoke(this, direction.Value.ToVertical());
             }
         }
         
@@ -139,8 +139,7 @@ namespace Launcher.ViewModels.MainScreens
         {
             Parallel.For(0, Categories.Count, index =>
             {
-                var category = Categories[index];
-                category.Save();
+                Categories[index].Save();
             });
         }
 
@@ -175,8 +174,7 @@ namespace Launcher.ViewModels.MainScreens
 
                 Parallel.For(0, Categories.Count, index =>
                 {
-                    var category = Categories[index];
-                    category.SwitchToVisualState(EVisualState.Grid);
+                    Categories[index].SwitchToVisualState(EVisualState.Grid);
                 });
 
                 VisualStateMargin = new Thickness(5, 0, 5, 0);
@@ -188,8 +186,7 @@ namespace Launcher.ViewModels.MainScreens
 
                 Parallel.For(0, Categories.Count, index =>
                 {
-                    var category = Categories[index];
-                    category.SwitchToVisualState(EVisualState.Line);
+                    Categories[index].SwitchToVisualState(EVisualState.Line);
                 });
 
                 VisualStateMargin = new Thickness(35, 0, 35, 0);
