@@ -128,21 +128,21 @@ namespace Launcher.ViewModels.MainScreens
                 DataWrapper.SaveConfiguration();
                 ApplicationSettingViewModel.UnLoad();
 
-                var cat = DataWrapper.CategoryViewModels;
+                var categories = DataWrapper.CategoryViewModels;
                 // Each iteration disposes only its own category and that category's applications.
                 // The list is cleared only after Parallel.For returns, so no iteration sees it
                 // shrink.
-                Parallel.For(0, cat.Count, 
+                Parallel.For(0, categories.Count, 
                     index =>
                         {
-                            var item = cat[index];
-                            foreach (ApplicationViewModel app in item.Applications)
+                            var category = categories[index];
+                            foreach (ApplicationViewModel app in category.Applications)
                             {
                                 app.Dispose();
                             }
-                            item.Dispose();
+                            category.Dispose();
                         });
-                cat.Clear();
+                categories.Clear();
             });
 
             save.ContinueWith(task =>
