@@ -273,28 +273,27 @@ namespace Launcher.ViewModels.MainScreens
         {
             Parallel.For(0, Categories.Count, index =>
             {
-                var lb = Categories[index];
-                lb.ButtonViewModel.ButtonState = EButtonState.Normal;
+                Categories[index].ButtonViewModel.ButtonState = EButtonState.Normal;
             });
 
             if (CurrentCategory != null)
             {
                 Parallel.For(0, CurrentCategory.Applications.Count, index =>
                 {
-                    var lb = CurrentCategory.Applications[index];
-                    lb.ButtonViewModel.TouchEvent -= OnApplicationButtonTouched;
-                    lb.DeleteEvent -= OnAppDeleted;
+                    var application = CurrentCategory.Applications[index];
+                    application.ButtonViewModel.TouchEvent -= OnApplicationButtonTouched;
+                    application.DeleteEvent -= OnAppDeleted;
                 });
             }
 
-            var vm = sender as ListButtonViewModel;
-            if (vm == null)
+            var button = sender as ListButtonViewModel;
+            if (button == null)
             {
                 return;
             }
             // The category is found by reference to its button; an unknown sender leaves
             // CurrentCategory null and later code must allow for that.
-            CurrentCategory = Categories.FirstOrDefault(lb => lb.ButtonViewModel == sender);
+            CurrentCategory = Categories.FirstOrDefault(category => category.ButtonViewModel == sender);
             if (CurrentCategory == null)
             {
                 return;
@@ -302,13 +301,13 @@ namespace Launcher.ViewModels.MainScreens
 
             Parallel.For(0, CurrentCategory.Applications.Count, index =>
             {
-                var lb = CurrentCategory.Applications[index];
-                lb.ButtonViewModel.TouchEvent += OnApplicationButtonTouched;
-                lb.DeleteEvent += OnAppDeleted;
+                var application = CurrentCategory.Applications[index];
+                application.ButtonViewModel.TouchEvent += OnApplicationButtonTouched;
+                application.DeleteEvent += OnAppDeleted;
             });
             // Blocking the chosen button marks it as selected and keeps it from being touched
             // again.
-            vm.ButtonState = EButtonState.Blocked;
+            button.ButtonState = EButtonState.Blocked;
             
            
             RefreshEditor();
@@ -323,12 +322,12 @@ namespace Launcher.ViewModels.MainScreens
         {
             RefreshEditor();
 
-            var vm = sender as ApplicationSettingButtonViewModel;
-            if (vm == null)
+            var button = sender as ApplicationSettingButtonViewModel;
+            if (button == null)
             {
                 return;
             }
-            EditorViewModel.CurrentApplication = CurrentCategory.Applications.FirstOrDefault(lb => lb.ButtonViewModel == sender);
+            EditorViewModel.CurrentApplication = CurrentCategory.Applications.FirstOrDefault(application => application.ButtonViewModel == sender);
             EditorViewModel.SelectedCategory = CurrentCategory;
 
             if (EditorViewModel.CurrentApplication == null)
@@ -352,8 +351,7 @@ namespace Launcher.ViewModels.MainScreens
             {
                 Parallel.For(0, CurrentCategory.Applications.Count, index =>
                 {
-                    var lb = CurrentCategory.Applications[index];
-                    lb.ButtonViewModel.ButtonState = EButtonState.Normal;
+                    CurrentCategory.Applications[index].ButtonViewModel.ButtonState = EButtonState.Normal;
                 });
             }
         }
