@@ -128,9 +128,9 @@ namespace Launcher.ViewModels.MainScreens
             BackgroundPath = null;
         }
 
-        private void OnLanguageTouched(object obj)
+        private void OnLanguageTouched(object parameter)
         {
-            var language = (ELanguage)obj;
+            var language = (ELanguage)parameter;
             if (DataManager.GlobalSettings.Instance.AvailableLanguages.Contains(language))
             {
                 DataManager.GlobalSettings.Instance.AvailableLanguages.Remove(language);
@@ -139,7 +139,7 @@ namespace Launcher.ViewModels.MainScreens
                     DataManager.GlobalSettings.Instance.CurrentLanguage =
                         DataManager.GlobalSettings.Instance.AvailableLanguages.Count > 0
                             ? DataManager.GlobalSettings.Instance.AvailableLanguages[0]
-                            : 0;
+                            : ELanguage.French;
                 }
                 if (language == DefaultLanguage)
                 {
@@ -170,9 +170,9 @@ namespace Launcher.ViewModels.MainScreens
             DefaultLanguage = DataManager.GlobalSettings.Instance.CurrentLanguage;
         }
 
-        private void OnSelectLogo(object o)
+        private void OnSelectLogo(object parameter)
         {
-            var ioType = o as string;
+            var target = parameter as string;
 
             var ofd = new OpenFileDialog
             {
@@ -182,12 +182,12 @@ namespace Launcher.ViewModels.MainScreens
             };
             if ((ofd.ShowDialog() ?? false)==true)
             {
-                if (ioType == "Logo")
+                if (target == "Logo")
                 {
                     LogoPath = ofd.FileName;
                 }
 
-                if (ioType == "Background")
+                if (target == "Background")
                 {
                     BackgroundPath = ofd.FileName;
                 }
@@ -267,44 +267,44 @@ namespace Launcher.ViewModels.MainScreens
         public string this[string columnName] {
             get {
 
-                string tempResult =null;
+                string error =null;
                 switch (columnName)
                 {
                     case nameof(OldPass):
                         if (AskForValidation&&_oldPass.IsNullOrEmpty())
                         {
-                            tempResult = Resources.PwdDataVal_OldPass;
+                            error = Resources.PwdDataVal_OldPass;
                         }
 
                         if (AskForValidation && PasswordHashing.SequenceEquals(
                                 OldPass.ToByteArray(),
                                 DataManager.GlobalSettings.Instance.Password) == false)
                         {
-                            tempResult = Resources.Save_ErrorOldPass;
+                            error = Resources.Save_ErrorOldPass;
                         }
                         break;
                     case nameof(NewPass):
                         if (AskForValidation && _newPass.IsNullOrEmpty())
                         {
-                            tempResult = Resources.PwdDataVal_NewPass;
+                            error = Resources.PwdDataVal_NewPass;
                         }
                         break;
                     case nameof(ConfPass):
                         if (AskForValidation && _confPass.IsNullOrEmpty())
                         {
-                            tempResult = Resources.PwdDataVal_ConfPass;
+                            error = Resources.PwdDataVal_ConfPass;
                         }
 
                         if (AskForValidation && PasswordHashing.SequenceEquals(
                                 NewPass.ToByteArray(),
                                 ConfPass.ToByteArray()) == false)
                         {
-                            tempResult = Resources.PwdDataVal_ConfPass2;
+                            error = Resources.PwdDataVal_ConfPass2;
                         }
                         break;
                 }
                 
-                return tempResult;
+                return error;
             }
         }
 
