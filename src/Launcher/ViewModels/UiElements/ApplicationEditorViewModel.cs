@@ -187,9 +187,9 @@ namespace Launcher.ViewModels.UiElements
             });
         }
 
-        private void OnSelectPicture(object obj)
+        private void OnSelectPicture(object parameter)
         {
-            var pictureType = obj as string;
+            var pictureType = parameter as string;
 
             var ofd = new OpenFileDialog
             {
