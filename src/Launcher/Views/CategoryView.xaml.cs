@@ -169,8 +169,7 @@ namespace Launcher.Views
             // Drags are ignored unless this category is the selected one.
             if (ViewModel.SelectionState != ESelectionState.Selected)
                 return;
-            Vector vector = e.DeltaManipulation.Translation;
-            if (Math.Abs(vector.X) > Math.Abs(e.DeltaManipulation.Translation.Y))
+            if (Math.Abs(e.DeltaManipulation.Translation.X) > Math.Abs(e.DeltaManipulation.Translation.Y))
             {
                 // Compares the cumulative totals saved by the previous delta event. Parallel.For
                 // runs on pool threads, so each flag change is queued to the dispatcher.
@@ -245,10 +244,10 @@ namespace Launcher.Views
             _isTouchedItem = true;
             index = Math.Min(Math.Max(0, index), ViewModel.Applications.Count - 1);
             int current = ViewModel.Applications.IndexOf(ViewModel.CurrentApplication);
-            int diffValue1 = current - index;
-            int diffValue2 = current - index + ViewModel.Applications.Count;
-            int diffValue3 = current - index - ViewModel.Applications.Count;
-            int diff = Math.Abs(diffValue1) < Math.Abs(diffValue2) ? Math.Abs(diffValue1) < Math.Abs(diffValue3) ? diffValue1 : diffValue3 : Math.Abs(diffValue2) < Math.Abs(diffValue3) ? diffValue2 : diffValue3;
+            int directDiff = current - index;
+            int diffPlusLoop = current - index + ViewModel.Applications.Count;
+            int diffMinusLoop = current - index - ViewModel.Applications.Count;
+            int diff = Math.Abs(directDiff) < Math.Abs(diffPlusLoop) ? Math.Abs(directDiff) < Math.Abs(diffMinusLoop) ? directDiff : diffMinusLoop : Math.Abs(diffPlusLoop) < Math.Abs(diffMinusLoop) ? diffPlusLoop : diffMinusLoop;
             System.Windows.Media.Animation.DoubleAnimation animation = new System.Windows.Media.Animation.DoubleAnimation(LoopPanel.Offset, LoopPanel.Offset - diff, new Duration(TimeSpan.FromSeconds(0.5)))
             {
                 // Stop makes the property drop back to its base value after the animation, so
