@@ -102,7 +102,7 @@ namespace Launcher.Core.DataManagers
             // Licence rights are resolved before anything else so LauncherRights and LicenseActive
             // are set even when the data folder does not exist yet.
             GetLicenceRights();
-            var tmpCategoryViewModelsViewModels = new ObservableCollection<CategoryViewModel>();
+            var loadedCategories = new ObservableCollection<CategoryViewModel>();
 
             //récupération du path %ALLUSERS%
             var applicationData = Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData);
@@ -121,7 +121,7 @@ namespace Launcher.Core.DataManagers
                 GlobalSettings.Instance.AvailableLanguages.Add(ELanguage.French);
                 GlobalSettings.Instance.CurrentLanguage = ELanguage.French;
                 WriteGlobablSettings();
-                CategoryViewModels = tmpCategoryViewModelsViewModels;
+                CategoryViewModels = loadedCategories;
                 return;
             }
 
@@ -135,16 +135,16 @@ namespace Launcher.Core.DataManagers
             if (categoryFile != null)
             {
                 var categoryLoad = XElement.Load(categoryFile);
-                LoadCategories(tmpCategoryViewModelsViewModels, categoryLoad);
+                LoadCategories(loadedCategories, categoryLoad);
             }
 
 
-            var allFilesWithoutExt = Directory.GetFiles(pathDataFolder);
+            var allFiles = Directory.GetFiles(pathDataFolder);
 
             string resultLogoPath = null;
             string resultBackgroundPath = null;
 
-            foreach (var file in allFilesWithoutExt)
+            foreach (var file in allFiles)
             {
                 // The name match is exact and case-sensitive, but the extension test is not. Only
                 // bmp, jpg, jpeg and png count, and the first match in directory order wins.
@@ -163,7 +163,7 @@ namespace Launcher.Core.DataManagers
             GlobalSettings.Instance.LogoPath = resultLogoPath;
 
 
-            foreach (var file in allFilesWithoutExt)
+            foreach (var file in allFiles)
             {
                 if (Path.GetFileNameWithoutExtension(file) == BackgroundNamePath)
                 {
@@ -196,17 +196,17 @@ namespace Launcher.Core.DataManagers
 
                     // The match is on the end of the full path, so "myimage_l.png" would match as
                     // well.
-                    var resultVertPath = Directory.GetFiles(subFolders[i])
+                    var linePicturePath = Directory.GetFiles(subFolders[i])
                         .FirstOrDefault(
                             f =>
                                 f.ToLower().EndsWith("image_l.jpg") || f.ToLower().EndsWith("image_l.png") ||
                                 f.ToLower().EndsWith("image_l.bmp") || f.ToLower().EndsWith("image_l.jpeg"));
-                    if (resultVertPath != null)
+                    if (linePicturePath != null)
                     {
-                        applicationDatas.PictureLinePath = resultVertPath;
+                        applicationDatas.PictureLinePath = linePicturePath;
                     }
 
-                    var resultHorizPath = Directory.GetFiles(subFolders[i])
+                    var gridPicturePath = Directory.GetFiles(subFolders[i])
                         .FirstOrDefault(
                             f =>
                                 f.ToLower().EndsWith("image_g.jpg") || f.ToLower().EndsWith("image_g.png") ||
@@ -215,7 +215,7 @@ namespace Launcher.Core.DataManagers
                     // When no grid picture exists, the line picture is used for both.
                     // WriteApplicationInfo relies on this equality to avoid copying the same file
                     // twice.
-                    applicationDatas.PictureGridPath = resultHorizPath ?? resultVertPath;
+                    applicationDatas.PictureGridPath = gridPicturePath ?? linePicturePath;
 
                     // The subfolder name identifies the application. Saving, deleting and picture
                     // copies all rebuild paths from it.
@@ -230,7 +230,7 @@ namespace Launcher.Core.DataManagers
                     // loaded category, so the application lands in a new category.
                     var category = GetSettingValue(xmlFile, CategoryTag, DateTime.Now.ToString("yyyyMMddHHmmss"));
 
-                    AddInMyCategory(tmpCategoryViewModelsViewModels, tmpApplicationViewModel, category);
+                    AddInMyCategory(loadedCategories, tmpApplicationViewModel, category);
                 }
             }
 
@@ -238,7 +238,7 @@ namespace Launcher.Core.DataManagers
 
             // Categories that received no application are dropped. The applications of each
             // remaining category are sorted by their stored Order.
-            foreach (var category in tmpCategoryViewModelsViewModels)
+            foreach (var category in loadedCategories)
             {
                 if (category.Applications != null && category.Applications.Count > 0)
                 {
@@ -254,7 +254,7 @@ namespace Launcher.Core.DataManagers
 
             foreach (var category in categoryToSupp)
             {
-                tmpCategoryViewModelsViewModels.Remove(category);
+                loadedCategories.Remove(category);
             }
 
             categoryToSupp.Clear();
@@ -263,7 +263,7 @@ namespace Launcher.Core.DataManagers
             // fly keep the default Order of a new model.
             CategoryViewModels =
                 new ObservableCollection<CategoryViewModel>(
-                    tmpCategoryViewModelsViewModels.OrderBy(cat => cat.Model.Order));
+                    loadedCategories.OrderBy(cat => cat.Model.Order));
         }
 
         /// <summary>
@@ -276,20 +276,20 @@ namespace Launcher.Core.DataManagers
         {
             foreach (var xElement in load.Elements(CategoryIdTag))
             {
-                var model = new CategoryViewModel();
-                model.Model.Order = Convert.ToInt32(xElement.Attribute(OrderAppTag).Value);
-                model.Model.CategoryId = xElement.Attribute("Value").Value;
+                var categoryViewModel = new CategoryViewModel();
+                categoryViewModel.Model.Order = Convert.ToInt32(xElement.Attribute(OrderAppTag).Value);
+                categoryViewModel.Model.CategoryId = xElement.Attribute("Value").Value;
                 bool isBellabex;
                 // This attribute is optional. When it is absent or not a boolean, the model keeps
                 // its default.
                 if (xElement.Attribute(IsBellabexTag) != null && Boolean.TryParse(xElement.Attribute(IsBellabexTag).Value, out isBellabex))
                 {
-                    model.Model.IsBellabex = isBellabex;
+                    categoryViewModel.Model.IsBellabex = isBellabex;
                 }
 
-                model.GetLocalizedName(xElement);
+                categoryViewModel.GetLocalizedName(xElement);
 
-                categoriesViewModel.Add(model);
+                categoriesViewModel.Add(categoryViewModel);
             }
         }
 
