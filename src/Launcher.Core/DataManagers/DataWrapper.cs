@@ -343,11 +343,11 @@ namespace Launcher.Core.DataManagers
             {
                 // The first Path and ProductName under Link are used. If a Link exists without one
                 // of them, the list indexer throws ArgumentOutOfRangeException.
-                var xverPath = allTagsWithLinks.Descendants(AppPathTag).ToList()[0].Value;
+                var appPath = allTagsWithLinks.Descendants(AppPathTag).ToList()[0].Value;
                 var prodName = Utils.DecryptString(allTagsWithLinks.Descendants(AppNameTag).ToList()[0].Value, "=");
                 // The path is kept only when the file still reports the same product name as when
                 // it was saved. Otherwise AppPath and ProductName are emptied.
-                if (IsAppPathAvailable(xverPath, prodName))
+                if (IsAppPathAvailable(appPath, prodName))
                 {
                     retVal.AppPath = allTagsWithLinks.Descendants(AppPathTag).ToList()[0].Value;
                     retVal.ProductName = prodName;
@@ -394,7 +394,7 @@ namespace Launcher.Core.DataManagers
         {
             try
             {
-                string path;
+                string fileProductName;
                 if (appPath.Contains("%"))
                 {
                     // Splitting on '%' gives [before, variable, rest]. For example,
@@ -406,16 +406,16 @@ namespace Launcher.Core.DataManagers
                 }
                 if (appPath.ToLower().EndsWith(".lnk"))
                 {
-                    path = GetLnkTarget(appPath);
+                    fileProductName = GetLnkTargetProductName(appPath);
                 }
                 else
                 {
-                    path = FileVersionInfo.GetVersionInfo(appPath).ProductName;
+                    fileProductName = FileVersionInfo.GetVersionInfo(appPath).ProductName;
                 }
 
                 // DefaultSecurity is also what is stored when no product name could be read at
                 // save time, so those entries always pass.
-                if ((path != null && productName == path.Trim()) || productName == DefaultSecurity)
+                if ((fileProductName != null && productName == fileProductName.Trim()) || productName == DefaultSecurity)
                     return true;
             }
             catch (Exception ex)
@@ -470,13 +470,13 @@ namespace Launcher.Core.DataManagers
         private static bool GetSettingValue(XElement xElement, string tag, bool defaultValue = true)
         {
             bool result;
-            var destColor = GetXmlTagValue(xElement, tag, out result);
+            var tagValue = GetXmlTagValue(xElement, tag, out result);
             if (result)
             {
-                if (!string.IsNullOrEmpty(destColor))
+                if (!string.IsNullOrEmpty(tagValue))
                 {
                     bool parse;
-                    return Boolean.TryParse(Utils.DecryptString(destColor, "="), out parse) ? parse : true;
+                    return Boolean.TryParse(Utils.DecryptString(tagValue, "="), out parse) ? parse : true;
                 }
                 return true;
             }
@@ -490,10 +490,10 @@ namespace Launcher.Core.DataManagers
         private static string GetSettingValue(XElement xElement, string tag, string defaultValue = "")
         {
             bool result;
-            var destColor = GetXmlTagValue(xElement, tag, out result);
+            var tagValue = GetXmlTagValue(xElement, tag, out result);
             if (result)
             {
-                return string.IsNullOrEmpty(destColor) ? defaultValue : Utils.DecryptString(destColor, "=");
+                return string.IsNullOrEmpty(tagValue) ? defaultValue : Utils.DecryptString(tagValue, "=");
             }
             LogManager.GetCurrentClassLogger().Warn("Erreur de chargement lors de la lecture du fichier. Impossible de récupérer la balise " + tag);
             return defaultValue;
@@ -588,7 +588,7 @@ namespace Launcher.Core.DataManagers
         {
             try
             {
-                string path;
+                string productName;
                 string appPathResult;
                 // The %variable% form is expanded only to read the product name. The unexpanded
                 // AppPath is what gets stored.
@@ -606,17 +606,17 @@ namespace Launcher.Core.DataManagers
 
                 if (appPathResult.ToLower().EndsWith(".lnk"))
                 {
-                    path = GetLnkTarget(appPathResult);
+                    productName = GetLnkTargetProductName(appPathResult);
                 }
                 else
                 {
-                    path = FileVersionInfo.GetVersionInfo(appPathResult).ProductName;
+                    productName = FileVersionInfo.GetVersionInfo(appPathResult).ProductName;
                     // When the file has no product name, DefaultSecurity is stored.
                     // IsAppPathAvailable then always accepts the entry on load.
-                    path = path != null ? path.Trim() : DefaultSecurity;
+                    productName = productName != null ? productName.Trim() : DefaultSecurity;
                 }
 
-                var prodName = Utils.Encrypt(path, "=");
+                var prodName = Utils.Encrypt(productName, "=");
 
                 // The element order matters little, because every reader searches descendants by
                 // tag name.
@@ -835,7 +835,7 @@ namespace Launcher.Core.DataManagers
         /// Reads the target of a .lnk file through Windows Script Host and returns the target's
         /// trimmed product name, or DefaultSecurity when it has none.
         /// </summary>
-        public static string GetLnkTarget(string lnkPath)
+        public static string GetLnkTargetProductName(string lnkPath)
         {
             var shell = new WshShell();
             var shortcut = (IWshShortcut) shell.CreateShortcut(lnkPath);
@@ -1043,11 +1043,11 @@ namespace Launcher.Core.DataManagers
                     if (Directory.Exists(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) +
                                          "\\\\Bellabex\\LauncherV2\\"))
                     {
-                        var resultfileLine = Directory.GetFiles(
+                        var storedLogo = Directory.GetFiles(
                             Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) +
                             "\\\\Bellabex\\LauncherV2\\").FirstOrDefault(
                                 f => Path.GetFileNameWithoutExtension(f) == LogoNamePath);
-                        if (resultfileLine != null)
+                        if (storedLogo != null)
                         {
                             // When the logo already lives in the data folder, it is neither
                             // deleted nor copied onto itself.
@@ -1059,7 +1059,7 @@ namespace Launcher.Core.DataManagers
                             }
                             if (!identical)
                             {
-                                File.Delete(resultfileLine);
+                                File.Delete(storedLogo);
                             }
                         }
                     }
@@ -1075,11 +1075,11 @@ namespace Launcher.Core.DataManagers
                     if (Directory.Exists(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) +
                                          "\\\\Bellabex\\LauncherV2\\"))
                     {
-                        var resultfileLine = Directory.GetFiles(
+                        var storedBackground = Directory.GetFiles(
                             Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) +
                             "\\\\Bellabex\\LauncherV2\\").FirstOrDefault(
                                 f => Path.GetFileNameWithoutExtension(f) == BackgroundNamePath);
-                        if (resultfileLine != null)
+                        if (storedBackground != null)
                         {
                             if (Path.GetDirectoryName(GlobalSettings.Instance.BackgroundPath) + "\\" ==
                                 Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) +
@@ -1089,7 +1089,7 @@ namespace Launcher.Core.DataManagers
                                 // background step, so no other work is skipped.
                                 return;
                             }
-                            File.Delete(resultfileLine);
+                            File.Delete(storedBackground);
                         }
                     }
 
@@ -1102,11 +1102,11 @@ namespace Launcher.Core.DataManagers
                     // When no background path is set, any stored background file is deleted.
                     // GetDirectoryName of an empty or null path never equals the data folder, so
                     // the return below is not reached.
-                    var resultfileLine = Directory.GetFiles(
+                    var storedBackground = Directory.GetFiles(
                         Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) +
                         "\\\\Bellabex\\LauncherV2\\").FirstOrDefault(
                             f => Path.GetFileNameWithoutExtension(f) == BackgroundNamePath);
-                    if (resultfileLine != null)
+                    if (storedBackground != null)
                     {
                         if (Path.GetDirectoryName(GlobalSettings.Instance.BackgroundPath) + "\\" ==
                             Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) +
@@ -1114,7 +1114,7 @@ namespace Launcher.Core.DataManagers
                         {
                             return;
                         }
-                        File.Delete(resultfileLine);
+                        File.Delete(storedBackground);
                     }
                 }
             }
