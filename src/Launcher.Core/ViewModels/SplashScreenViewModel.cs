@@ -49,7 +49,7 @@ namespace Launcher.Core.ViewModels
             Task.Run(ProcessDecisionTree)
                 .ContinueWith((_) =>
                               {
-                                  WelcomeText = (WelcomeText);
+                                  WelcomeText = WelcomeText;
                                   Task.Delay(500).ContinueWith((__) =>
                                   {
                                       return;
@@ -235,7 +235,7 @@ namespace Launcher.Core.ViewModels
                 Directory.Move(tempFolder + "\\imageviewer\\app\\", DefaultDirectory + "\\ImageViewer");
             }
 
-            DownloadProgress = 0; ;
+            DownloadProgress = 0;
             DownloadPossible = false;
             IsLoading = false;
         }
