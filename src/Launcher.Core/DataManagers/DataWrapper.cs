@@ -102,7 +102,7 @@ namespace Launcher.Core.DataManagers
             // Licence rights are resolved before anything else so LauncherRights and LicenseActive
             // are set even when the data folder does not exist yet.
             GetLicenceRights();
-            var tmpCategoryViewModelsViewModels = new ObservableCollection<CategoryViewModel>();
+            var loadedCategories = new ObservableCollection<CategoryViewModel>();
 
             //récupération du path %ALLUSERS%
             var applicationData = Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData);
@@ -121,7 +121,7 @@ namespace Launcher.Core.DataManagers
                 GlobalSettings.Instance.AvailableLanguages.Add(ELanguage.French);
                 GlobalSettings.Instance.CurrentLanguage = ELanguage.French;
                 WriteGlobablSettings();
-                CategoryViewModels = tmpCategoryViewModelsViewModels;
+                CategoryViewModels = loadedCategories;
                 return;
             }
 
@@ -135,16 +135,16 @@ namespace Launcher.Core.DataManagers
             if (categoryFile != null)
             {
                 var categoryLoad = XElement.Load(categoryFile);
-                LoadCategories(tmpCategoryViewModelsViewModels, categoryLoad);
+                LoadCategories(loadedCategories, categoryLoad);
             }
 
 
-            var allFilesWithoutExt = Directory.GetFiles(pathDataFolder);
+            var allFiles = Directory.GetFiles(pathDataFolder);
 
             string resultLogoPath = null;
             string resultBackgroundPath = null;
 
-            foreach (var file in allFilesWithoutExt)
+            foreach (var file in allFiles)
             {
                 // The name match is exact and case-sensitive, but the extension test is not. Only
                 // bmp, jpg, jpeg and png count, and the first match in directory order wins.
@@ -163,7 +163,7 @@ namespace Launcher.Core.DataManagers
             GlobalSettings.Instance.LogoPath = resultLogoPath;
 
 
-            foreach (var file in allFilesWithoutExt)
+            foreach (var file in allFiles)
             {
                 if (Path.GetFileNameWithoutExtension(file) == BackgroundNamePath)
                 {
@@ -196,17 +196,17 @@ namespace Launcher.Core.DataManagers
 
                     // The match is on the end of the full path, so "myimage_l.png" would match as
                     // well.
-                    var resultVertPath = Directory.GetFiles(subFolders[i])
+                    var linePicturePath = Directory.GetFiles(subFolders[i])
                         .FirstOrDefault(
                             f =>
                                 f.ToLower().EndsWith("image_l.jpg") || f.ToLower().EndsWith("image_l.png") ||
                                 f.ToLower().EndsWith("image_l.bmp") || f.ToLower().EndsWith("image_l.jpeg"));
-                    if (resultVertPath != null)
+                    if (linePicturePath != null)
                     {
-                        applicationDatas.PictureLinePath = resultVertPath;
+                        applicationDatas.PictureLinePath = linePicturePath;
                     }
 
-                    var resultHorizPath = Directory.GetFiles(subFolders[i])
+                    var gridPicturePath = Directory.GetFiles(subFolders[i])
                         .FirstOrDefault(
                             f =>
                                 f.ToLower().EndsWith("image_g.jpg") || f.ToLower().EndsWith("image_g.png") ||
@@ -215,7 +215,7 @@ namespace Launcher.Core.DataManagers
                     // When no grid picture exists, the line picture is used for both.
                     // WriteApplicationInfo relies on this equality to avoid copying the same file
                     // twice.
-                    applicationDatas.PictureGridPath = resultHorizPath ?? resultVertPath;
+                    applicationDatas.PictureGridPath = gridPicturePath ?? linePicturePath;
 
                     // The subfolder name identifies the application. Saving, deleting and picture
                     // copies all rebuild paths from it.
@@ -230,7 +230,7 @@ namespace Launcher.Core.DataManagers
                     // loaded category, so the application lands in a new category.
                     var category = GetSettingValue(xmlFile, CategoryTag, DateTime.Now.ToString("yyyyMMddHHmmss"));
 
-                    AddInMyCategory(tmpCategoryViewModelsViewModels, tmpApplicationViewModel, category);
+                    AddInMyCategory(loadedCategories, tmpApplicationViewModel, category);
                 }
             }
 
@@ -238,7 +238,7 @@ namespace Launcher.Core.DataManagers
 
             // Categories that received no application are dropped. The applications of each
             // remaining category are sorted by their stored Order.
-            foreach (var category in tmpCategoryViewModelsViewModels)
+            foreach (var category in loadedCategories)
             {
                 if (category.Applications != null && category.Applications.Count > 0)
                 {
@@ -254,7 +254,7 @@ namespace Launcher.Core.DataManagers
 
             foreach (var category in categoryToSupp)
             {
-                tmpCategoryViewModelsViewModels.Remove(category);
+                loadedCategories.Remove(category);
             }
 
             categoryToSupp.Clear();
@@ -263,7 +263,7 @@ namespace Launcher.Core.DataManagers
             // fly keep the default Order of a new model.
             CategoryViewModels =
                 new ObservableCollection<CategoryViewModel>(
-                    tmpCategoryViewModelsViewModels.OrderBy(cat => cat.Model.Order));
+                    loadedCategories.OrderBy(cat => cat.Model.Order));
         }
 
         /// <summary>
@@ -276,20 +276,20 @@ namespace Launcher.Core.DataManagers
         {
             foreach (var xElement in load.Elements(CategoryIdTag))
             {
-                var model = new CategoryViewModel();
-                model.Model.Order = Convert.ToInt32(xElement.Attribute(OrderAppTag).Value);
-                model.Model.CategoryId = xElement.Attribute("Value").Value;
+                var categoryViewModel = new CategoryViewModel();
+                categoryViewModel.Model.Order = Convert.ToInt32(xElement.Attribute(OrderAppTag).Value);
+                categoryViewModel.Model.CategoryId = xElement.Attribute("Value").Value;
                 bool isBellabex;
                 // This attribute is optional. When it is absent or not a boolean, the model keeps
                 // its default.
                 if (xElement.Attribute(IsBellabexTag) != null && Boolean.TryParse(xElement.Attribute(IsBellabexTag).Value, out isBellabex))
                 {
-                    model.Model.IsBellabex = isBellabex;
+                    categoryViewModel.Model.IsBellabex = isBellabex;
                 }
 
-                model.GetLocalizedName(xElement);
+                categoryViewModel.GetLocalizedName(xElement);
 
-                categoriesViewModel.Add(model);
+                categoriesViewModel.Add(categoryViewModel);
             }
         }
 
@@ -343,11 +343,11 @@ namespace Launcher.Core.DataManagers
             {
                 // The first Path and ProductName under Link are used. If a Link exists without one
                 // of them, the list indexer throws ArgumentOutOfRangeException.
-                var xverPath = allTagsWithLinks.Descendants(AppPathTag).ToList()[0].Value;
+                var appPath = allTagsWithLinks.Descendants(AppPathTag).ToList()[0].Value;
                 var prodName = Utils.DecryptString(allTagsWithLinks.Descendants(AppNameTag).ToList()[0].Value, "=");
                 // The path is kept only when the file still reports the same product name as when
                 // it was saved. Otherwise AppPath and ProductName are emptied.
-                if (IsAppPathAvailable(xverPath, prodName))
+                if (IsAppPathAvailable(appPath, prodName))
                 {
                     retVal.AppPath = allTagsWithLinks.Descendants(AppPathTag).ToList()[0].Value;
                     retVal.ProductName = prodName;
@@ -394,7 +394,7 @@ namespace Launcher.Core.DataManagers
         {
             try
             {
-                string path;
+                string fileProductName;
                 if (appPath.Contains("%"))
                 {
                     // Splitting on '%' gives [before, variable, rest]. For example,
@@ -406,16 +406,16 @@ namespace Launcher.Core.DataManagers
                 }
                 if (appPath.ToLower().EndsWith(".lnk"))
                 {
-                    path = GetLnkTarget(appPath);
+                    fileProductName = GetLnkTargetProductName(appPath);
                 }
                 else
                 {
-                    path = FileVersionInfo.GetVersionInfo(appPath).ProductName;
+                    fileProductName = FileVersionInfo.GetVersionInfo(appPath).ProductName;
                 }
 
                 // DefaultSecurity is also what is stored when no product name could be read at
                 // save time, so those entries always pass.
-                if ((path != null && productName == path.Trim()) || productName == DefaultSecurity)
+                if ((fileProductName != null && productName == fileProductName.Trim()) || productName == DefaultSecurity)
                     return true;
             }
             catch (Exception ex)
@@ -470,13 +470,13 @@ namespace Launcher.Core.DataManagers
         private static bool GetSettingValue(XElement xElement, string tag, bool defaultValue = true)
         {
             bool result;
-            var destColor = GetXmlTagValue(xElement, tag, out result);
+            var tagValue = GetXmlTagValue(xElement, tag, out result);
             if (result)
             {
-                if (!string.IsNullOrEmpty(destColor))
+                if (!string.IsNullOrEmpty(tagValue))
                 {
                     bool parse;
-                    return Boolean.TryParse(Utils.DecryptString(destColor, "="), out parse) ? parse : true;
+                    return Boolean.TryParse(Utils.DecryptString(tagValue, "="), out parse) ? parse : true;
                 }
                 return true;
             }
@@ -490,10 +490,10 @@ namespace Launcher.Core.DataManagers
         private static string GetSettingValue(XElement xElement, string tag, string defaultValue = "")
         {
             bool result;
-            var destColor = GetXmlTagValue(xElement, tag, out result);
+            var tagValue = GetXmlTagValue(xElement, tag, out result);
             if (result)
             {
-                return string.IsNullOrEmpty(destColor) ? defaultValue : Utils.DecryptString(destColor, "=");
+                return string.IsNullOrEmpty(tagValue) ? defaultValue : Utils.DecryptString(tagValue, "=");
             }
             LogManager.GetCurrentClassLogger().Warn("Erreur de chargement lors de la lecture du fichier. Impossible de récupérer la balise " + tag);
             return defaultValue;
@@ -588,7 +588,7 @@ namespace Launcher.Core.DataManagers
         {
             try
             {
-                string path;
+                string productName;
                 string appPathResult;
                 // The %variable% form is expanded only to read the product name. The unexpanded
                 // AppPath is what gets stored.
@@ -606,17 +606,17 @@ namespace Launcher.Core.DataManagers
 
                 if (appPathResult.ToLower().EndsWith(".lnk"))
                 {
-                    path = GetLnkTarget(appPathResult);
+                    productName = GetLnkTargetProductName(appPathResult);
                 }
                 else
                 {
-                    path = FileVersionInfo.GetVersionInfo(appPathResult).ProductName;
+                    productName = FileVersionInfo.GetVersionInfo(appPathResult).ProductName;
                     // When the file has no product name, DefaultSecurity is stored.
                     // IsAppPathAvailable then always accepts the entry on load.
-                    path = path != null ? path.Trim() : DefaultSecurity;
+                    productName = productName != null ? productName.Trim() : DefaultSecurity;
                 }
 
-                var prodName = Utils.Encrypt(path, "=");
+                var prodName = Utils.Encrypt(productName, "=");
 
                 // The element order matters little, because every reader searches descendants by
                 // tag name.
@@ -835,7 +835,7 @@ namespace Launcher.Core.DataManagers
         /// Reads the target of a .lnk file through Windows Script Host and returns the target's
         /// trimmed product name, or DefaultSecurity when it has none.
         /// </summary>
-        public static string GetLnkTarget(string lnkPath)
+        public static string GetLnkTargetProductName(string lnkPath)
         {
             var shell = new WshShell();
             var shortcut = (IWshShortcut) shell.CreateShortcut(lnkPath);
@@ -1043,11 +1043,11 @@ namespace Launcher.Core.DataManagers
                     if (Directory.Exists(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) +
                                          "\\\\Bellabex\\LauncherV2\\"))
                     {
-                        var resultfileLine = Directory.GetFiles(
+                        var storedLogo = Directory.GetFiles(
                             Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) +
                             "\\\\Bellabex\\LauncherV2\\").FirstOrDefault(
                                 f => Path.GetFileNameWithoutExtension(f) == LogoNamePath);
-                        if (resultfileLine != null)
+                        if (storedLogo != null)
                         {
                             // When the logo already lives in the data folder, it is neither
                             // deleted nor copied onto itself.
@@ -1059,7 +1059,7 @@ namespace Launcher.Core.DataManagers
                             }
                             if (!identical)
                             {
-                                File.Delete(resultfileLine);
+                                File.Delete(storedLogo);
                             }
                         }
                     }
@@ -1075,11 +1075,11 @@ namespace Launcher.Core.DataManagers
                     if (Directory.Exists(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) +
                                          "\\\\Bellabex\\LauncherV2\\"))
                     {
-                        var resultfileLine = Directory.GetFiles(
+                        var storedBackground = Directory.GetFiles(
                             Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) +
                             "\\\\Bellabex\\LauncherV2\\").FirstOrDefault(
                                 f => Path.GetFileNameWithoutExtension(f) == BackgroundNamePath);
-                        if (resultfileLine != null)
+                        if (storedBackground != null)
                         {
                             if (Path.GetDirectoryName(GlobalSettings.Instance.BackgroundPath) + "\\" ==
                                 Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) +
@@ -1089,7 +1089,7 @@ namespace Launcher.Core.DataManagers
                                 // background step, so no other work is skipped.
                                 return;
                             }
-                            File.Delete(resultfileLine);
+                            File.Delete(storedBackground);
                         }
                     }
 
@@ -1102,11 +1102,11 @@ namespace Launcher.Core.DataManagers
                     // When no background path is set, any stored background file is deleted.
                     // GetDirectoryName of an empty or null path never equals the data folder, so
                     // the return below is not reached.
-                    var resultfileLine = Directory.GetFiles(
+                    var storedBackground = Directory.GetFiles(
                         Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) +
                         "\\\\Bellabex\\LauncherV2\\").FirstOrDefault(
                             f => Path.GetFileNameWithoutExtension(f) == BackgroundNamePath);
-                    if (resultfileLine != null)
+                    if (storedBackground != null)
                     {
                         if (Path.GetDirectoryName(GlobalSettings.Instance.BackgroundPath) + "\\" ==
                             Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) +
@@ -1114,7 +1114,7 @@ namespace Launcher.Core.DataManagers
                         {
                             return;
                         }
-                        File.Delete(resultfileLine);
+                        File.Delete(storedBackground);
                     }
                 }
             }
