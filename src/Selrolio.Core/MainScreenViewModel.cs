@@ -68,7 +68,7 @@ namespace Selrolio.Core
         /// Only one pending option popup is tracked at a time; a second request before the first
         /// closes replaces it, and the first caller's await is never completed.
         /// </summary>
-        private TaskCompletionSource<bool> IsOptionSelected;
+        private TaskCompletionSource<bool> _optionSelection;
         private List<IUserModel> users;
 
         public int MaximumUsers { get; set; }
@@ -231,8 +231,7 @@ namespace Selrolio.Core
             ValidationButtonViewModel = new FinalValidationButtonViewModel(eventAggregator);
             CommandSucceededViewModel = new CommandSucceededViewModel();
 
-            var manager = CartManager.GetInstance();
-            manager.Printer = printer;
+            CartManager.GetInstance().Printer = printer;
 
             Options = new List<AdminOptionModel>
             {
@@ -416,12 +415,12 @@ namespace Selrolio.Core
             IsKeyboardVisible = true;
         }
 
-        private void OnStateChange(UserZoneStateChangedEventArgs obj)
+        private void OnStateChange(UserZoneStateChangedEventArgs args)
         {
             // Only a move into or out of Ready changes which carts are published, so other
             // transitions publish nothing.
-            if (obj.NewState == UserZoneState.Ready ||
-                obj.OldState == UserZoneState.Ready)
+            if (args.NewState == UserZoneState.Ready ||
+                args.OldState == UserZoneState.Ready)
             {
                 EventAggregator.GetEvent<CartUpdatedEvent>().Publish(new CartUpdatedEventArgs()
                 {
@@ -433,18 +432,18 @@ namespace Selrolio.Core
             }
         }
 
-        private void OnDelete(DeleteProductEventArgs obj)
+        private void OnDelete(DeleteProductEventArgs args)
         {
             List<IOrderable> userCart;
 
-            if (!Cart.TryGetValue(obj.Position, out userCart))
+            if (!Cart.TryGetValue(args.Position, out userCart))
             {
                 return;
             }
 
             // Removes only the first item with that Id. If none matches, Remove(null) returns
             // false and nothing is published.
-            var itemToRemove = userCart.FirstOrDefault(p => p.Id == obj.ToDelete.Id);
+            var itemToRemove = userCart.FirstOrDefault(p => p.Id == args.ToDelete.Id);
 
             if (!userCart.Remove(itemToRemove))
             {
@@ -466,10 +465,10 @@ namespace Selrolio.Core
         {
             // Only a Validate close counts as the options being completed; any other close type
             // cancels the add.
-            bool result = e.Type == PopupClosedType.Validate ? true : false;
+            bool result = e.Type == PopupClosedType.Validate;
             // Positions start at 1 while the list starts at 0.
             Users[e.Position - 1].Option.PopupClosed -= Option_PopupClosed;
-            IsOptionSelected.TrySetResult(result);
+            _optionSelection.TrySetResult(result);
         }
 
         private async void OnAddToCart(AddToCartEventArgs args)
@@ -485,10 +484,10 @@ namespace Selrolio.Core
 
             // The first add for a position stores the product instance itself, and later adds
             // store copies of the product.
-            this.Cart.AddOrUpdate(args.Position, new List<IOrderable> { product }, (pos, prod) =>
+            this.Cart.AddOrUpdate(args.Position, new List<IOrderable> { product }, (pos, items) =>
             {
-                prod.Add(product.Copy());
-                return prod;
+                items.Add(product.Copy());
+                return items;
             });
 
             EventAggregator.GetEvent<CartUpdatedEvent>().Publish(new CartUpdatedEventArgs()
@@ -509,7 +508,7 @@ namespace Selrolio.Core
         {
             if (product != null && product.HasUnselectedMandatoryOptions())
             {
-                IsOptionSelected = new TaskCompletionSource<bool>();
+                _optionSelection = new TaskCompletionSource<bool>();
 
                 // Same indexing as Option_PopupClosed: positions start at 1.
                 Users[position - 1].Option.Payload = product;
@@ -522,7 +521,7 @@ namespace Selrolio.Core
                 });
                 // Completes only when Option_PopupClosed sets the result; if the popup never
                 // closes, the add stays pending.
-                return await IsOptionSelected.Task;
+                return await _optionSelection.Task;
             }
 
             return true;

@@ -135,16 +135,16 @@ namespace Selrolio.Core.ViewModels.Menu
         {
             // addMode is true unless the product is already chosen and the slot is full. With a
             // quantity of 2 and two products chosen, a third product still opens in add mode.
-            var isSelected = !CurrentCombinationDetails.SelectedProducts.Contains(productSelected);
+            var isNotSelected = !CurrentCombinationDetails.SelectedProducts.Contains(productSelected);
             var canBeAdded = CurrentCombinationDetails.SelectedProducts.Count < CurrentCombinationDetails.Quantity;
-            var params2 = new Dictionary<string, string>
+            var parameters = new Dictionary<string, string>
                 {
                     {"id", productSelected.Id.ToString()},
-                    {"addMode", (isSelected || canBeAdded).ToString()}
+                    {"addMode", (isNotSelected || canBeAdded).ToString()}
                 };
             EventAggregator.GetEvent<NavigationRequestedEvent>().Publish(new NavigationRequestedEventArgs()
             {
-                Destination = new Route("ItemDetails", params2)
+                Destination = new Route("ItemDetails", parameters)
                 {
                     Bag = CurrentCombinationDetails
                 },
@@ -291,14 +291,14 @@ namespace Selrolio.Core.ViewModels.Menu
             var result = e.Type == PopupClosedType.Validate;
             Option.PopupClosed -= Option_PopupClosed;
             // TrySetResult is used so that a second close of the same source does not throw.
-            IsOptionSelected.TrySetResult(result);
+            _optionSelection.TrySetResult(result);
         }
 
         /// <summary>
         /// Only one option popup is awaited at a time; a new add replaces this source, and the
         /// earlier wait never finishes.
         /// </summary>
-        private TaskCompletionSource<bool> IsOptionSelected;
+        private TaskCompletionSource<bool> _optionSelection;
 
         private async void OnAddToMenu(ProductModel clicked)
         {
@@ -310,7 +310,7 @@ namespace Selrolio.Core.ViewModels.Menu
             // added only if that popup is closed as validated.
             if (clicked.HasUnselectedMandatoryOptions())
             {
-                IsOptionSelected = new TaskCompletionSource<bool>();
+                _optionSelection = new TaskCompletionSource<bool>();
                 Option.Payload = clicked;
                 Option.PopupClosed += Option_PopupClosed;
                 EventAggregator.GetEvent<PopupRequestedEvent>().Publish(new PopupRequestedEventArgs()
@@ -319,7 +319,7 @@ namespace Selrolio.Core.ViewModels.Menu
                     Popup = Option
                 });
 
-                var result = await IsOptionSelected.Task;
+                var result = await _optionSelection.Task;
                 if (!result)
                     return;
             }
