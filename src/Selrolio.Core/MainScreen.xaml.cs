@@ -54,12 +54,12 @@ namespace Selrolio.Core
                     case ESpecialKey.Enter:
                         if (source != null)
                         {
-                            var e1 = new KeyEventArgs(InputManager.Current.PrimaryKeyboardDevice, source, 0, Key.Return);
-                            e1.RoutedEvent = Keyboard.KeyDownEvent;
-                            PasswordBox.RaiseEvent(e1);
-                            var e2 = new KeyEventArgs(InputManager.Current.PrimaryKeyboardDevice, source, 0, Key.Return);
-                            e2.RoutedEvent = Keyboard.KeyUpEvent;
-                            PasswordBox.RaiseEvent(e2);
+                            var keyDown = new KeyEventArgs(InputManager.Current.PrimaryKeyboardDevice, source, 0, Key.Return);
+                            keyDown.RoutedEvent = Keyboard.KeyDownEvent;
+                            PasswordBox.RaiseEvent(keyDown);
+                            var keyUp = new KeyEventArgs(InputManager.Current.PrimaryKeyboardDevice, source, 0, Key.Return);
+                            keyUp.RoutedEvent = Keyboard.KeyUpEvent;
+                            PasswordBox.RaiseEvent(keyUp);
                             // Clearing after Enter raises PasswordChanged, so the view model gets
                             // the emptied password too.
                             PasswordBox.Password = "";
@@ -77,12 +77,12 @@ namespace Selrolio.Core
                     case ESpecialKey.Backspace:
                         if (source != null)
                         {
-                            var e1 = new KeyEventArgs(InputManager.Current.PrimaryKeyboardDevice, source, 0, Key.Back);
-                            e1.RoutedEvent = Keyboard.KeyDownEvent;
-                            PasswordBox.RaiseEvent(e1);
-                            var e2 = new KeyEventArgs(InputManager.Current.PrimaryKeyboardDevice, source, 0, Key.Back);
-                            e2.RoutedEvent = Keyboard.KeyUpEvent;
-                            PasswordBox.RaiseEvent(e2);
+                            var keyDown = new KeyEventArgs(InputManager.Current.PrimaryKeyboardDevice, source, 0, Key.Back);
+                            keyDown.RoutedEvent = Keyboard.KeyDownEvent;
+                            PasswordBox.RaiseEvent(keyDown);
+                            var keyUp = new KeyEventArgs(InputManager.Current.PrimaryKeyboardDevice, source, 0, Key.Back);
+                            keyUp.RoutedEvent = Keyboard.KeyUpEvent;
+                            PasswordBox.RaiseEvent(keyUp);
                         }
                         // These keys return, not break, so no text input is raised after the key
                         // pair.
@@ -90,23 +90,23 @@ namespace Selrolio.Core
                     case ESpecialKey.Left:
                         if (source != null)
                         {
-                            var e1 = new KeyEventArgs(InputManager.Current.PrimaryKeyboardDevice, source, 0, Key.Left);
-                            e1.RoutedEvent = Keyboard.KeyDownEvent;
-                            PasswordBox.RaiseEvent(e1);
-                            var e2 = new KeyEventArgs(InputManager.Current.PrimaryKeyboardDevice, source, 0, Key.Left);
-                            e2.RoutedEvent = Keyboard.KeyUpEvent;
-                            PasswordBox.RaiseEvent(e2);
+                            var keyDown = new KeyEventArgs(InputManager.Current.PrimaryKeyboardDevice, source, 0, Key.Left);
+                            keyDown.RoutedEvent = Keyboard.KeyDownEvent;
+                            PasswordBox.RaiseEvent(keyDown);
+                            var keyUp = new KeyEventArgs(InputManager.Current.PrimaryKeyboardDevice, source, 0, Key.Left);
+                            keyUp.RoutedEvent = Keyboard.KeyUpEvent;
+                            PasswordBox.RaiseEvent(keyUp);
                         }
                         return;
                     case ESpecialKey.Right:
                         if (source != null)
                         {
-                            var e1 = new KeyEventArgs(InputManager.Current.PrimaryKeyboardDevice, source, 0, Key.Right);
-                            e1.RoutedEvent = Keyboard.KeyDownEvent;
-                            PasswordBox.RaiseEvent(e1);
-                            var e2 = new KeyEventArgs(InputManager.Current.PrimaryKeyboardDevice, source, 0, Key.Right);
-                            e2.RoutedEvent = Keyboard.KeyUpEvent;
-                            PasswordBox.RaiseEvent(e2);
+                            var keyDown = new KeyEventArgs(InputManager.Current.PrimaryKeyboardDevice, source, 0, Key.Right);
+                            keyDown.RoutedEvent = Keyboard.KeyDownEvent;
+                            PasswordBox.RaiseEvent(keyDown);
+                            var keyUp = new KeyEventArgs(InputManager.Current.PrimaryKeyboardDevice, source, 0, Key.Right);
+                            keyUp.RoutedEvent = Keyboard.KeyUpEvent;
+                            PasswordBox.RaiseEvent(keyUp);
 
                         }
                         return;
