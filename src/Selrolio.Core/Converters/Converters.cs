@@ -200,10 +200,10 @@ namespace Selrolio.Core.Converters
         converterArgs =>
         {
           Dictionary<int, List<OptionValueModel>> optionsSelection = converterArgs.Value;
-          OptionValueModel optionValues = converterArgs.Parameter;
+          OptionValueModel optionValue = converterArgs.Parameter;
           // The dictionary must already hold a list for the option's Id; otherwise the indexer
           // throws KeyNotFoundException.
-          return optionsSelection[optionValues.Option.Id].Contains(optionValues);
+          return optionsSelection[optionValue.Option.Id].Contains(optionValue);
         });
 
     public static readonly System.Windows.Data.IValueConverter OptionValuesToSelectedNames =
@@ -213,10 +213,10 @@ namespace Selrolio.Core.Converters
           // This keeps only the names of selected values that match the current UI culture. Values
           // with no name in that culture are left out.
           var names = converterArgs.Value
-            .Where(values => values.IsSelected)
-            .SelectMany(values => values.Names, (values, selected) => new { values, selected })
-            .Where(b => b.selected.Culture == LocalizeDictionary.CurrentCulture.Name)
-            .Select(b => b.selected.Text)
+            .Where(value => value.IsSelected)
+            .SelectMany(value => value.Names, (value, name) => new { value, name })
+            .Where(pair => pair.name.Culture == LocalizeDictionary.CurrentCulture.Name)
+            .Select(pair => pair.name.Text)
             .ToList();
           // When nothing is selected or no names match, this fixed placeholder text is shown.
           if (!names.Any()) return "à définir";
@@ -231,11 +231,10 @@ namespace Selrolio.Core.Converters
           // An empty list gives null, because Aggregate throws when the sequence has no elements.
           if (!optionModels.Any()) return null;
           // Union removes duplicates, so a value selected under two options appears only once.
-          var first = optionModels
+          return optionModels
               .Select(o => o.Values.Where(v => v.IsSelected))
               .Aggregate((curr, next) => curr.Union(next))
               .ToList();
-          return first;
         });
 
     public static readonly System.Windows.Data.IValueConverter IdToCategoryName =
@@ -343,8 +342,8 @@ namespace Selrolio.Core.Converters
             global::LambdaConverters.ValueConverter.Create<CombinationDetailsModel, bool>(
               converterArgs =>
               {
-                CombinationDetailsModel values = converterArgs.Value;
-                return values.SelectedProducts.Count == values.Quantity;
+                CombinationDetailsModel details = converterArgs.Value;
+                return details.SelectedProducts.Count == details.Quantity;
               });
 
     public static readonly System.Windows.Data.IValueConverter OrderToCanvasLeft =
@@ -389,10 +388,10 @@ namespace Selrolio.Core.Converters
     public static readonly System.Windows.Data.IMultiValueConverter RadialMenuItemToContentPosition = global::LambdaConverters.MultiValueConverter.Create<object, double, string>(
           converterArgs =>
           {
-            IReadOnlyList<object> o = converterArgs.Values;
+            IReadOnlyList<object> values = converterArgs.Values;
             // Wrong binding setups throw here instead of producing a misplaced item without any
             // error.
-            if (o.Count != 6)
+            if (values.Count != 6)
               throw new ArgumentException(
                 $"{nameof(RadialMenuItemToContentPosition)} converter needs 6 values (double angle, double centerX, double centerY, double contentWidth, double contentHeight, double contentRadius) !",
                 "values");
@@ -408,12 +407,12 @@ namespace Selrolio.Core.Converters
 
             // These are direct unboxing casts, so every value must be a boxed double. An int or an
             // unset value throws InvalidCastException.
-            var angle = (double)o[0];
-            var centerX = (double)o[1];
-            var centerY = (double)o[2];
-            var itemWidth = (double)o[3];
-            var itemHeight = (double)o[4];
-            var itemRadius = (double)o[5];
+            var angle = (double)values[0];
+            var centerX = (double)values[1];
+            var centerY = (double)values[2];
+            var itemWidth = (double)values[3];
+            var itemHeight = (double)values[4];
+            var itemRadius = (double)values[5];
 
             Point cartesianCoord = ComputeCartesianCoordinate(new Point(centerX, centerY), angle, itemRadius);
 
