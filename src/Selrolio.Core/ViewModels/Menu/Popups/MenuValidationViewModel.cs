@@ -80,11 +80,9 @@ namespace Selrolio.Core.ViewModels.Menu.Popups
 		/// </summary>
 		public void Close()
 		{
-			var handler = PopupClosed;
-
 		    // Every close reports Validate together with the popup's Position, whichever way it was
 		    // triggered.
-		    handler?.Invoke(this,
+		    PopupClosed?.Invoke(this,
 		        new PopupClosedEventArgs
 		        {
 		            Type = PopupClosedType.Validate,

@@ -176,9 +176,7 @@ namespace Selrolio.Core.ViewModels.Menu.Popups
 			// current selections kept.
 			IsVisible = false;
 
-			var handler = PopupClosedWithResult;
-
-		    handler?.Invoke(this,
+		    PopupClosedWithResult?.Invoke(this,
 		        new PopupClosedEventArgs<ProductModel>
 		        {
 		            Type = PopupClosedType.Validate,
@@ -186,9 +184,7 @@ namespace Selrolio.Core.ViewModels.Menu.Popups
 		            Position = Position,
 		        });
 
-			var eventHandler = PopupClosed;
-
-		    eventHandler?.Invoke(this,
+		    PopupClosed?.Invoke(this,
 		        new PopupClosedEventArgs
 		        {
 		            Type = PopupClosedType.Validate,
@@ -202,9 +198,9 @@ namespace Selrolio.Core.ViewModels.Menu.Popups
 			// ids make Add throw.
 			this.SelectedOptions = new Dictionary<int, List<int>>();
 
-			foreach (var c in Payload.Options)
+			foreach (var option in Payload.Options)
 			{
-				this.SelectedOptions.Add(c.Id, c.Values.Where(v => v.IsSelected).Select(v => v.Id).ToList());
+				this.SelectedOptions.Add(option.Id, option.Values.Where(v => v.IsSelected).Select(v => v.Id).ToList());
 			}
 
 			IsVisible = true;
@@ -231,9 +227,7 @@ namespace Selrolio.Core.ViewModels.Menu.Popups
 
 			// Abort events still carry Payload, but with the selections restored to their state
 			// at Open.
-			var handler = PopupClosedWithResult;
-
-		    handler?.Invoke(this,
+		    PopupClosedWithResult?.Invoke(this,
 		        new PopupClosedEventArgs<ProductModel>
 		        {
 		            Type = PopupClosedType.Abort,
@@ -241,9 +235,7 @@ namespace Selrolio.Core.ViewModels.Menu.Popups
 		            Position = Position,
 		        });
 
-			var eventHandler = PopupClosed;
-
-		    eventHandler?.Invoke(this,
+		    PopupClosed?.Invoke(this,
 		        new PopupClosedEventArgs
 		        {
 		            Type = PopupClosedType.Abort,
