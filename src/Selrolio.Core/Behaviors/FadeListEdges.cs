@@ -106,12 +106,10 @@ namespace Selrolio.Core.Behaviors
         /// </summary>
         private double CalculateNewMarginBasedOnOffsetFromEdge(double edgeOffset)
         {
-            double retVal;
             double maxAllowedMarginThickness = FadedEdgeThickness / 2;
             double desiredThickness =
                 maxAllowedMarginThickness - (1.5 * (FadedEdgeThickness - edgeOffset / FadedEdgeFalloffSpeed));
-            retVal = Math.Min(maxAllowedMarginThickness, desiredThickness);
-            return retVal;
+            return Math.Min(maxAllowedMarginThickness, desiredThickness);
         }
 
         private void BuildInnerFadedBorderEffectForOpacityMask()

@@ -370,7 +370,7 @@ namespace Selrolio.Core.ViewModels.Menu
                 }
             }
 
-            StickyPanel = (IPositioned)Categories;
+            StickyPanel = Categories;
         }
 
         private void OnDetailsClicked(ProductModel productSelected)

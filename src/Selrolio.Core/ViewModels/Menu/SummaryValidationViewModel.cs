@@ -151,11 +151,11 @@ namespace Selrolio.Core.ViewModels.Menu
 		        });
 		}
 
-		private void OnCartUpdated(CartUpdatedEventArgs obj)
+		private void OnCartUpdated(CartUpdatedEventArgs args)
 		{
 			// Copies the incoming cart, then hands the manager the Position-first copy built by
 			// the getter.
-			this.Cart = obj.Cart.ToList();
+			this.Cart = args.Cart.ToList();
 			this._cartManager.Carts = this.Cart;
 		}
 	}

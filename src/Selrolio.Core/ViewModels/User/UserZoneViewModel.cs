@@ -289,11 +289,11 @@ namespace Selrolio.Core.ViewModels.User
             Process.Start(Path.Combine(baseDirectory, "GroupQuiz", "GroupQuiz.exe"));
         }
 
-        private void OnActivateMainTab(TabButtonViewModel obj)
+        private void OnActivateMainTab(TabButtonViewModel tab)
         {
-            this.SelectedTab = obj;
+            this.SelectedTab = tab;
             // Throws if the tab was created without an ActionToExecute.
-            obj.ActionToExecute();
+            tab.ActionToExecute();
         }
 
         private void OnPopupRequested(PopupRequestedEventArgs args)
