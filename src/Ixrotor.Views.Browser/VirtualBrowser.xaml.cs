@@ -91,15 +91,15 @@ namespace Ixrotor.Views.Browser
         {
             get
             {
-                var canvas = BrowserBar;
-                if (canvas != null)
+                var bar = BrowserBar;
+                if (bar != null)
                 {
                     if (DesignerProperties.GetIsInDesignMode(this))
                     {
                         return 1080 - 61;
                     }
 
-                    return ActualHeight - canvas.ActualHeight;
+                    return ActualHeight - bar.ActualHeight;
                 }
                 if (DesignerProperties.GetIsInDesignMode(this))
                 {
@@ -313,12 +313,12 @@ namespace Ixrotor.Views.Browser
             // that is not a valid boolean leaves it read-only.
             if (!string.IsNullOrEmpty(ConfigurationSettings.AppSettings["IsUrlEditable"]))
             {
-                bool wellFormated;
-                bool.TryParse(ConfigurationSettings.AppSettings["IsUrlEditable"], out wellFormated);
-                if (wellFormated && bool.Parse(ConfigurationSettings.AppSettings["IsUrlEditable"]))
+                bool isUrlEditable;
+                bool.TryParse(ConfigurationSettings.AppSettings["IsUrlEditable"], out isUrlEditable);
+                if (isUrlEditable && bool.Parse(ConfigurationSettings.AppSettings["IsUrlEditable"]))
                 {
-                    textBlock1.TouchUp += TextBlockTouchDown;
-                    TextBox.TouchUp+= TextBlockTouchDown;
+                    textBlock1.TouchUp += TextBlockTouchUp;
+                    TextBox.TouchUp+= TextBlockTouchUp;
                 }
             }
         }
@@ -570,9 +570,9 @@ namespace Ixrotor.Views.Browser
 
             // The container exists only long enough to produce the view, and the view is kept in
             // VirtualKeyboard.
-            using (var catalog = new CompositionContainer(new AssemblyCatalog(typeof(VirtualKeyboardView).Assembly)))
+            using (var container = new CompositionContainer(new AssemblyCatalog(typeof(VirtualKeyboardView).Assembly)))
             {
-                VirtualKeyboard = catalog.GetExportedValue<VirtualKeyboardView>();
+                VirtualKeyboard = container.GetExportedValue<VirtualKeyboardView>();
             }
             VirtualKeyboard.ViewModel.IsManupalable = true;
             VirtualKeyboard.IsManipulationEnabled = true;
@@ -751,7 +751,7 @@ namespace Ixrotor.Views.Browser
         /// The caret is moved to the end, and focus is posted at Render priority, so it is given
         /// after the UrlEditable state has been applied.
         /// </summary>
-        protected void TextBlockTouchDown(object sender, TouchEventArgs e)
+        protected void TextBlockTouchUp(object sender, TouchEventArgs e)
         {
             
             VisualStateManager.GoToElementState(canvas,"UrlEditable",true);
