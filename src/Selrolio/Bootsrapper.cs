@@ -40,10 +40,10 @@ namespace Selrolio
 
 		protected override CompositionContainer CreateContainer()
 		{
-			CompositionContainer cc = base.CreateContainer();
+			CompositionContainer container = base.CreateContainer();
 			// The container exports itself so parts such as Shell can import CompositionContainer.
-			AttributedModelServices.ComposeExportedValue(cc, cc);
-			return cc;
+			AttributedModelServices.ComposeExportedValue(container, container);
+			return container;
 		}
 
 		/// <summary>

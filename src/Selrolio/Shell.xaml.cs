@@ -48,10 +48,9 @@ namespace Selrolio
 
 		private void Shell_Loaded(object sender, RoutedEventArgs e)
 		{
-			var wih = new WindowInteropHelper(this);
 			// The window handle exists only after Loaded, so touch can be disabled no earlier than
 			// here.
-			SetTouchDisableProperty(wih.Handle);
+			SetTouchDisableProperty(new WindowInteropHelper(this).Handle);
 			// MainScreen is resolved into the region only after the window is loaded.
 			_regionManager.RegisterViewWithRegion("MainScene", typeof(Selrolio.Core.MainScreen));
 		}
