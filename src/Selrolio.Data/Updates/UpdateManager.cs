@@ -37,8 +37,7 @@ namespace Selrolio.Data.Updates
 
         protected virtual void OnProgressChanged(System.ComponentModel.ProgressChangedEventArgs e)
         {
-            System.ComponentModel.ProgressChangedEventHandler handler = ProgressChanged;
-            handler?.Invoke(this, e);
+            ProgressChanged?.Invoke(this, e);
         }
 
         public UpdateManager()
@@ -135,8 +134,7 @@ namespace Selrolio.Data.Updates
                     }
                     else
                     {
-                        var optionDb = new OptionValue(optionValueResponse);
-                        context.OptionValues.Add(optionDb);
+                        context.OptionValues.Add(new OptionValue(optionValueResponse));
                     }
                 }
             }
@@ -165,8 +163,7 @@ namespace Selrolio.Data.Updates
                     }
                     else
                     {
-                        var optionDb2 = new Option(option);
-                        context.Options.Add(optionDb2);
+                        context.Options.Add(new Option(option));
                     }
                 }
             }
@@ -184,9 +181,7 @@ namespace Selrolio.Data.Updates
 
                 webClient.DownloadProgressChanged += (sender, e) =>
                 {
-                    var bytesIn = e.BytesReceived;
-                    var totalBytes = e.TotalBytesToReceive;
-                    if (bytesIn >= totalBytes)
+                    if (e.BytesReceived >= e.TotalBytesToReceive)
                     {
                         notifier.Set();
                     }
@@ -207,17 +202,17 @@ namespace Selrolio.Data.Updates
                     directoryInfo.Attributes = FileAttributes.Hidden | FileAttributes.Directory;
                     Console.WriteLine(e);
                 }
-                int number = fileUpdates.Count();
+                int fileCount = fileUpdates.Count();
                 int numberOfDownloadFiles = 0;
 
                 foreach (MediaObjectResponse mediaObjectResponse in fileUpdates)
                 {
                     try
                     {
-                        string filePath = $"{"Temp"}\\{Path.GetFileName(mediaObjectResponse.Url)}";
+                        string filePath = $"Temp\\{Path.GetFileName(mediaObjectResponse.Url)}";
                         if (Tools.IsFromThumbnailFolder(mediaObjectResponse.Url, filePath))
                         {
-                            filePath = $"{"Temp"}\\{$"thumb_{Path.GetFileName(mediaObjectResponse.Url)}"}";
+                            filePath = $"Temp\\thumb_{Path.GetFileName(mediaObjectResponse.Url)}";
                         }
                         if (!File.Exists(Tools.ToDataPath(filePath))
                             || new FileInfo(Tools.ToDataPath(filePath)).Length != mediaObjectResponse.Size)
@@ -233,7 +228,7 @@ namespace Selrolio.Data.Updates
                         }
 
                         ++numberOfDownloadFiles;
-                        DownloadProgressChanged(numberOfDownloadFiles, number);
+                        DownloadProgressChanged(numberOfDownloadFiles, fileCount);
                     }
                     catch (Exception ex)
                     {
@@ -301,11 +296,11 @@ namespace Selrolio.Data.Updates
                     else
                     {
                         Menu menu = null;
-                        foreach (Menu menu2 in dbContext.Menus.Include("Combinations"))
+                        foreach (Menu candidate in dbContext.Menus.Include("Combinations"))
                         {
-                            if (menu2.Id == termReponse.Parent)
+                            if (candidate.Id == termReponse.Parent)
                             {
-                                menu = menu2;
+                                menu = candidate;
                                 break;
                             }
                         }
@@ -405,10 +400,10 @@ namespace Selrolio.Data.Updates
                             {
                                 if (category.Id.Equals(idTerm))
                                 {
-                                    Product temp = category.Products.FirstOrDefault(p => p.Id == item.Id);
-                                    if (temp != null)
+                                    Product existing = category.Products.FirstOrDefault(p => p.Id == item.Id);
+                                    if (existing != null)
                                     {
-                                        category.Products.Remove(temp);
+                                        category.Products.Remove(existing);
                                     }
                                     category.Products.Add(item);
                                 }
@@ -417,10 +412,10 @@ namespace Selrolio.Data.Updates
                             {
                                 if (combination.Id.Equals(idTerm))
                                 {
-                                    Product temp = combination.Products.FirstOrDefault(p => p.Id == item.Id);
-                                    if (temp != null)
+                                    Product existing = combination.Products.FirstOrDefault(p => p.Id == item.Id);
+                                    if (existing != null)
                                     {
-                                        combination.Products.Remove(temp);
+                                        combination.Products.Remove(existing);
                                     }
                                     combination.Products.Add(item);
                                    dbContext.SaveChanges();
