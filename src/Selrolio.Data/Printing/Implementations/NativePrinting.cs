@@ -105,17 +105,17 @@ namespace Selrolio.Data.Printing.Implementations
                 table.Columns.Add(new TableColumn() { Width = new GridLength(PAGE_WIDTH * 0.35) });
                 table.RowGroups.Add(new TableRowGroup());
                 table.RowGroups[0].Rows.Add(new TableRow());
-                var row0 = table.RowGroups[0].Rows[0];
-                row0.Cells.Add(new TableCell(new Paragraph(new Run(string.Format("Client {0}", pair.Key)))));
+                var headerRow = table.RowGroups[0].Rows[0];
+                headerRow.Cells.Add(new TableCell(new Paragraph(new Run(string.Format("Client {0}", pair.Key)))));
                 // The client header spans both columns, so it has no price cell.
-                row0.Cells[0].ColumnSpan = 2;
+                headerRow.Cells[0].ColumnSpan = 2;
 
-                row0.FontWeight = FontWeights.Bold;
-                row0.FontSize = MAX_FONTSIZE;
+                headerRow.FontWeight = FontWeights.Bold;
+                headerRow.FontSize = MAX_FONTSIZE;
 
                 // Row 0 is the client header, so product rows start at index 1.
                 int rowCount = 1;
-                double client = 0;
+                double clientTotal = 0;
                 foreach (var orderable in pair.Value)
                 {
                     table.RowGroups[0].Rows.Add(new TableRow());
@@ -125,38 +125,38 @@ namespace Selrolio.Data.Printing.Implementations
                     productRow.Cells.Add(new TableCell(new Paragraph(new Run(orderable.Names.Single(n => n.Culture == "fr-FR").Text))));
                     productRow.Cells.Add(new TableCell(new Paragraph(new Run(orderable.Price.ToString()))));
 
-                    client += orderable.Price;
+                    clientTotal += orderable.Price;
                 }
 
                 // Two rows are added, but only the first one, at rowCount, is filled with the
                 // subtotal, so the second stays blank below it.
                 table.RowGroups[0].Rows.Add(new TableRow());
                 table.RowGroups[0].Rows.Add(new TableRow());
-                var row3 = table.RowGroups[0].Rows[rowCount];
-                row3.FontWeight = FontWeights.Bold;
-                row3.Cells.Add(new TableCell(new Paragraph(new Run(@"Sous total"))));
-                row3.Cells.Add(new TableCell(new Paragraph(new Run(client.ToString()))));
+                var subtotalRow = table.RowGroups[0].Rows[rowCount];
+                subtotalRow.FontWeight = FontWeights.Bold;
+                subtotalRow.Cells.Add(new TableCell(new Paragraph(new Run(@"Sous total"))));
+                subtotalRow.Cells.Add(new TableCell(new Paragraph(new Run(clientTotal.ToString()))));
                 // A client with no items shows a subtotal of 0 and adds nothing to the total.
-                total += client;
+                total += clientTotal;
 
                 document.Blocks.Add(table);
             }
 
             // The total table uses 0.8 of the maximum size, which is 16.
-            var total_t = new Table()
+            var totalTable = new Table()
             {
                 FontSize = MAX_FONTSIZE*0.8,
                 CellSpacing = 10
             };
 
-            total_t.Columns.Add(new TableColumn() { Width = new GridLength(PAGE_WIDTH * 0.65) });
-            total_t.Columns.Add(new TableColumn() { Width = new GridLength(PAGE_WIDTH * 0.35) });
-            total_t.RowGroups.Add(new TableRowGroup());
-            total_t.RowGroups[0].Rows.Add(new TableRow());
-            total_t.Margin = new Thickness(20, 0, 0, 0);
+            totalTable.Columns.Add(new TableColumn() { Width = new GridLength(PAGE_WIDTH * 0.65) });
+            totalTable.Columns.Add(new TableColumn() { Width = new GridLength(PAGE_WIDTH * 0.35) });
+            totalTable.RowGroups.Add(new TableRowGroup());
+            totalTable.RowGroups[0].Rows.Add(new TableRow());
+            totalTable.Margin = new Thickness(20, 0, 0, 0);
 
-            total_t.FontWeight = FontWeights.Bold;
-            var row = total_t.RowGroups[0].Rows[0];
+            totalTable.FontWeight = FontWeights.Bold;
+            var row = totalTable.RowGroups[0].Rows[0];
             // The dash row draws a separator line above the total in both columns.
             row.Cells.Add(new TableCell(new Paragraph(new Run(@"------------------------------------")))
             {
@@ -164,12 +164,12 @@ namespace Selrolio.Data.Printing.Implementations
             });
             row.Cells.Add(new TableCell(new Paragraph(new Run(@"-------"))));
 
-            total_t.RowGroups[0].Rows.Add(new TableRow());
-            var row4 = total_t.RowGroups[0].Rows[1];
-            row4.Cells.Add(new TableCell(new Paragraph(new Run(@"Total"))));
-            row4.Cells.Add(new TableCell(new Paragraph(new Run(total.ToString()))));
+            totalTable.RowGroups[0].Rows.Add(new TableRow());
+            var totalRow = totalTable.RowGroups[0].Rows[1];
+            totalRow.Cells.Add(new TableCell(new Paragraph(new Run(@"Total"))));
+            totalRow.Cells.Add(new TableCell(new Paragraph(new Run(total.ToString()))));
 
-            document.Blocks.Add(total_t);
+            document.Blocks.Add(totalTable);
 
             return ((IDocumentPaginatorSource)document).DocumentPaginator;
         }
