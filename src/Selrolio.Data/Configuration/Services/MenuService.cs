@@ -23,9 +23,8 @@ namespace Selrolio.Data.Configuration.Services
                 // The materialised menu list is reused by both passes below, so options and
                 // category products land on the same objects.
                 var menus = Mapper.Map<IEnumerable<MenuModel>>(c.Menus.ToList());
-                var menuLs = menus.Select(m => m);
 
-                foreach (var combination in menuLs.SelectMany(menu => menu.Combinations))
+                foreach (var combination in menus.SelectMany(menu => menu.Combinations))
                 {
                     foreach (var product in combination.Products)
                     {

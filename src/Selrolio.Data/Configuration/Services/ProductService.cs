@@ -60,9 +60,7 @@ namespace Selrolio.Data.Configuration.Services
 
                         foreach (var optionCombination in productOptionDetail.OptionCombinations)
                         {
-                            var value = new OptionValueModel();
-
-                            value = Mapper.Map<OptionValueModel>(optionCombination.OptionValue);
+                            var value = Mapper.Map<OptionValueModel>(optionCombination.OptionValue);
                             // Back-reference, so a value can reach its owning option.
                             value.Option = newOption;
 
