@@ -45,8 +45,7 @@ namespace Selrolio.Data.Navigation.Models
             // Pop removes the returned page, so calling this twice goes back two pages.
             if (!CanGoBack()) throw new InvalidOperationException("Cannot get a previous page, history is empty");
 
-            var poppedPage = History.Pop();
-            return poppedPage;
+            return History.Pop();
         }
 
         /// <summary>
@@ -56,8 +55,7 @@ namespace Selrolio.Data.Navigation.Models
         {
             if (!CanGoBack()) throw new InvalidOperationException("Cannot get a previous page, history is empty");
 
-            var poppedPage = History.Peek();
-            return poppedPage;
+            return History.Peek();
         }
 
         /// <summary>
