@@ -100,7 +100,7 @@ namespace Selrolio.Data.Configuration.Domain
                             var path = Tools.ToDataPath(newFileName);
                             // The new image is expected in the temp location and is moved into the
                             // data folder.
-                            var oldPath = Tools.ToDataPath(Tools.GetTemPath(newFileName));
+                            var tempPath = Tools.ToDataPath(Tools.GetTemPath(newFileName));
                             // A target file that already exists, other than the product's own
                             // picture, is the same media, moved there for another item: the
                             // product takes it.
@@ -110,12 +110,12 @@ namespace Selrolio.Data.Configuration.Domain
                                 ImagePath = path;
                                 break;
                             }
-                            if (!File.Exists(oldPath))
+                            if (!File.Exists(tempPath))
                             {
                                 break;
                             }
                             RemoveMedia();
-                            File.Move(oldPath, path);
+                            File.Move(tempPath, path);
                             ImagePath = path;
                             break;
                         }
