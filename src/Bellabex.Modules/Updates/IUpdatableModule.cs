@@ -6,6 +6,6 @@ namespace Bellabex.Modules
     /// </summary>
     public interface IUpdatableModule<T> where T : class, IUpdateParameters
     {
-        UpdateError UpdateModule(T val = null);
+        UpdateError UpdateModule(T parameters = null);
     }
 }

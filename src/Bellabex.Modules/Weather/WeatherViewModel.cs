@@ -152,8 +152,8 @@ namespace Bellabex.Modules.Weather
             XElement condition = weatherXdoc.Descendants(yweather + "condition").FirstOrDefault();
             XElement atmosphere = weatherXdoc.Descendants(yweather + "atmosphere").FirstOrDefault();
             XElement wind = weatherXdoc.Descendants(yweather + "wind").FirstOrDefault();
-            XElement forecast = weatherXdoc.Descendants("item").FirstOrDefault();
-            var forecasts = forecast.Descendants(yweather + "forecast").ToList();
+            XElement item = weatherXdoc.Descendants("item").FirstOrDefault();
+            var forecasts = item.Descendants(yweather + "forecast").ToList();
 
             var city = locationXml.Attribute("city").Value;
 
@@ -216,15 +216,15 @@ namespace Bellabex.Modules.Weather
             this.ForecastWeathers.RemoveAt(0);
         }
 
-        public string DegToCompass(double num)
+        public string DegToCompass(double degrees)
         {
             // Sixteen sectors of 22.5°. Adding 0.5 before Floor rounds to the nearest sector, and
             // % 16 folds 360° back to N. E.g. 100° gives 4.94, floored to 4, "E"; 350° gives 16,
             // wrapped to 0, "N".
-            double val = Math.Floor((num / 22.5) + 0.5);
-            var arr = new[] { "N", "NNE", "NE", "ENE", "E", "ESE", "SE", "SSE", "S", "SSW", "SW", "WSW", "W", "WNW", "NW", "NNW" };
+            double sector = Math.Floor((degrees / 22.5) + 0.5);
+            var directions = new[] { "N", "NNE", "NE", "ENE", "E", "ESE", "SE", "SSE", "S", "SSW", "SW", "WSW", "W", "WNW", "NW", "NNW" };
 
-            return arr[(int)(val % 16)];
+            return directions[(int)(sector % 16)];
         }
 
         private string ResolveIcon(string value)
@@ -310,13 +310,13 @@ namespace Bellabex.Modules.Weather
             }
         }
 
-        public UpdateError UpdateModule(WeatherUpdateParameters val = null)
+        public UpdateError UpdateModule(WeatherUpdateParameters parameters = null)
         {
             // A null argument keeps the previous location and mode.
-            if (val != null)
+            if (parameters != null)
             {
-                LastLocation = val.Location;
-                Mode = val.Mode;
+                LastLocation = parameters.Location;
+                Mode = parameters.Mode;
             }
 
             // If no location was ever given, falls back to "lyon".
