@@ -96,7 +96,7 @@ namespace Bellabex.Modules.Dysplay.ProductSheet
 		/// Any zoom request pauses the video of the thumbnail-selected item, including requests
 		/// published by other modules. The pause is queued at Input priority.
 		/// </summary>
-		void OnZoom(DisplayImageEventArgs obj)
+		void OnZoom(DisplayImageEventArgs args)
 		{
 			var player = lbPhotos.ItemContainerGenerator.ContainerFromIndex(lbMini.SelectedIndex).GetChildOfType<MediaPlayer>();
 			if (player != null)
@@ -415,11 +415,11 @@ namespace Bellabex.Modules.Dysplay.ProductSheet
 				return;
 
 			double newScrollOffset = 0;
-			if (itemBounds.Value.Bottom >= (double)_scrollViewer.VerticalOffset + _scrollViewer.ViewportHeight)
+			if (itemBounds.Value.Bottom >= _scrollViewer.VerticalOffset + _scrollViewer.ViewportHeight)
 			{
 				newScrollOffset = Math.Max(0, itemBounds.Value.Bottom - _scrollViewer.ViewportHeight + 50);
 			}
-			else if (itemBounds.Value.Top <= (double)_scrollViewer.VerticalOffset)
+			else if (itemBounds.Value.Top <= _scrollViewer.VerticalOffset)
 			{
 				newScrollOffset = Math.Max(0, itemBounds.Value.Top);
 			}

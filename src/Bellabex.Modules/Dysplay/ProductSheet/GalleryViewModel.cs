@@ -199,7 +199,7 @@ namespace Bellabex.Modules.Dysplay.ProductSheet
 			EventAggregator = eventAggregator;
 		}
 
-		protected virtual void OnLocaleChanged(object s, LocaleChangedEventArgs e)
+		protected virtual void OnLocaleChanged(object sender, LocaleChangedEventArgs e)
 		{
 			Name = Dysplay.Modules_Gallery;
 		}

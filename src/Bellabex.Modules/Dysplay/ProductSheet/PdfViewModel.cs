@@ -28,14 +28,14 @@ namespace Bellabex.Modules.Dysplay.ProductSheet
 		/// <summary>
 		/// Publishes the tapped document itself, so opening one does not depend on a selection.
 		/// </summary>
-		private void OnPdfStart(MediaModel obj)
+		private void OnPdfStart(MediaModel media)
 		{
 			if (EventAggregator != null)
 			{
 				this.EventAggregator.GetEvent<DisplayImageEvent>().Publish(new DisplayImageEventArgs()
 				{
 					Sender = this,
-					Media = obj
+					Media = media
 				});
 			}
 		}
@@ -44,7 +44,7 @@ namespace Bellabex.Modules.Dysplay.ProductSheet
 		/// Without this override, the base handler would replace the document caption with the
 		/// gallery caption on a language change.
 		/// </summary>
-		protected override void OnLocaleChanged(object s, LocaleChangedEventArgs e)
+		protected override void OnLocaleChanged(object sender, LocaleChangedEventArgs e)
 		{
 			Name = Dysplay.Modules_Pdf;
 		}
